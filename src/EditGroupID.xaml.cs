@@ -1,0 +1,288 @@
+using System;
+using System.Data;
+using System.Data.SqlServerCe;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.IO;
+
+namespace WirelessMBusGUI
+{
+    /// <summary>
+    /// Interaction logic for EditGroupID.xaml
+    /// </summary>
+    public partial class EditGroupID : Window
+    {
+        /// <summary>
+        /// Opened in Window_Loaded, reused by button_Remove_Click and closed in Window_Closed, so
+        /// it lives for the whole window.
+        /// </summary>
+        SqlCeConnection conn = null;    // connection for the Database
+        string selected_content = "";
+        string selected_meter = "";
+        string selected_encryption = "";                              // encryption of the selected meter
+        string selected_key = "";                                     // key of the selected meter
+        string device_type = "";                                      // device type of the selected meter
+
+        public EditGroupID()
+        {
+            InitializeComponent();
+        }
+        // Database Connection
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+
+            try
+            {
+                // MainWindow.selected must hold a decimal group number, because it is passed
+                // through Convert.ToInt32 to the group API calls below.
+                selected_content = MainWindow.selected;
+            }
+
+            catch (Exception fault)
+            {
+                MessageBox.Show(fault.ToString(), "Message",MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            }
+            uint res = 0;
+            byte[] buffer3 = new byte[4];
+            byte[] buffer = new byte[200];
+            int lenmem, numbytes;
+            ulong meter;
+            string MeterType = "", LastReading = "", Time = "", status = "", MeterID = "";
+            try
+            {
+                // The database file lives in the user's roaming application data folder.
+                String Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Wireless_M_Bus.sdf");
+                string connectionString = String.Format("Data Source='{0}';Password=DATABASE_PASSWORD_PLACEHOLDER;", Location);
+                conn = new SqlCeConnection(connectionString);
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(exception.ToString());
+            }
+            try
+            {
+                conn.Open();
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(exception.ToString());
+            }
+            try
+            {
+                res = WMBusSDKInterface.WMBUSAPI_GetGroupAttr(buffer3, Convert.ToInt32(selected_content));
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(exception.ToString());
+            }
+
+            // To get the group members of the selected group and display them in the datagrid
+            if (res == 0)
+            {
+                // Byte 1 of the group attributes is the member count, and each member takes 8
+                // bytes in buffer.
+                lenmem = buffer3[1];
+                // numbytes is the number of 61-byte blocks needed for lenmem*8 bytes, rounded up.
+                // For example, 7 members need 56 bytes, which is 1 block. 8 members need 64 bytes,
+                // so 64/61+1 = 2 blocks. 16 members need 128 bytes, so 128/61+1 = 3 blocks.
+                if ((lenmem * 8) < 61)
+                    numbytes = 1;
+                else
+                {
+                    numbytes = (lenmem * 8) / 61;
+                    numbytes += 1;
+                }
+
+                res = WMBusSDKInterface.WMBUSAPI_GetGroupMembers(buffer, Convert.ToInt32(selected_content), numbytes);
+                // table_temp is emptied first so the grid shows only this group.
+                // button_Remove_Click later indexes the same table by the grid's row number.
+                SqlCeCommand cmd1 = new SqlCeCommand("delete from table_temp", conn);
+                cmd1.ExecuteNonQuery();
+                for (int j = 0; j < lenmem; j++)
+                {
+                    // Each member is eight bytes, least significant first, so the bytes 78 56 34
+                    // 12 00 00 00 00 give 0x12345678.
+                    meter = 0;
+                    meter |= buffer[(j * 8) + 7];
+                    meter <<= 8;
+                    meter |= buffer[(j * 8) + 6];
+                    meter <<= 8;
+                    meter |= buffer[(j * 8) + 5];
+                    meter <<= 8;
+                    meter |= buffer[(j * 8) + 4];
+                    meter <<= 8;
+                    meter |= buffer[(j * 8) + 3];
+                    meter <<= 8;
+                    meter |= buffer[(j * 8) + 2];
+                    meter <<= 8;
+                    meter |= buffer[(j * 8) + 1];
+                    meter <<= 8;
+                    meter |= buffer[(j * 8) + 0];
+                    SqlCeCommand command1 = new SqlCeCommand("select MeterID,MeterType,LastReading,TimeStamp,Status from tab1 where MeterID=@MeterID", conn);
+                    // The ID is looked up as uppercase hex without leading zeros, so 0x0A1B
+                    // matches "A1B". tab1 must store IDs in that form.
+                    command1.Parameters.AddWithValue("@MeterID", meter.ToString("X"));
+                    command1.ExecuteNonQuery();
+                    SqlCeDataReader dr = command1.ExecuteReader();
+                    // If several rows match, the last one read is the one inserted.
+                    while (dr.Read())
+                    {
+                        MeterID = dr[0].ToString();
+                        MeterType = dr[1].ToString();
+                        LastReading = dr[2].ToString();
+                        Time = dr[3].ToString();
+                        status = dr[4].ToString();
+                    }
+                    dr.Close();
+                    SqlCeCommand command2 = new SqlCeCommand("insert into table_temp(MeterID,MeterType,LastReading,TimeStamp,Status)values(@MeterID,@MeterType,@LastReading,@TimeStamp,@Status)", conn);
+                    command2.Parameters.AddWithValue("@MeterID", MeterID);
+                    command2.Parameters.AddWithValue("@MeterType", MeterType);
+                    command2.Parameters.AddWithValue("@LastReading", LastReading);
+                    command2.Parameters.AddWithValue("@TimeStamp", Time);
+                    command2.Parameters.AddWithValue("@Status", status);
+                    command2.ExecuteNonQuery();
+                }
+
+
+                SqlCeDataAdapter da2 = new SqlCeDataAdapter("select * from table_temp", conn);
+                DataSet ds = new DataSet();
+                da2.Fill(ds, "table_temp");
+                Edit_Group_DataGrid.ItemsSource = ds.Tables[0].DefaultView;
+                Edit_Group_DataGrid.Items.Refresh();
+            }
+        }
+        private void button_Remove_Click(object sender, RoutedEventArgs e)
+        {
+            byte[] buffer3 = new byte[62];
+            byte[] buffer4 = new byte[62];
+            uint res = 0;
+            // SelectedIndex is -1 when no row is selected.
+            int i = Edit_Group_DataGrid.SelectedIndex;
+            if (i == -1)
+            {
+                MessageBox.Show("Select Meter Row to Edit","Message",MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+            try
+            {
+                // This relies on table_temp returning rows in the same order the grid shows them,
+                // since the grid index picks the row.
+                SqlCeDataAdapter da = new SqlCeDataAdapter("select MeterID from table_temp", conn);
+                DataSet ds = new DataSet();
+                da.Fill(ds, "table_temp");
+                selected_meter = (ds.Tables[0].Rows[i]).ItemArray[0].ToString();
+                buffer3[0] = (byte)3;           // meter ID
+                String d1 = "";
+                // The hex ID is parsed to a number by way of a decimal string, so "1A2B" becomes
+                // 6699.
+                d1 = Convert.ToString(Convert.ToInt64(selected_meter, 16), 10);
+                long dtoi1 = Convert.ToInt64(d1);
+                // Bytes 2 to 9 take the ID least significant first, which is the inverse of the
+                // decoding in Window_Loaded.
+                buffer3[2] = (byte)dtoi1;
+                dtoi1 >>= 8;
+                buffer3[3] = (byte)dtoi1;
+                dtoi1 >>= 8;
+                buffer3[4] = (byte)dtoi1;
+                dtoi1 >>= 8;
+                buffer3[5] = (byte)dtoi1;
+                dtoi1 >>= 8;
+                buffer3[6] = (byte)dtoi1;
+                dtoi1 >>= 8;
+                buffer3[7] = (byte)dtoi1;
+                dtoi1 >>= 8;
+                buffer3[8] = (byte)dtoi1;
+                dtoi1 >>= 8;
+                buffer3[9] = (byte)dtoi1;
+                res = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(buffer3);
+                buffer3[0] = (byte)0;           // meter ID
+                // The meter's attributes are read back into buffer3. On success, byte 10, bytes 11
+                // to 26 and byte 27 are reused for the write below.
+                res = WMBusSDKInterface.WMBUSAPI_ReadAttriAddUpdateMeter(buffer3);
+                if (res == 0)
+                {
+                    device_type = buffer3[10].ToString();
+                    selected_key = buffer3[27].ToString();
+                    ulong encryption = 0;
+                    encryption |= buffer3[26];
+                    encryption <<= 8;
+                    encryption |= buffer3[25];
+                    encryption <<= 8;
+                    encryption |= buffer3[24];
+                    encryption <<= 8;
+                    encryption |= buffer3[23];
+                    encryption <<= 8;
+                    encryption |= buffer3[22];
+                    encryption <<= 8;
+                    encryption |= buffer3[21];
+                    encryption <<= 8;
+                    encryption |= buffer3[20];
+                    encryption <<= 8;
+                    encryption |= buffer3[19];
+                    encryption <<= 8;
+                    encryption |= buffer3[18];
+                    encryption <<= 8;
+                    encryption |= buffer3[17];
+                    encryption <<= 8;
+                    encryption |= buffer3[16];
+                    encryption <<= 8;
+                    encryption |= buffer3[15];
+                    encryption <<= 8;
+                    encryption |= buffer3[14];
+                    encryption <<= 8;
+                    encryption |= buffer3[13];
+                    encryption <<= 8;
+                    encryption |= buffer3[12];
+                    encryption <<= 8;
+                    encryption |= buffer3[11];
+                    selected_encryption = encryption.ToString();
+                }
+
+                // This write must come after the read so that bytes 11 to 26 of buffer3 hold this
+                // meter's values. Byte 1 is written as 0, bytes 2 to 9 are rebuilt from the ID,
+                // and bytes 10 to 27 come from the read.
+                buffer4[0] = (byte)2;           // meter ID
+                buffer4[1] = (byte)0;
+                long dtoi = Convert.ToInt64(d1);
+                buffer4[2] = (byte)dtoi;
+                dtoi >>= 8;
+                buffer4[3] = (byte)dtoi;
+                dtoi >>= 8;
+                buffer4[4] = (byte)dtoi;
+                dtoi >>= 8;
+                buffer4[5] = (byte)dtoi;
+                dtoi >>= 8;
+                buffer4[6] = (byte)dtoi;
+                dtoi >>= 8;
+                buffer4[7] = (byte)dtoi;
+                dtoi >>= 8;
+                buffer4[8] = (byte)dtoi;
+                dtoi >>= 8;
+                buffer4[9] = (byte)dtoi;
+                // If device_type is still empty because no read has succeeded, Convert.ToInt32
+                // throws and the catch below ends the click without writing.
+                buffer4[10] = (byte)Convert.ToInt32(device_type);
+                // Bytes 11 to 26 are copied unchanged.
+                for (int i1 = 11; i1 <= 26; i1++)
+                    buffer4[i1] = buffer3[i1];
+                buffer4[27] = (byte)Convert.ToInt32(selected_key);
+                res = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(buffer4);
+            }
+            catch (Exception)
+            {
+
+            }
+            
+
+        }
+
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            // Closes the connection opened in Window_Loaded.
+            conn.Close();
+        }
+
+    }
+}

@@ -1,0 +1,1082 @@
+namespace WirelessMBusGUI
+{
+    #region
+    using System;
+    using System.Windows;
+    using Microsoft.Win32;
+    using System.Data;
+    using System.Windows.Threading;
+    using System.IO.Ports;
+    using System.Windows.Controls;
+    using System.Linq;
+    using WindowsFormsApplication1;
+    using System.Data.SqlServerCe;
+    using System.Data.OleDb;
+    using XTreeGearPack4;
+    #endregion
+    public partial class MainWindow : Window
+    {
+        /// <summary>
+        /// Builds the 200-byte board configuration block from the form and sends it in one call.
+        /// Any byte not written below stays 0 from the array initialiser.
+        /// </summary>
+        private void Start_Click(object sender, RoutedEventArgs e)
+        {
+                uint reta = 0;
+                byte[] parameters = new byte[200];
+                double num1;
+                DateTime currentDate;
+                string deviceString = "";
+
+
+
+                // The send only goes ahead when flag_send_all is 0 after config_validation has
+                // run.
+                config_validation();
+                if (flag_send_all == 0)
+                {
+
+                    if (reta == 0)
+                    {
+                        // Byte 0 is the board role: 0x01 meter, 0x02 concentrator, 0x03 router,
+                        // 0x04 sniffer. Each role also sets which meter and sniffer buttons the
+                        // user can press. Only the concentrator role enables the meter list, add,
+                        // edit, delete and group buttons.
+                        if (radioButton_Meter.IsChecked == true)
+                        {
+                            parameters[0] = 0x01;
+                            button_monitor_search.IsEnabled = false;
+                            bAutorefresh.IsEnabled = false; ;
+                            bStopRefresh.IsEnabled = false;
+                            button_GetData.IsEnabled = false;
+                            button_export.IsEnabled = false;
+                            button_export.IsEnabled = false;
+                            button_Add.IsEnabled = false;
+                            button_Create.IsEnabled = false;
+                            button_meters_refresh.IsEnabled = false;
+                            button_meters_search.IsEnabled = false;
+                            button_Delete.IsEnabled = false;
+                            button_Edit.IsEnabled = false;
+                            button_AssignGroup.IsEnabled = false;
+                            button_Refresh_Sniffer.IsEnabled = false;
+                            button_Stop.IsEnabled = false;
+                            button_Sniffer_Export.IsEnabled = false;
+                        }
+                        if (radioButton_Concentrator.IsChecked == true)
+                        {
+                            parameters[0] = 0x02;
+                            button_Sniffer_Export.IsEnabled = false;
+                            button_Refresh_Sniffer.IsEnabled = false;
+                            button_Stop.IsEnabled = false;
+                            button_meters_refresh.IsEnabled = true;
+                            button_GetData.IsEnabled = false;
+                            bAutorefresh.IsEnabled = true;
+                            bStopRefresh.IsEnabled = false;
+                            button_monitor_search.IsEnabled = true;
+                            button_Add.IsEnabled = true;
+                            button_Create.IsEnabled = true;
+                            button_meters_refresh.IsEnabled = true;
+                            button_meters_search.IsEnabled = true;
+                            button_Delete.IsEnabled = true;
+                            button_Edit.IsEnabled = true;
+                            button_AssignGroup.IsEnabled = true;
+                        }
+                        if (radioButton_Router.IsChecked == true)
+                        {
+                            parameters[0] = 0x03;
+                            button_monitor_search.IsEnabled = false;
+                            button_GetData.IsEnabled = false;
+                            button_export.IsEnabled = false;
+                            bAutorefresh.IsEnabled = false;
+                            bStopRefresh.IsEnabled = false;
+                            button_Add.IsEnabled = false;
+                            button_Create.IsEnabled = false;
+                            button_meters_refresh.IsEnabled = false;
+                            button_meters_search.IsEnabled = false;
+                            button_Delete.IsEnabled = false;
+                            button_Edit.IsEnabled = false;
+                            button_AssignGroup.IsEnabled = false;
+                            button_Refresh_Sniffer.IsEnabled = false;
+                            button_Stop.IsEnabled = false;
+                            button_Sniffer_Export.IsEnabled = false;
+                            
+                            
+                        }
+
+                        if (radioButton_sniffer.IsChecked == true)
+                        {
+                            parameters[0] = 0x04;
+                            button_monitor_search.IsEnabled = false;
+                            button_GetData.IsEnabled = false;
+                            button_export.IsEnabled = false;
+                            bAutorefresh.IsEnabled = false;
+                            bStopRefresh.IsEnabled = false;
+                            button_Add.IsEnabled = false;
+                            button_Create.IsEnabled = false;
+                            button_meters_refresh.IsEnabled = false;
+                            button_meters_search.IsEnabled = false;
+                            button_Delete.IsEnabled = false;
+                            button_Edit.IsEnabled = false;
+                            button_AssignGroup.IsEnabled = false;
+                            button_Refresh_Sniffer.IsEnabled = true;
+                        }
+                        // Byte 1 is the operating mode: 0x01 for install mode, otherwise 0x00.
+                        if (radioButton_DataCommMode.IsChecked == true)
+                        {
+
+                            parameters[1] = 0x00;
+                        }
+                        else if (radioButton_InstallMode.IsChecked == true)
+                        {
+
+
+                            parameters[1] = 0x01;
+                        }
+                        else
+                        {
+                            parameters[1] = 0x00;
+                        }
+
+                        // Byte 2 is the radio mode: S1=0x00, S1-m=0x01, S2=0x02, T1=0x03, T2=0x04,
+                        // R2=0x05, N1=0x07, N2=0x08. No button here writes 0x06.
+                        if (radioButton_S1.IsChecked == true)
+                        {
+                            parameters[2] = 0x00;
+                        }
+                        if (radioButton_S1_m.IsChecked == true)
+                        {
+                            parameters[2] = 0x01;
+                        }
+                        if (radioButton_S2.IsChecked == true)
+                        {
+                            parameters[2] = 0x02;
+                        }
+                        if (radioButton_t1.IsChecked == true)
+                        {
+                            parameters[2] = 0x03;
+                        }
+                        if (radioButton_t2.IsChecked == true)
+                        {
+                            parameters[2] = 0x04;
+                        }
+                        if (radioButton_R2.IsChecked == true)
+                        {
+                            parameters[2] = 0x05;
+                            // Byte 3, the channel, is only written for R2, N1 and N2. R2 maps
+                            // combo indices 0-9 straight to the byte. For any other index or mode,
+                            // byte 3 stays 0.
+                            switch (comboBox_ChannelSelect.SelectedIndex)
+                            {
+                                case 0:
+                                    parameters[3] = 0x00;
+                                    break;
+                                case 1:
+                                    parameters[3] = 0x01;
+                                    break;
+                                case 2:
+                                    parameters[3] = 0x02;
+                                    break;
+
+                                case 3:
+                                    parameters[3] = 0x03;
+                                    break;
+
+                                case 4:
+                                    parameters[3] = 0x04;
+                                    break;
+
+                                case 5:
+                                    parameters[3] = 0x05;
+                                    break;
+
+                                case 6:
+                                    parameters[3] = 0x06;
+                                    break;
+
+                                case 7:
+                                    parameters[3] = 0x07;
+                                    break;
+
+                                case 8:
+                                    parameters[3] = 0x08;
+                                    break;
+
+                                case 9:
+                                    parameters[3] = 0x09;
+                                    break;
+
+                            }
+                        }
+
+                        if (radioButton_N1.IsChecked == true)
+                        {
+                            parameters[2] = 0x07;
+                            // N1 and N2 accept only channel indices 0-5. A higher index leaves
+                            // byte 3 at 0.
+                            switch (comboBox_ChannelSelect.SelectedIndex)
+                            {
+                                case 0:
+                                    parameters[3] = 0x00;
+                                    break;
+                                case 1:
+                                    parameters[3] = 0x01;
+                                    break;
+                                case 2:
+                                    parameters[3] = 0x02;
+                                    break;
+
+                                case 3:
+                                    parameters[3] = 0x03;
+                                    break;
+
+                                case 4:
+                                    parameters[3] = 0x04;
+                                    break;
+
+                                case 5:
+                                    parameters[3] = 0x05;
+                                    break;
+
+
+
+                            }
+                        }
+
+                        if (radioButton_N2.IsChecked == true)
+                        {
+                            parameters[2] = 0x08;
+                            switch (comboBox_ChannelSelect.SelectedIndex)
+                            {
+                                case 0:
+                                    parameters[3] = 0x00;
+                                    break;
+                                case 1:
+                                    parameters[3] = 0x01;
+                                    break;
+                                case 2:
+                                    parameters[3] = 0x02;
+                                    break;
+
+                                case 3:
+                                    parameters[3] = 0x03;
+                                    break;
+
+                                case 4:
+                                    parameters[3] = 0x04;
+                                    break;
+
+                                case 5:
+                                    parameters[3] = 0x05;
+                                    break;
+
+
+
+                            }
+                        }
+                        string rf = "";
+                        string rffind = "";
+                        rf = textBox_RF_Output_Power.Text;
+                        int rfindex = 0;
+                        // The RF power may have at most one digit after the '.'. For "12.55" the
+                        // text after the dot is "55", so the message is shown. Bytes 4-7 then stay
+                        // 0, and the rest of the block is still built and sent.
+                        rfindex = rf.IndexOf('.');
+                        if (rfindex != -1)
+                        {
+                            rffind = rf.Substring(rfindex + 1, rf.Length - (rfindex + 1));
+                        }
+                        if (rffind.Length > 1)
+                        {
+                            MessageBox.Show("Enter value upto one Decimal Place", "Message", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        }
+                        else
+                        {
+                            int rfpower = 0;
+                            if (textBox_RF_Output_Power.Text != "")
+                            {
+
+
+                                // Text that is not a number throws here, because only the Int32
+                                // conversion below is wrapped in try.
+                                num1 = Convert.ToDouble(textBox_RF_Output_Power.Text);
+
+                            }
+                            else
+                            {
+                                num1 = 0;
+                            }
+                            // Power is sent in tenths as a 32-bit little-endian value. Example:
+                            // "12.5" becomes 125, sent as bytes 4-7 = 0x7D,0x00,0x00,0x00. A
+                            // negative value keeps its two's-complement bytes, so -5 becomes -50,
+                            // sent as 0xCE,0xFF,0xFF,0xFF.
+                            num1 = (num1) * 10;
+                            try
+                            {
+                                rfpower = Convert.ToInt32(num1);
+                            }
+                            catch (Exception)
+                            {
+                            }
+
+                            parameters[4] = (byte)rfpower;
+                            rfpower >>= 8;
+                            parameters[5] = (byte)rfpower;
+                            rfpower >>= 8;
+                            parameters[6] = (byte)rfpower;
+                            rfpower >>= 8;
+                            parameters[7] = (byte)rfpower;
+                        }
+                        // The meter reading interval goes in bytes 8-11, little-endian. Empty or
+                        // unparsable text is caught and sent as 0.
+                        UInt32 meterreadinterval = 0;
+                        try
+                        {
+                            meterreadinterval = Convert.ToUInt32(textBox_MeterReading_Interval.Text);
+                        }
+                        catch (Exception)
+                        {
+
+                        }
+                        parameters[8] = (byte)meterreadinterval;
+                        meterreadinterval >>= 8;
+                        parameters[9] = (byte)meterreadinterval;
+                        meterreadinterval >>= 8;
+                        parameters[10] = (byte)meterreadinterval;
+                        meterreadinterval >>= 8;
+                        parameters[11] = (byte)meterreadinterval;
+
+                        // The timeout goes in bytes 12-15, little-endian, with the same rule that
+                        // bad text is sent as 0.
+                        UInt32 timeout = 0;
+                        try
+                        {
+                            timeout = Convert.ToUInt32(textBoxTimeOut.Text);
+                        }
+                        catch (Exception)
+                        {
+                        }
+
+                        parameters[12] = (byte)timeout;
+                        timeout >>= 8;
+                        parameters[13] = (byte)timeout;
+                        timeout >>= 8;
+                        parameters[14] = (byte)timeout;
+                        timeout >>= 8;
+                        parameters[15] = (byte)timeout;
+
+                        currentDate = DateTime.Now;
+                        // Only the picker value is used; the DateTime.Now above is overwritten.
+                        // Layout: 16=day, 17=month, 18=two-digit year, 19=0, 20=second, 21=minute,
+                        // 22=hour, 23=0.
+                        currentDate = dateTimePicker2DataLog.DateTimeSelected;
+                        int Year = currentDate.Year;
+                        string yearformat;
+                        yearformat = Year.ToString();
+                        // The year keeps its last two digits, so 2024 gives "24" and byte 18 = 24.
+                        // This expects a four-digit year.
+                        yearformat = yearformat.Substring(2, 2);
+                        parameters[16] = (byte)currentDate.Day; ;
+                        parameters[17] = (byte)currentDate.Month;
+                        parameters[18] = (byte)Convert.ToInt32(yearformat);
+                        parameters[19] = 0x00;
+                        parameters[20] = (byte)currentDate.Second;
+                        parameters[21] = (byte)currentDate.Minute;
+                        parameters[22] = (byte)currentDate.Hour;
+                        parameters[23] = 0x00;
+
+                        // The response delay is 16 bits in bytes 24-25, little-endian, and higher
+                        // bits are dropped. Example: 300 is sent as 0x2C,0x01.
+                        UInt32 responsedelay = 0;
+                        try
+                        {
+                            responsedelay = Convert.ToUInt32(textBox_ResponseDelay_Interval.Text);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        parameters[24] = (byte)responsedelay;
+                        responsedelay >>= 8;
+                        parameters[25] = (byte)responsedelay;
+
+                        // The preamble is 16 bits in bytes 26-27, little-endian, and bad text is
+                        // sent as 0.
+                        UInt32 preamble = 0;
+                        try
+                        {
+                            preamble = Convert.ToUInt32(textBox_Preamble.Text);
+                        }
+                        catch (Exception)
+                        {
+
+                        }
+                        parameters[26] = (byte)preamble;
+                        preamble >>= 8;
+                        parameters[27] = (byte)preamble;
+
+                        // The postamble is a single byte, so only the low 8 bits of the number are
+                        // kept. Empty text leaves byte 28 at 0. Non-numeric text is not caught
+                        // here.
+                        if (textBox_PostAmble.Text != "")
+                        {
+                            parameters[28] = (byte)Convert.ToInt32(textBox_PostAmble.Text);
+                        }
+
+                        if (textBox_DeviceID.Text != "")
+                        {
+                            // The device ID is typed in hex. Its conversion is not inside a try,
+                            // so invalid hex throws.
+                            deviceString = Convert.ToString(Convert.ToInt32(textBox_DeviceID.Text, 16), 10);
+                        }
+                        UInt64 deviceidnew = 0;
+                        try
+                        {
+                            if (deviceString != "")
+                            {
+                                deviceidnew = Convert.ToUInt64(deviceString);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        try
+                        {
+                            if (deviceString != "")
+                            {
+                                deviceidnew = Convert.ToUInt64(deviceString);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        // Only the low 16 bits of the device ID are sent, high byte first.
+                        // Example: "1A2B" gives byte 29 = 0x1A and byte 30 = 0x2B.
+                        parameters[30] = (byte)deviceidnew;
+                        deviceidnew >>= 8;
+                        parameters[29] = (byte)deviceidnew;
+                        string id;
+
+                        UInt32 me_id = 0;
+                        string data = "";
+
+                        // Bytes 31-34 take the first four hex pairs of identificaton_full's
+                        // result, in string order. The result must be at least 8 characters long
+                        // or Substring throws. Example: "12345678" gives 0x12,0x34,0x56,0x78.
+                        id = identificaton_full(textBox_identification.Text);
+                        data = id;
+
+                        id = Convert.ToString(Convert.ToInt32(data.Substring(0, 2), 16), 10);
+                        me_id = Convert.ToUInt32(id);
+                        parameters[31] = (byte)me_id;
+                        id = "";
+                        me_id = 0;
+
+                        id = Convert.ToString(Convert.ToInt32(data.Substring(2, 2), 16), 10);
+                        me_id = Convert.ToUInt32(id);
+                        parameters[32] = (byte)me_id;
+                        id = "";
+                        me_id = 0;
+
+                        id = Convert.ToString(Convert.ToInt32(data.Substring(4, 2), 16), 10);
+                        me_id = Convert.ToUInt32(id);
+                        parameters[33] = (byte)me_id;
+                        id = "";
+                        me_id = 0;
+
+                        id = Convert.ToString(Convert.ToInt32(data.Substring(6, 2), 16), 10);
+                        me_id = Convert.ToUInt32(id);
+                        parameters[34] = (byte)me_id;
+
+                        try
+                        {
+                            // The version is read as hex and only its low byte goes to byte 35.
+                            // Parse failures are swallowed.
+                            deviceString = Convert.ToString(Convert.ToInt32(textBox_version.Text, 16), 10);
+                            deviceidnew = Convert.ToUInt64(deviceString);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        parameters[35] = (byte)deviceidnew;
+
+                        try
+                        {
+                            int type;
+                            type = comboBox_device_type_config.SelectedIndex;
+                            // The device type combo index is turned into a hex string by
+                            // meter_type_reverse. Byte 36 holds its value.
+                            deviceString = Convert.ToString(Convert.ToInt32(meter_type_reverse(type), 16), 10);
+                            deviceidnew = Convert.ToUInt64(deviceString);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        parameters[36] = (byte)deviceidnew;
+
+                        string key = "";
+
+                        UInt32 keys = 0;
+
+                        string datakey = "";
+                        string keys12;
+                        keys12 = textBox_Key.Text;
+                        // The key is left-padded with '0' to 32 hex characters, which is 16 bytes.
+                        // Example: "ABC" becomes 29 zeros followed by "ABC". Text longer than 32
+                        // characters is not trimmed.
+                        if (textBox_Key.Text.Length < 32)
+                        {
+                            for (int i = 1; i <= (32 - textBox_Key.Text.Length); i++)
+                            {
+                                keys12 = "0" + keys12;
+                            }
+                        }
+
+                        // Bytes 37-52 take the sixteen hex pairs of encryption_full's result, in
+                        // string order. That result must hold at least 32 characters. The pair
+                        // conversions are not caught, so a non-hex pair throws.
+                        key = encryption_full(keys12);
+                        datakey = key;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(0, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[37] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(2, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[38] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(4, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[39] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(6, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[40] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(8, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[41] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(10, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[42] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(12, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[43] = (byte)keys;
+
+                        keys = 0;
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(14, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[44] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(16, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[45] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(18, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[46] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(20, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[47] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(22, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[48] = (byte)keys;
+
+                        key = "";
+                        keys = 0;
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(24, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[49] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(26, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[50] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(28, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[51] = (byte)keys;
+                        key = "";
+                        keys = 0;
+
+                        key = Convert.ToString(Convert.ToInt32(datakey.Substring(30, 2), 16), 10);
+                        keys = Convert.ToUInt32(key);
+                        parameters[52] = (byte)keys;
+
+                        // Byte 53 is the encryption mode: 0x00 none, 0x01 default key, 0x02 own
+                        // key. Byte 54 is never written and stays 0.
+                        if (radioButton_no_encryption.IsChecked == true)
+                        {
+                            parameters[53] = 0x00;
+                        }
+                        if (radioButton_Default_Key.IsChecked == true)
+                        {
+                            parameters[53] = 0x01;
+                        }
+
+                        if (radioButton_Encryption.IsChecked == true)
+                        {
+                            parameters[53] = 0x02;
+                        }
+
+                        // The baud rate goes in bytes 55-58, little-endian. Example: 115200
+                        // (0x0001C200) is sent as 0x00,0xC2,0x01,0x00. Non-numeric combo text is
+                        // not caught.
+                        UInt32 baudrate = 0;
+                        
+                        if (comboBox_BaudRate.Text != "")
+                        {
+                            baudrate = Convert.ToUInt32(comboBox_BaudRate.Text);
+                        }
+                        parameters[55] = (byte)baudrate;
+                        baudrate >>= 8;
+                        parameters[56] = (byte)baudrate;
+                        baudrate >>= 8;
+                        parameters[57] = (byte)baudrate;
+                        baudrate >>= 8;
+                        parameters[58] = (byte)baudrate;
+
+                        // Flow control and parity are sent as their combo indices. With nothing
+                        // selected, SelectedIndex is -1 and Convert.ToUInt32 throws
+                        // OverflowException, so both combos need a selection.
+                        parameters[59] = (byte)Convert.ToUInt32(comboBox_flowControl.SelectedIndex);
+
+                        parameters[60] = (byte)Convert.ToUInt32(comboBox_Parity.SelectedIndex);
+
+                        // boardconfig
+
+                        string rssi;
+                        string Cleardevices;
+                        string meterbarcode;
+                        string frametype1;
+                        string frametype2;
+
+                        byte boardconfig = 0x00;
+                        string data2 = "";
+                        if (checkBox_enable_RSSI.IsChecked == true)
+                        {
+                            rssi = "1";
+                        }
+                        else
+                        {
+                            rssi = "0";
+                        }
+                        if (checkBox_Clear_Installed.IsChecked == true)
+                        {
+                            Cleardevices = "1";
+                        }
+                        else
+                        {
+                            Cleardevices = "0";
+                        }
+                        if (checkBox_Enable_LED_Control.IsChecked == true)
+                        {
+                            meterbarcode = "1";
+                        }
+                        else
+                        {
+                            meterbarcode = "0";
+                        }
+                        if (radioButtonTypeA.IsChecked == true)
+                        {
+                            frametype1 = "1";
+                        }
+                        else
+                        {
+                            frametype1 = "0";
+                        }
+                        if (radioButtonTypeB.IsChecked == true)
+                        {
+                            frametype2 = "1";
+
+                        }
+                        else
+                        {
+                            frametype2 = "0";
+                        }
+                        boardconfig = 0;
+
+                        // Byte 61 is a bit field built as a binary string, most significant bit
+                        // first. Bit 7 is type B frames, bit 6 type A frames, bits 5-3 are 0, bit
+                        // 2 LED control, bit 1 clear installed devices and bit 0 RSSI. Example:
+                        // type A with RSSI gives "01000001" = 0x41.
+                        data2 = frametype2 + frametype1 + "000" + meterbarcode + Cleardevices + rssi;
+
+                        data2 = Convert.ToString(Convert.ToInt32(data2, 2), 10);
+                        boardconfig = (byte)Convert.ToInt32(data2);
+                        parameters[61] = boardconfig;
+
+                        // process the request
+                        reta = WMBusSDKInterface.WMBUSAPI_SetBoardControlConfig(parameters);
+                        // A non-zero result from the board call drops the connection.
+                        if (reta != 0)
+                        {
+                            disconnect();
+                        }
+                        // Send_All_RSSI runs whether or not the configuration call succeeded.
+                        Send_All_RSSI();
+                    }
+                    else
+                    {
+                        disconnect();
+                    }
+                }
+                return;
+            
+        }
+        /// <summary>
+        /// Builds a float from four bytes with the two 16-bit halves swapped: input {b0,b1,b2,b3}
+        /// is read as {b2,b3,b0,b1}. BitConverter then applies the machine byte order. The input
+        /// must hold at least 4 bytes.
+        /// </summary>
+        private static float ToFloat(byte[] input)
+        {
+            var bytes = new byte[]
+                        {
+                            input[2],
+                            input[3],
+                            input[0],
+                            input[1]
+                        };
+
+            return BitConverter.ToSingle(
+                bytes,
+                0);
+        }
+        /// <summary>
+        /// Reads every meter in the group from the board and inserts or updates its row in tab1.
+        /// Afterwards the grid is rebound from tab1.
+        /// </summary>
+        private void refresh_meter()
+        {
+            UInt32 retval = 0;
+            byte[] parameters = new byte[4];
+            UInt64 m_id = 0;
+            int rssimeter = 0;
+            UInt32 grpid = 0, m_type = 0;
+            UInt32 m_status = 0, rssiframe = 0;
+            string receiveframe, status_code, m_time, rssi;
+            byte[] data;
+             string hexValues;
+
+                // for  wmeter
+                retval = WMBusSDKInterface.WMBUSAPI_GetGroupAttr(parameters, 0);
+                // After GetGroupAttr, parameters[1] holds the meter count. Each meter record is 62
+                // bytes, so the buffer is 62 * count.
+                if (retval == 0)
+                {
+                        data = new byte[62 * parameters[1]];
+                        retval = WMBusSDKInterface.WMBUSAPI_ReadMeterData(data, (byte)parameters[1]);
+                        if (retval == 0)
+                        {
+                           
+                                for (int i = 0; i < parameters[1]; i++)
+                                {
+                                    receiveframe = "";
+                                    // Record offsets: 2 = group ID, 3-10 = meter ID
+                                    // (little-endian, offset 3 lowest), 11 = type, 12-14 = date
+                                    // bytes, 15-17 = time bytes.
+                                    grpid = data[i * 62 + 2];
+                                    m_id = 0;
+                                    m_id |= (data[i * 62 + 10]);
+                                    m_id <<= 8;
+                                    m_id |= (data[i * 62 + 9]);
+                                    m_id <<= 8;
+                                    m_id |= (data[i * 62 + 8]);
+                                    m_id <<= 8;
+                                    m_id |= (data[i * 62 + 7]);
+                                    m_id <<= 8;
+                                    m_id |= (data[i * 62 + 6]);
+                                    m_id <<= 8;
+                                    m_id |= (data[i * 62 + 5]);
+                                    m_id <<= 8;
+                                    m_id |= (data[i * 62 + 4]);
+                                    m_id <<= 8;
+                                    m_id |= (data[i * 62 + 3]);
+                                    // The ID is stored as upper-case hex with no leading zeros,
+                                    // for example 0x12345678 becomes "12345678". The delete
+                                    // handler parses this same text back with base 16, so the
+                                    // format must stay as it is.
+                                    hexValues = m_id.ToString("X");
+                                    m_type = data[i * 62 + 11];
+                                    string metertype = meter_type1(m_type.ToString());
+                                    m_time = "";
+                                    // The date shows as offset13/offset12/offset14. The time after
+                                    // it shows as offset17:offset16:offset15, each padded to two
+                                    // digits. Example: bytes 15-17 = 5,30,9 give "09:30:05".
+                                    m_time = data[i * 62 + 13].ToString() + "/" + data[i * 62 + 12].ToString() + "/" + data[i * 62 + 14].ToString();
+                                    rssiframe = 0;
+                                    rssiframe |= data[i * 62 + 17];
+                                    rssiframe <<= 8;
+                                    rssiframe |= data[i * 62 + 16];
+                                    rssiframe <<= 8;
+                                    rssiframe |= data[i * 62 + 15];
+                                    rssi = "";
+                                    string rssi1 = "";
+                                    string rssi2 = "";
+                                    rssi = data[i * 62 + 17].ToString();
+                                    rssi1 = data[i * 62 + 16].ToString();
+                                    rssi2 = data[i * 62 + 15].ToString();
+                                    if (data[i * 62 + 17] < 10)
+                                    {
+                                        rssi = "0" + rssi;
+                                    }
+                                    if (data[i * 62 + 16] < 10)
+                                    {
+                                        rssi1 = "0" + rssi1;
+                                    }
+                                    if (data[i * 62 + 15] < 10)
+                                    {
+                                        rssi2 = "0" + rssi2;
+                                    }
+                                    string rssi_time = rssi + ":" + rssi1 + ":" + rssi2;
+                                    m_time = m_time + " " + rssi_time;
+
+                                    // Offsets 18-56 hold the reading as single-byte characters.
+                                    // The loop stops at the first zero byte or after offset 56.
+                                    for (int j = 18 + i * 62; (data[j] != 0x00) && (j <= (54 + 2 + i * 62)); j++)
+                                        receiveframe += (char)data[j];
+                                    // Offsets 57-60 hold RSSI as a signed 32-bit little-endian
+                                    // value in tenths. Example: -853 shows as "-85.3". A whole
+                                    // value such as 850 gives "85", so ".0" is appended to make
+                                    // "85.0".
+                                    rssimeter = 0;
+                                    rssimeter |= data[60 + (i * 62)];
+                                    rssimeter <<= 8;
+                                    rssimeter |= data[59 + (i * 62)];
+                                    rssimeter <<= 8;
+                                    rssimeter |= data[58 + (i * 62)];
+                                    rssimeter <<= 8;
+                                    rssimeter |= data[57 + (i * 62)];
+                                    double f = Convert.ToDouble(rssimeter) / 10;
+                                    if (Convert.ToString(f).Contains('.'))
+                                    {
+                                        rssi = f.ToString();
+                                    }
+                                    else
+                                    {
+                                        rssi = (Convert.ToString(f) + ".0");
+                                    }
+                                    m_status = 0;
+                                    // Offset 61 is the status byte, turned into text by
+                                    // status_code_meter.
+                                    m_status |= data[61 + (i * 62)];
+                                    status_code = status_code_meter(Convert.ToInt32(m_status));
+                                    SqlCeCommand command = new SqlCeCommand("select COUNT(MeterID) from tab1 where MeterID=@MeterID", conn);
+                                    command.Parameters.AddWithValue("@MeterID", hexValues);
+                                    int count_id = 0;
+                                    SqlCeDataReader dr = command.ExecuteReader();
+                                    while (dr.Read())
+                                    {
+                                        count_id = Convert.ToInt32(dr[0].ToString());
+                                    }
+                                    // A count of 0 inserts a new row and a count of 1 updates the
+                                    // existing row. Any other count changes nothing.
+                                    if (count_id == 0)
+                                    {
+
+
+                                        SqlCeCommand insert = new SqlCeCommand("insert into tab1(MeterID,GroupID,LastReading,MeterType,TimeStamp,Status,RSSI)" +
+                                                                     "values(@MeterID,@GroupID,@LastReading,@MeterType,@TimeStamp,@Status,@RSSI)", conn);
+                                        insert.Parameters.AddWithValue("@MeterID", hexValues);
+                                        insert.Parameters.AddWithValue("@GroupID", grpid.ToString("X"));
+                                        insert.Parameters.AddWithValue("@LastReading", receiveframe);
+                                        insert.Parameters.AddWithValue("@MeterType", metertype);
+                                        insert.Parameters.AddWithValue("@TimeStamp", m_time);
+                                        insert.Parameters.AddWithValue("@Status", status_code);
+                                        insert.Parameters.AddWithValue("@RSSI", rssi);
+
+                                        insert.ExecuteNonQuery();
+                                    }
+                                    if (count_id == 1)
+                                    {
+
+                                        SqlCeCommand update = new SqlCeCommand("update tab1 SET GroupID=@GroupID,MeterType=@MeterType,TimeStamp=@TimeStamp,LastReading=@LastReading,Status=@Status,RSSI=@RSSI" +
+                                            " where MeterID=@MeterID", conn);
+                                        update.Parameters.AddWithValue("@GroupID", grpid.ToString("X"));
+                                        update.Parameters.AddWithValue("@MeterType", metertype);
+                                        update.Parameters.AddWithValue("@TimeStamp", m_time);
+                                        update.Parameters.AddWithValue("@LastReading", receiveframe);
+                                        update.Parameters.AddWithValue("@Status", status_code);
+                                        update.Parameters.AddWithValue("@RSSI", rssi);
+                                        update.Parameters.AddWithValue("@MeterID", hexValues);
+                                        update.ExecuteNonQuery();
+                                    }
+
+
+                                    SqlCeCommand selects = new SqlCeCommand("select MeterID from tab1", conn);
+                                    SqlCeDataReader dr1 = selects.ExecuteReader();
+                                    while (dr1.Read())
+                                    {
+                                        if (dr1[0].ToString() == hexValues)
+                                        {
+                                            SqlCeCommand upadte_online = new SqlCeCommand("update tab1 SET Status='Online' where MeterID=@MeterID", conn);
+                                            upadte_online.Parameters.AddWithValue("@MeterID", hexValues);
+                                            upadte_online.ExecuteNonQuery();
+                                        }
+                                        if (dr1[0].ToString() != hexValues)
+                                        {
+                                            SqlCeCommand set_offline = new SqlCeCommand("update tab1 SET Status='Offline' where MeterID=@MeterID", conn);
+                                            set_offline.Parameters.AddWithValue("@MeterID", hexValues);
+                                            set_offline.ExecuteNonQuery();
+                                        }
+                                    }
+                                }
+                                label_Status.Content = "Meters Data Received with Success";
+                            }
+                        else
+                        {
+                           
+
+                            // If the group reports no meters and the read fails, every meter in
+                            // tab1 is marked Offline.
+                            if (parameters[1] == 0x00)
+                            {
+                                SqlCeCommand offline = new SqlCeCommand("update tab1 SET Status='Offline'", conn);
+                                offline.ExecuteNonQuery();
+                            }
+                            
+                        }
+                        // show result
+                        this.Dispatcher.Invoke(new UpdateValue(() =>
+                        {               
+
+                            SqlCeDataAdapter adapter = new SqlCeDataAdapter("select * from tab1", conn);
+                            DataSet s = new DataSet();
+                            adapter.Fill(s, "tab1");
+                            datagrid_meters.ItemsSource = s.Tables[0].DefaultView;
+                            datagrid_meters.Items.Refresh();
+                           
+                        }));
+                }
+                else
+                {
+                    disconnect();
+                }
+           
+           
+        }
+
+        private void button3_Click_1(object sender, RoutedEventArgs e)
+        {
+            // disable_thread is called before the manual refresh.
+            disable_thread();
+            refresh_meter();
+        }
+
+        private void datagrid_meters_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            int i = datagrid_meters.SelectedIndex;
+            
+        }
+
+        /// <summary>
+        /// Deletes the selected meter on the board first. The tab1 row is removed only when the
+        /// board returns 0.
+        /// </summary>
+        private void button_Delete_Click(object sender, RoutedEventArgs e)
+        {
+            disable_thread();
+                       
+            MessageBoxResult result = MessageBox.Show("This will delete selected Meter.Do you want to Continue?", "Message", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            
+            if (result == MessageBoxResult.Yes)
+            {
+                UInt32 retval = 0;
+               // The request is 64 bytes (2 + 8 + 54). Only bytes 0 and 2-9 are written; the rest
+               // stay 0.
+               byte[] parameters = new byte[(int)(2 + 8 + 54)];
+                if (datagrid_meters.SelectedIndex == -1)
+                {
+                    MessageBox.Show("Select Meter Row to Delete", "Message", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    return;
+               }
+               // The row is found by grid index in a fresh "select * from tab1". This relies on
+               // the grid showing rows in the same order as this query, and on column 0 being
+               // MeterID.
+               SqlCeDataAdapter adapter = new SqlCeDataAdapter("select * from tab1", conn);
+               DataSet s = new DataSet();
+                adapter.Fill(s, "tab1");
+                
+                try
+                {
+                    Meter_Edit_ID = s.Tables[0].Rows[datagrid_meters.SelectedIndex].ItemArray[0].ToString();
+                }
+                catch (Exception)
+                {
+                }
+                parameters[0] = 0x01;
+
+                string id1 = "";
+                // MeterID holds hex text as written by refresh_meter, and is parsed back to a
+                // number here.
+                id1 = Convert.ToString(Convert.ToInt64(Meter_Edit_ID, 16), 10);
+
+                Int64 m_id = Convert.ToInt64(id1);
+                // The meter ID goes in bytes 2-9, little-endian. Example: "12345678" gives
+                // 0x78,0x56,0x34,0x12 followed by four zero bytes.
+                parameters[2] = (byte)m_id;
+                m_id >>= 8;
+                parameters[3] = (byte)m_id;
+                m_id >>= 8;
+                parameters[4] = (byte)m_id;
+                m_id >>= 8;
+                parameters[5] = (byte)m_id;
+                m_id >>= 8;
+                parameters[6] = (byte)m_id;
+                m_id >>= 8;
+                parameters[7] = (byte)m_id;
+                m_id >>= 8;
+                parameters[8] = (byte)m_id;
+                m_id >>= 8;
+                parameters[9] = (byte)m_id;
+
+
+                retval = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(parameters);
+
+                // On a non-zero result the connection is dropped and the local row is kept.
+                if (retval == 0)
+                {
+                    SqlCeCommand delete_meter = new SqlCeCommand("delete from tab1 where MeterID=@MeterID", conn);
+                    delete_meter.Parameters.AddWithValue("@MeterID", Meter_Edit_ID);
+                    delete_meter.ExecuteNonQuery();
+                    SqlCeDataAdapter adapter1 = new SqlCeDataAdapter("select * from tab1", conn);
+                    DataSet s1 = new DataSet();
+                    adapter1.Fill(s1, "tab1");
+                    datagrid_meters.ItemsSource = s1.Tables[0].DefaultView;
+                    datagrid_meters.Items.Refresh();
+                }
+                else
+                {
+                    disconnect();
+                }
+            }
+        }
+    }
+    }
