@@ -82,9 +82,9 @@ namespace WirelessMBusGUI
                                 id1 <<= 8;
                                 id1 |= rx_data[i * 62 + 3];
                                 string id2 = id1.ToString("X");
-                                // Byte 11 is the meter type code and is passed on as decimal text.
+                                // Byte 11 is the meter type code and is passed on as hex text.
                                 meter_type_code = rx_data[i * 62 + 11];
-                                cmd_type = meter_type1(meter_type_code.ToString());
+                                cmd_type = meter_type1(meter_type_code.ToString("X"));
 
                                 time_stamp1 = 0x00;
                                 // The date is built from bytes 13, 12 and 14 in that order,
@@ -440,6 +440,7 @@ namespace WirelessMBusGUI
                 }
                 catch (Exception ee)
                 {
+                    flag_send_all++;
                     MessageBox.Show("Invalid Value.Post-Amble MIN: 4  MAX: 16", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }              
                 validation_check();

@@ -225,6 +225,8 @@ namespace WirelessMBusGUI
                 button_ResponseDelay_Receive.IsEnabled = true;
                 button_Settings_Send.IsEnabled = true;
                 button_Settings_Receive.IsEnabled = true;
+                button_AT_Command_Send.IsEnabled = true;
+                button_AT_Command_Receive.IsEnabled = true;
 
                 button4.IsEnabled = true;
                 button5.IsEnabled = true;
@@ -885,7 +887,7 @@ namespace WirelessMBusGUI
 
                 if (result == 0)
                 {
-                    label_Status.Content = "Response Delay Interval was received successfully";
+                    label_Status.Content = "Response Delay Interval was sent successfully";
 
                 }
                 else

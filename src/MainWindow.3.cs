@@ -825,7 +825,7 @@ namespace WirelessMBusGUI
                                     // format must stay as it is.
                                     hexValues = m_id.ToString("X");
                                     m_type = data[i * 62 + 11];
-                                    string metertype = meter_type1(m_type.ToString());
+                                    string metertype = meter_type1(m_type.ToString("X"));
                                     m_time = "";
                                     // The date shows as offset13/offset12/offset14. The time after
                                     // it shows as offset17:offset16:offset15, each padded to two

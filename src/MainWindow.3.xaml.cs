@@ -833,6 +833,7 @@ namespace WirelessMBusGUI
         private void button_WMBusHeader_Send_Click(object sender, RoutedEventArgs e)
         {
             disable_thread();
+            flag_preamble = 0;
             // An empty field is reported and counted here, which stops the send further down.
             if ((textBox_Preamble.Text == "") || (textBox_PostAmble.Text == ""))
             {
@@ -1272,10 +1273,10 @@ namespace WirelessMBusGUI
             byte j;
             j = 0;
             // The eight characters are read as a binary number, most significant bit first. Bit 7
-            // comes from radioButtonTypeA, bit 6 from radioButtonTypeB, bits 5 to 3 are always
+            // comes from radioButtonTypeB, bit 6 from radioButtonTypeA, bits 5 to 3 are always
             // zero, bit 2 is LED control, bit 1 is clear installed and bit 0 is RSSI. For example,
-            // TypeA with LED control and RSSI gives "10000101", which is 133 (0x85).
-            string data = rssi_format + end_device + "000" + led_control + clear_inst + rssi;
+            // TypeA with LED control and RSSI gives "01000101", which is 69 (0x45).
+            string data = end_device + rssi_format + "000" + led_control + clear_inst + rssi;
             // The largest string this can build is "11000111", which is 199, so the result always
             // fits in the single byte sent.
             data = Convert.ToString(Convert.ToInt32(data, 2), 10);

@@ -129,7 +129,7 @@ namespace WirelessMBusGUI
                 // 32 hex characters fill the 16 key bytes at buffer[11] to buffer[26].
                 if (this.textBox_EncryptionKey.Text.Length > 0x20)
                 {
-                    MessageBox.Show("Encryption can be max of 32 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    MessageBox.Show("Encryption Key cannot be more than 16 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                     num++;
                 }
             }
@@ -747,7 +747,7 @@ namespace WirelessMBusGUI
                                     str2 = "";
                                     str9 = "";
                                     str9 = buffer[(index - 2) - 7].ToString("X") + buffer[(index - 1) - 7].ToString("X");
-                                    int num16 = 3;
+                                    int num16 = 10;
                                     while ((index - num16) > (11 + (0x12 * (i - 1))))
                                     {
                                         str2 = buffer[index - num16].ToString("X") + str2;

@@ -46,6 +46,8 @@ namespace WirelessMBusGUI
             button_ResponseDelay_Receive.IsEnabled = true;
             button_Settings_Send.IsEnabled = true;
             button_Settings_Receive.IsEnabled = true;
+            button_AT_Command_Send.IsEnabled = true;
+            button_AT_Command_Receive.IsEnabled = true;
             button_MeterReading_Send.IsEnabled = true;
             button_MeterReading_Receive.IsEnabled = true;
             
@@ -601,6 +603,8 @@ namespace WirelessMBusGUI
             button_ResponseDelay_Receive.IsEnabled = true;
             button_Settings_Send.IsEnabled = true;
             button_Settings_Receive.IsEnabled = true;
+            button_AT_Command_Send.IsEnabled = true;
+            button_AT_Command_Receive.IsEnabled = true;
             button_MeterReading_Send.IsEnabled = true;
             button_MeterReading_Receive.IsEnabled = true;
             
@@ -701,9 +705,9 @@ namespace WirelessMBusGUI
             catch (Exception) { MessageBox.Show("Group ID Range [0-63]", "Error", MessageBoxButton.OK, MessageBoxImage.Hand); error++; }
             if (error == 0)
             {
-                // The chosen group text is handed to the EditGroupID dialog through this field.
-                // The meter list is reloaded after the dialog closes.
-                selected = comboBox_GroupName.Text;
+                // The chosen group, as decimal text, is handed to the EditGroupID dialog through
+                // this field. The meter list is reloaded after the dialog closes.
+                selected = grp_name_dec;
                 EditGroupID obj = new EditGroupID();
                 obj.ShowDialog();
                 refresh_meter();

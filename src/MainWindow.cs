@@ -201,8 +201,9 @@ namespace WirelessMBusGUI
         private void button_DeviceID_Send_Click(object sender, RoutedEventArgs e)
         {
             disable_thread();
-            // Sending goes ahead only while flag_device is zero. This handler only ever increments
-            // it, on empty fields.
+            // Sending goes ahead only while flag_device is zero. It starts again from zero here and
+            // counts empty fields and validation failures.
+            flag_device = 0;
             Device_ID_validation();
             if (textBox_DeviceID.Text == "" || textBox_identification.Text == "" || textBox_version.Text == "")
             {
