@@ -53,7 +53,7 @@ namespace WirelessMBusGUI
             {
                 // The database file lives in the user's roaming application data folder.
                 String Location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Wireless_M_Bus.sdf");
-                string connectionString = String.Format("Data Source='{0}';Password=DATABASE_PASSWORD_PLACEHOLDER;", Location);
+                string connectionString = String.Format("Data Source='{0}';Password=YOUR_DATABASE_PASSWORD;", Location);
                 conn = new SqlCeConnection(connectionString);
             }
             catch (Exception exception)

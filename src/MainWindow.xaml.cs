@@ -88,6 +88,22 @@ namespace WirelessMBusGUI
                 // The path is wrapped in single quotes so a profile folder containing spaces or
                 // semicolons stays one Data Source value.
                 conn = new SqlCeConnection(my_conn);
+                // On the first start the database file is created and its tables are made from the
+                // script beside the program, one statement per command.
+                if (!System.IO.File.Exists(dir))
+                {
+                    new SqlCeEngine(my_conn).CreateDatabase();
+                    conn.Open();
+                    string script = System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Wireless_M_Bus.sql"));
+                    foreach (string statement in script.Split(';'))
+                    {
+                        if (statement.Trim() != "")
+                        {
+                            new SqlCeCommand(statement, conn).ExecuteNonQuery();
+                        }
+                    }
+                    conn.Close();
+                }
             }
             catch (Exception err)
             {
