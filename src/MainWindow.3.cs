@@ -9,10 +9,8 @@ namespace WirelessMBusGUI
     using System.IO.Ports;
     using System.Windows.Controls;
     using System.Linq;
-    using WindowsFormsApplication1;
     using System.Data.SqlServerCe;
     using System.Data.OleDb;
-    using XTreeGearPack4;
     #endregion
     public partial class MainWindow : Window
     {

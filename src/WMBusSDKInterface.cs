@@ -232,6 +232,31 @@ namespace WirelessMBusGUI
 
 
         #endregion
+
+        // Values the board uses for results, device types, modes and key types.
+        public const int WMBUS_RF_STATUS_SUCCESS = 0;
+
+        public const int WMBUS_DEVTYPE_CONFIG_ERROR = 0;
+        public const int WMBUS_DEVTYPE_METER = 1;
+        public const int WMBUS_DEVTYPE_CONCENTRATOR = 2;
+        public const int WMBUS_DEVTYPE_ROUTER = 3;
+        public const int WMBUS_DEVTYPE_SNIFFER = 4;
+
+        public const int WMBUS_MODE_INSTALL = 1;
+
+        public const int WMBUS_CHMODE_DEVICE_S1 = 0;
+        public const int WMBUS_CHMODE_DEVICE_S1_M = 1;
+        public const int WMBUS_CHMODE_DEVICE_S2 = 2;
+        public const int WMBUS_CHMODE_DEVICE_T1 = 3;
+        public const int WMBUS_CHMODE_DEVICE_T2 = 4;
+        public const int WMBUS_CHMODE_DEVICE_R2_10 = 5;
+        public const int WMBUS_CHMODE_DEVICE_R2_20 = 6;
+        public const int WMBUS_CHMODE_DEVICE_N1_A = 7;
+        public const int WMBUS_CHMODE_DEVICE_N2_A = 8;
+
+        public const int WMBUS_KEY_TYPE_NONE = 0;
+        public const int WMBUS_KEY_TYPE_DEFAULT = 1;
+        public const int WMBUS_KEY_TYPE_USER = 2;
         /// <summary>
         /// The imports return uint, so cast the result to this enum before comparing. Zero means
         /// success. Every other code steps by 0x0100 with the low byte zero, e.g. 0x0B00 is
