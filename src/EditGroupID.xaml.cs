@@ -77,8 +77,9 @@ namespace WirelessMBusGUI
                 MessageBox.Show(exception.ToString());
             }
 
-            // To get the group members of the selected group and display them in the datagrid
-            if (res == 0)
+            // To get the group members of the selected group and display them in the datagrid;
+            // an empty group box leaves the list empty.
+            if (res == 0 && selected_content != "")
             {
                 // Byte 1 of the group attributes is the member count, and each member takes 8
                 // bytes in buffer.

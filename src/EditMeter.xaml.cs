@@ -196,22 +196,8 @@ namespace WirelessMBusGUI {
                 // written on save.
                 this.comboBox_KeyType.SelectedIndex = (int)para[27];
                 string encryption = "";
-                if (para[11].ToString("X") != "0") encryption = para[11].ToString("X");
-                if (para[12].ToString("X") != "0") encryption += para[12].ToString("X");
-                if (para[13].ToString("X") != "0") encryption += para[13].ToString("X");
-                if (para[14].ToString("X") != "0") encryption += para[14].ToString("X");
-                if (para[15].ToString("X") != "0") encryption += para[15].ToString("X");
-                if (para[16].ToString("X") != "0") encryption += para[16].ToString("X");
-                if (para[17].ToString("X") != "0") encryption += para[17].ToString("X");
-                if (para[18].ToString("X") != "0") encryption += para[18].ToString("X");
-                if (para[19].ToString("X") != "0") encryption += para[19].ToString("X");
-                if (para[20].ToString("X") != "0") encryption += para[20].ToString("X");
-                if (para[21].ToString("X") != "0") encryption += para[21].ToString("X");
-                if (para[22].ToString("X") != "0") encryption += para[22].ToString("X");
-                if (para[23].ToString("X") != "0") encryption += para[23].ToString("X");
-                if (para[24].ToString("X") != "0") encryption += para[24].ToString("X");
-                if (para[25].ToString("X") != "0") encryption += para[25].ToString("X");
-                if (para[26].ToString("X") != "0") encryption += para[26].ToString("X");
+                // Bytes 11..26 hold the 16 key bytes, two hex digits each.
+                for (int i = 11; i < 27; i++) encryption += para[i].ToString("X2");
                 this.textBox_encryptionKey.Text = encryption;
 
             }

@@ -208,12 +208,6 @@ namespace WirelessMBusGUI
                                         resprot.Parameters.AddWithValue("@MeterID", id2);
                                         resprot.ExecuteNonQuery();
                                     }
-                                    if (some_reader[0].ToString() != id2)
-                                    {
-                                        SqlCeCommand resprot = new SqlCeCommand("update tab1 SET Status='Offline' where MeterID=@MeterID", conn);
-                                        resprot.Parameters.AddWithValue("@MeterID", id2);
-                                        resprot.ExecuteNonQuery();
-                                    }
                                 }
                                 // Meter_Details is the history table. A row is added only for a
                                 // new (MeterID, TimeStamp) pair, so polling the same reading again

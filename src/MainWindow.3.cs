@@ -938,12 +938,6 @@ namespace WirelessMBusGUI
                                             upadte_online.Parameters.AddWithValue("@MeterID", hexValues);
                                             upadte_online.ExecuteNonQuery();
                                         }
-                                        if (dr1[0].ToString() != hexValues)
-                                        {
-                                            SqlCeCommand set_offline = new SqlCeCommand("update tab1 SET Status='Offline' where MeterID=@MeterID", conn);
-                                            set_offline.Parameters.AddWithValue("@MeterID", hexValues);
-                                            set_offline.ExecuteNonQuery();
-                                        }
                                     }
                                 }
                                 label_Status.Content = "Meters Data Received with Success";
@@ -1015,16 +1009,9 @@ namespace WirelessMBusGUI
                     MessageBox.Show("Select Meter Row to Delete", "Message", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return;
                }
-               // The row is found by grid index in a fresh "select * from tab1". This relies on
-               // the grid showing rows in the same order as this query, and on column 0 being
-               // MeterID.
-               SqlCeDataAdapter adapter = new SqlCeDataAdapter("select * from tab1", conn);
-               DataSet s = new DataSet();
-                adapter.Fill(s, "tab1");
-                
                 try
                 {
-                    Meter_Edit_ID = s.Tables[0].Rows[datagrid_meters.SelectedIndex].ItemArray[0].ToString();
+                    Meter_Edit_ID = ((DataRowView)datagrid_meters.SelectedItem).Row.ItemArray[0].ToString();
                 }
                 catch (Exception)
                 {

@@ -202,83 +202,12 @@ namespace WirelessMBusGUI
             ulReturn = WMBusSDKInterface.WMBUSAPI_GetEncryptKey(machtdat);
             if (0 == ulReturn)
             {
-                if (machtdat[8].ToString("X") != "0")
+                // Bytes 8..23 hold the 16 key bytes, two hex digits each.
+                for (int i = 8; i < 24; i++)
                 {
-                    key = machtdat[8].ToString("X");
+                    key += machtdat[i].ToString("X2");
                 }
-                if (machtdat[9].ToString("X") != "0")
-                {
-                    key += machtdat[9].ToString("X");
-                }
-                if (machtdat[10].ToString("X") != "0")
-                {
-                    key += machtdat[10].ToString("X");
-                }
-                if (machtdat[11].ToString("X") != "0")
-                {
-                    key += machtdat[11].ToString("X");
-                }
-                if (machtdat[12].ToString("X") != "0")
-                {
-                    key += machtdat[12].ToString("X");
-                }
-                if (machtdat[13].ToString("X") != "0")
-                {
-                    key += machtdat[13].ToString("X");
-                }
-                if (machtdat[14].ToString("X") != "0")
-                {
-                    key += machtdat[14].ToString("X");
-                }
-                if (machtdat[15].ToString("X") != "0")
-                {
-                    key += machtdat[15].ToString("X");
-                }
-
-                if (machtdat[16].ToString("X") != "0")
-                {
-                    key += machtdat[16].ToString("X");
-                }
-                if (machtdat[17].ToString("X") != "0")
-                {
-                    key += machtdat[17].ToString("X");
-                }
-                if (machtdat[18].ToString("X") != "0")
-                {
-                    key += machtdat[18].ToString("X");
-                }
-                if (machtdat[19].ToString("X") != "0")
-                {
-                    key += machtdat[19].ToString("X");
-                }
-                if (machtdat[20].ToString("X") != "0")
-                {
-                    key += machtdat[20].ToString("X");
-                }
-                if (machtdat[21].ToString("X") != "0")
-                {
-                    key += machtdat[21].ToString("X");
-                }
-                if (machtdat[22].ToString("X") != "0")
-                {
-                    key += machtdat[22].ToString("X");
-                }
-
-                if (machtdat[23].ToString("X") != "0")
-                {
-                    key += machtdat[23].ToString("X");
-                }
-           
-
-                string str = "";
-                if (key.Length < 32)
-                {
-                    for (int i = 0; i < (32 - key.Length); i++)
-                    {
-                        str = str + "0";
-                    }
-                }
-                textBox_Key.Text = str + key;
+                textBox_Key.Text = key;
 
          
 

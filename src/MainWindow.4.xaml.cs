@@ -662,18 +662,9 @@ namespace WirelessMBusGUI
                             // and the 7 trailing bytes. These bytes are stored as rows of 18-byte
                             // blocks. For example, index 59 gives 40.
                             int num10 = index - (num3 + 7);
-                            // The block count is the quotient rounded up, found from its text: the
-                            // first character gives the whole part, and one is added when the
-                            // first digit after the point is non-zero. For example, 40 / 18 =
+                            // The block count is the quotient rounded up. For example, 40 / 18 =
                             // 2.22…, so there are 3 blocks.
-                            num6 = ((double) num10) / 18.0;
-                            str = num6.ToString();
-                            int num12 = Convert.ToInt32(str.Substring(0, 1));
-                            str2 = str.Substring(str.IndexOf('.') + 1, 1);
-                            if (Convert.ToInt32(str2) > 0)
-                            {
-                                num12++;
-                            }
+                            int num12 = (num10 + 17) / 18;
                             int num13 = num12;
                             for (int i = 1; i <= num13; i++)
                             {

@@ -250,9 +250,6 @@ namespace WirelessMBusGUI
             disable_thread();
             int erro=0;
             string meter_wmid_asc = "";
-            // The selected index is applied to a fresh, unfiltered "select * from tab1". This
-            // needs the grid to list tab1 rows in the same order as that query, or a different
-            // meter's row is read.
             int rowcount = datagrid_meters.SelectedIndex;
             string meter_status = "";
 
@@ -286,15 +283,13 @@ namespace WirelessMBusGUI
             if (erro == 0)
             {
                 datagrid_meters.SelectedCells[0].Item.ToString();
-                SqlCeDataAdapter adapter = new SqlCeDataAdapter("select * from tab1", conn);
-                DataSet dataset = new DataSet();
-                adapter.Fill(dataset, "tab1");
+                DataRow row = ((DataRowView)datagrid_meters.SelectedItem).Row;
                 // Column 0 holds the meter ID as hex text and column 5 holds the status string
                 // compared below.
-                meter_wmid_asc = dataset.Tables[0].Rows[rowcount].ItemArray[0].ToString();
-                dataset.Tables[0].Rows[rowcount].ItemArray[3].ToString(); //Update Group not Implemented
-                dataset.Tables[0].Rows[rowcount].ItemArray[1].ToString(); //GWY ID
-                meter_status = dataset.Tables[0].Rows[rowcount].ItemArray[5].ToString(); 
+                meter_wmid_asc = row.ItemArray[0].ToString();
+                row.ItemArray[3].ToString(); //Update Group not Implemented
+                row.ItemArray[1].ToString(); //GWY ID
+                meter_status = row.ItemArray[5].ToString(); 
                 // Only a meter whose status reads exactly "Online" is sent to the gateway. Any
                 // other value only shows the message below.
                 if (meter_status == "Online")

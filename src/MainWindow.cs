@@ -325,7 +325,7 @@ namespace WirelessMBusGUI
                 MfgID_Full |= bDataBuffer[5];
                 string t = MfgID_Full.ToString();
                 textBox_identification.Text =
-                    bDataBuffer[2].ToString("X") + bDataBuffer[3].ToString("X") + bDataBuffer[4].ToString("X") + bDataBuffer[5].ToString("X");
+                    bDataBuffer[2].ToString("X2") + bDataBuffer[3].ToString("X2") + bDataBuffer[4].ToString("X2") + bDataBuffer[5].ToString("X2");
                 
                 MfgID_Full = 0;
                 MfgID_Full |= bDataBuffer[6];
@@ -704,7 +704,7 @@ namespace WirelessMBusGUI
                 MfgID |= bDataBuffer[34];
                 string t = MfgID.ToString();
                 textBox_identification.Text =
-                    bDataBuffer[31].ToString("X") + bDataBuffer[32].ToString("X") + bDataBuffer[33].ToString("X") + bDataBuffer[34].ToString("X");
+                    bDataBuffer[31].ToString("X2") + bDataBuffer[32].ToString("X2") + bDataBuffer[33].ToString("X2") + bDataBuffer[34].ToString("X2");
 
                 MfgID = 0;
                 MfgID |= bDataBuffer[35];
@@ -715,25 +715,12 @@ namespace WirelessMBusGUI
                 comboBox_device_type_config.SelectedIndex = j;
 
                 string key = "";
-                // Bytes 37..52 hold the 16 key bytes.
+                // Bytes 37..52 hold the 16 key bytes, two hex digits each.
                 for (int i = 37; i < 53; i++)
                 {
-                    if (bDataBuffer[i].ToString("X") != "0")
-                    {
-                        key += bDataBuffer[i].ToString("X");
-                    }
+                    key += bDataBuffer[i].ToString("X2");
                 }
-                // Left-pads with "0" up to 32 hex characters, two per key byte. Text already 32
-                // characters or longer is left unchanged.
-                string key_helper = "";
-                if (key.Length < 32)
-                {
-                    for (int i = 0; i < (32 - key.Length); i++)
-                    {
-                        key_helper += "0";
-                    }
-                }
-                textBox_Key.Text = key_helper + key;
+                textBox_Key.Text = key;
                 // Byte 53 is the key type. A value matching none of the three leaves the key radio
                 // buttons unchanged.
                 if (bDataBuffer[53] == WMBusSDKInterface.WMBUS_KEY_TYPE_NONE)
@@ -848,11 +835,6 @@ namespace WirelessMBusGUI
             disable_thread();
             int index = 0;
             index = Monitoring_datagrid.SelectedIndex;
-            // The grid's selected row index is used directly as a row index into this query
-            // result. The grid must therefore list the rows of tab1 in the same order.
-            SqlCeDataAdapter adap = new SqlCeDataAdapter("select * from tab1", conn);
-            DataSet ds = new DataSet();
-            adap.Fill(ds, "tab1");
             if (index == -1)
             {
                 MessageBox.Show("Select Meter Row to Get Data.", "Message", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -861,7 +843,7 @@ namespace WirelessMBusGUI
             {
                 // Column 0 of the chosen row is stored in Meter_IDDetails before Meter_Details is
                 // shown modally.
-                Meter_IDDetails = ds.Tables[0].Rows[index].ItemArray[0].ToString();
+                Meter_IDDetails = ((DataRowView)Monitoring_datagrid.SelectedItem).Row.ItemArray[0].ToString();
                 Meter_Details get_data_window = new Meter_Details();
                 get_data_window.ShowDialog();
             }

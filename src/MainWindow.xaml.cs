@@ -172,17 +172,15 @@ namespace WirelessMBusGUI
                     {
                         string ItemArrayContents = datagrid_meters.SelectedCells[0].Item.ToString();
 
-                        SqlCeDataAdapter MyDataAdapter = new SqlCeDataAdapter("select * from tab1", conn);
-                        DataSet MyDataSet = new DataSet();
-                        MyDataAdapter.Fill(MyDataSet, "tab1");
+                        DataRow MyRow = ((DataRowView)datagrid_meters.SelectedItem).Row;
 
                         // Columns are read by position: 0 is the meter id, 1 the device type, 3
                         // the group id and 5 the online status. Reordering the columns of tab1
                         // changes what lands in these fields.
-                        Meter_Edit_ID = MyDataSet.Tables[0].Rows[allRowsCount].ItemArray[0].ToString();     //meter_id
-                        Meter_Edit_Group_ID = MyDataSet.Tables[0].Rows[allRowsCount].ItemArray[3].ToString(); //group_id
-                        Meter_Edit_DeviceType = MyDataSet.Tables[0].Rows[allRowsCount].ItemArray[1].ToString(); //DeviceType
-                        OnlineStatusDRow = MyDataSet.Tables[0].Rows[allRowsCount].ItemArray[5].ToString(); //onlinestatus
+                        Meter_Edit_ID = MyRow.ItemArray[0].ToString();     //meter_id
+                        Meter_Edit_Group_ID = MyRow.ItemArray[3].ToString(); //group_id
+                        Meter_Edit_DeviceType = MyRow.ItemArray[1].ToString(); //DeviceType
+                        OnlineStatusDRow = MyRow.ItemArray[5].ToString(); //onlinestatus
                         // The comparison is exact and case-sensitive, so any status text other
                         // than "Online" blocks editing.
                         if (OnlineStatusDRow == "Online")
@@ -192,6 +190,7 @@ namespace WirelessMBusGUI
                             // ShowDialog blocks this handler until the dialog closes.
                             EditMeter myWin = new EditMeter();
                             myWin.ShowDialog();
+                            refresh_meter();
                         }
                         else
                         {
