@@ -159,8 +159,8 @@ namespace WirelessMBusGUI
                     MessageBox.Show("Meter ID cannot be more than 8 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
                 }
-                // An empty ID lists every registered meter. A non-empty one is matched exactly
-                // against MeterID as text.
+                // An empty ID lists every registered meter. A non-empty one is matched whole
+                // against MeterID as text, without regard to case.
                 if (meter_wmid_asc == "")
                 {
                     /* Get Meters from Database Begin */

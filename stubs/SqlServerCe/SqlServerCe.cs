@@ -1,6 +1,8 @@
 // Replacement for SQL Server Compact (System.Data.SqlServerCe): the types and members the
 // program calls, doing the work in SQLite through Microsoft.Data.Sqlite. The Data Source file
 // is the SQLite database; the Password keyword is dropped, since this SQLite has no encryption.
+// Text compares without regard to case, as in SQL Server Compact: each connection redefines
+// SQLite's default collation BINARY, so "where MeterID=@MeterID" matches "5b15..." to "5B15...".
 using System.Data.Common;
 using Microsoft.Data.Sqlite;
 
@@ -13,6 +15,8 @@ namespace System.Data.SqlServerCe
         public SqlCeConnection(string connectionString)
         {
             Connection = new SqliteConnection(SqlCeEngine.ToSqlite(connectionString, SqliteOpenMode.ReadWrite));
+            // Registered on every open of this connection, by Open and by the open Fill does.
+            Connection.CreateCollation("BINARY", (a, b) => string.Compare(a, b, StringComparison.OrdinalIgnoreCase));
         }
 
         public void Open() { Connection.Open(); }

@@ -73,5 +73,21 @@ namespace WirelessMBusGUI.Tests
             Assert.Equal(new object[] { "MeterID", "MeterType", "LastReading", "GroupID", "TimeStamp", "Status", "RSSI" }, row);
             conn.Open();
         }
+
+        // The meter Search binds the ID as typed; SQL Server Compact matches it whatever its case.
+        [Fact]
+        public void SearchFindsAMeterWhateverTheCaseOfTheTypedID()
+        {
+            SqlCeCommand insert = new SqlCeCommand("insert into tab1(MeterID)values(@MeterID)", conn);
+            insert.Parameters.AddWithValue("@MeterID", "5B15876543210302");
+            insert.ExecuteNonQuery();
+
+            SqlCeCommand selectcmd = new SqlCeCommand("select * from tab1 where MeterID=@MeterID", conn);
+            selectcmd.Parameters.AddWithValue("@MeterID", "5b15876543210302");
+            DataSet dataset = new DataSet();
+            new SqlCeDataAdapter(selectcmd).Fill(dataset, "tab1");
+
+            Assert.Equal("5B15876543210302", dataset.Tables[0].Rows[0].ItemArray[0]);
+        }
     }
 }
