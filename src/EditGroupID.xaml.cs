@@ -45,7 +45,7 @@ namespace WirelessMBusGUI
             }
             uint res = 0;
             byte[] buffer3 = new byte[4];
-            byte[] buffer = new byte[200];
+            byte[] buffer;
             int lenmem, numbytes;
             ulong meter;
             string MeterType = "", LastReading = "", Time = "", status = "", MeterID = "";
@@ -67,6 +67,7 @@ namespace WirelessMBusGUI
             catch (Exception exception)
             {
                 MessageBox.Show(exception.ToString());
+                return;
             }
             try
             {
@@ -75,6 +76,7 @@ namespace WirelessMBusGUI
             catch (Exception exception)
             {
                 MessageBox.Show(exception.ToString());
+                return;
             }
 
             // To get the group members of the selected group and display them in the datagrid;
@@ -95,9 +97,11 @@ namespace WirelessMBusGUI
                     numbytes += 1;
                 }
 
+                // The buffer holds all the blocks asked for, so any member count fits.
+                buffer = new byte[numbytes * 61];
                 res = WMBusSDKInterface.WMBUSAPI_GetGroupMembers(buffer, Convert.ToInt32(selected_content), numbytes);
                 // table_temp is emptied first so the grid shows only this group.
-                // button_Remove_Click later indexes the same table by the grid's row number.
+                // button_Remove_Click later reads the ID from the row selected in the grid.
                 SqlCeCommand cmd1 = new SqlCeCommand("delete from table_temp", conn);
                 cmd1.ExecuteNonQuery();
                 for (int j = 0; j < lenmem; j++)
@@ -120,6 +124,9 @@ namespace WirelessMBusGUI
                     meter |= buffer[(j * 8) + 1];
                     meter <<= 8;
                     meter |= buffer[(j * 8) + 0];
+                    // A member with no row in tab1 is listed with its ID alone.
+                    MeterID = meter.ToString("X");
+                    MeterType = ""; LastReading = ""; Time = ""; status = "";
                     SqlCeCommand command1 = new SqlCeCommand("select MeterID,MeterType,LastReading,TimeStamp,Status from tab1 where MeterID=@MeterID", conn);
                     // The ID is looked up as uppercase hex without leading zeros, so 0x0A1B
                     // matches "A1B". tab1 must store IDs in that form.
@@ -158,6 +165,9 @@ namespace WirelessMBusGUI
             byte[] buffer3 = new byte[62];
             byte[] buffer4 = new byte[62];
             uint res = 0;
+            // Nothing read for an earlier click is written for this one.
+            device_type = "";
+            selected_key = "";
             // SelectedIndex is -1 when no row is selected.
             int i = Edit_Group_DataGrid.SelectedIndex;
             if (i == -1)
@@ -167,12 +177,8 @@ namespace WirelessMBusGUI
             }
             try
             {
-                // This relies on table_temp returning rows in the same order the grid shows them,
-                // since the grid index picks the row.
-                SqlCeDataAdapter da = new SqlCeDataAdapter("select MeterID from table_temp", conn);
-                DataSet ds = new DataSet();
-                da.Fill(ds, "table_temp");
-                selected_meter = (ds.Tables[0].Rows[i]).ItemArray[0].ToString();
+                // The ID is read from the row the grid shows as selected, whatever its sort.
+                selected_meter = ((DataRowView)Edit_Group_DataGrid.SelectedItem).Row.ItemArray[0].ToString();
                 buffer3[0] = (byte)3;           // meter ID
                 String d1 = "";
                 // The hex ID is parsed to a number by way of a decimal string, so "1A2B" becomes
@@ -205,7 +211,7 @@ namespace WirelessMBusGUI
                 {
                     device_type = buffer3[10].ToString();
                     selected_key = buffer3[27].ToString();
-                    ulong encryption = 0;
+                    System.Numerics.BigInteger encryption = 0;
                     encryption |= buffer3[26];
                     encryption <<= 8;
                     encryption |= buffer3[25];
@@ -261,7 +267,7 @@ namespace WirelessMBusGUI
                 buffer4[8] = (byte)dtoi;
                 dtoi >>= 8;
                 buffer4[9] = (byte)dtoi;
-                // If device_type is still empty because no read has succeeded, Convert.ToInt32
+                // If device_type is still empty because this click's read failed, Convert.ToInt32
                 // throws and the catch below ends the click without writing.
                 buffer4[10] = (byte)Convert.ToInt32(device_type);
                 // Bytes 11 to 26 are copied unchanged.
@@ -272,7 +278,7 @@ namespace WirelessMBusGUI
             }
             catch (Exception)
             {
-
+                MessageBox.Show("Unable to Remove Meter from Group", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             
 

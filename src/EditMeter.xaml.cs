@@ -251,8 +251,8 @@ namespace WirelessMBusGUI {
                 // constructor reads.
                 para[0] = 2;
                 string meter = "";
-                // Meter ID, group and key text are all parsed as hex, and a non-hex character
-                // throws FormatException at its parse.
+                // Meter ID, group and key text are all parsed as hex. A group or key that is not
+                // hex is reported and nothing is saved.
                 meter = System.Convert.ToString(System.Convert.ToInt64(this.textBox_MeterID.Text, 16), 10);
                 long meter1 = System.Convert.ToInt64(meter);
 
@@ -276,7 +276,15 @@ namespace WirelessMBusGUI {
                 string group = "";
                 // Only the low byte is kept: "1A" gives 26 (0x1A), while "1FF" (511) is stored as
                 // 0xFF.
-                group = System.Convert.ToString(System.Convert.ToInt32(this.textBox_GroupID.Text, 16), 10);
+                try
+                {
+                    group = System.Convert.ToString(System.Convert.ToInt32(this.textBox_GroupID.Text, 16), 10);
+                }
+                catch (Exception)
+                {
+                    System.Windows.MessageBox.Show("Enter Valid Group ID Range HEX[0-63]", "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                    return;
+                }
                 uint group1 = System.Convert.ToUInt32(group);
                 para[1] = (System.Byte)group1;
                 string deviceType = "";
@@ -292,6 +300,15 @@ namespace WirelessMBusGUI {
                 // para[11..26] in typing order: "A1B2" gives para[11]=0xA1, para[12]=0xB2 and
                 // zeros after. Text longer than 32 characters passes the padding unchanged, and
                 // only its first 32 are read by the Substring calls below.
+                try
+                {
+                    foreach (char c in this.textBox_encryptionKey.Text) System.Convert.ToInt32(c.ToString(), 16);
+                }
+                catch (Exception)
+                {
+                    System.Windows.MessageBox.Show("Enter Valid Encryption Key (HEX)", "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                    return;
+                }
                 encryption = encryption_full(this.textBox_encryptionKey.Text);
                 encryptionCompleteString = encryption;
                 encryption = System.Convert.ToString(System.Convert.ToInt32(encryptionCompleteString.Substring(0, 2), 16), 10);
@@ -374,6 +391,8 @@ namespace WirelessMBusGUI {
                 // A SelectedIndex of -1 (nothing chosen) becomes 0xFF through the unchecked cast.
                 para[27] = (System.Byte)this.comboBox_KeyType.SelectedIndex;
                 flag = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(para);
+                if (flag != 0)
+                    System.Windows.MessageBox.Show("Unable to Save Meter", "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
             } else //Connection Disabled
             {
                 // Without a connection the form is cleared and Save is disabled; nothing in this

@@ -141,14 +141,14 @@ namespace WirelessMBusGUI
                                 value1 |= rx_data[i * 62 + 57];
                                 double rssi = Convert.ToDouble(value1) / 10.0;
                                 // A whole value such as -72 gets ".0" appended, so the RSSI column
-                                // shows one decimal place.
-                                if(Convert.ToString(rssi).Contains('.'))
+                                // shows one decimal place, with a '.' in any culture.
+                                if(Convert.ToString(rssi, System.Globalization.CultureInfo.InvariantCulture).Contains('.'))
                                 {
-                                    cmd_Rssi = rssi.ToString();
+                                    cmd_Rssi = rssi.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
-                                    cmd_Rssi = Convert.ToString(rssi) + ".0";
+                                    cmd_Rssi = Convert.ToString(rssi, System.Globalization.CultureInfo.InvariantCulture) + ".0";
                                 }
                                 // Byte 61 is the status code. Its text goes into the Status column
                                 // through cmd_timestamp.
@@ -165,6 +165,7 @@ namespace WirelessMBusGUI
                                 {
                                     res = Convert.ToInt32(exist_reader[0].ToString());
                                 }
+                                exist_reader.Close();
                                 if (res == 0)
                                 {
                                     // A failed insert is swallowed so the remaining records in
@@ -209,6 +210,7 @@ namespace WirelessMBusGUI
                                         resprot.ExecuteNonQuery();
                                     }
                                 }
+                                some_reader.Close();
                                 // Meter_Details is the history table. A row is added only for a
                                 // new (MeterID, TimeStamp) pair, so polling the same reading again
                                 // does not duplicate it.
@@ -222,6 +224,7 @@ namespace WirelessMBusGUI
                                 {
                                     selRes1 = Convert.ToInt32(reader1[0].ToString());
                                 }
+                                reader1.Close();
                                 if (selRes1 == 0)
                                 {
                                     SqlCeCommand Insertdata = new SqlCeCommand("insert into Meter_Details(MeterID,MeterType,Reading,GroupID,TimeStamp,Status,RSSI)" + "values(@MeterID,@MeterType,@Reading,@GroupID,@TimeStamp,@Status,@RSSI)", conn);
@@ -437,6 +440,18 @@ namespace WirelessMBusGUI
                     flag_send_all++;
                     MessageBox.Show("Invalid Value.Post-Amble MIN: 4  MAX: 16", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }              
+                // The preamble is two bytes in every mode, including those validation_check
+                // does not check.
+                try
+                {
+                    if (textBox_Preamble.Text != "")
+                        Convert.ToUInt16(textBox_Preamble.Text);
+                }
+                catch (Exception ee)
+                {
+                    flag_send_all++;
+                    MessageBox.Show("Invalid Value.[MAX: 2 Byte]", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
                 validation_check();
             }
         }
@@ -489,8 +504,9 @@ namespace WirelessMBusGUI
             {
                 try
                 {
-                    // Eight characters means 4 bytes written as hex digits. Only the length is
-                    // checked here, not the characters.
+                    // Eight characters means 4 bytes written as hex digits. A character that is
+                    // not hex lands in the catch.
+                    foreach (char c in textBox_identification.Text) Convert.ToInt32(c.ToString(), 16);
                     if (textBox_identification.Text.Length > 8)
                     {
                         MessageBox.Show("Identification cannot be more than 4 byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -563,8 +579,17 @@ namespace WirelessMBusGUI
             }
             if (textBox_RF_Output_Power.Text != "")
             {
-                // The power range is -36 to 11 inclusive.
-                if (Convert.ToDouble(textBox_RF_Output_Power.Text) < -36 || Convert.ToDouble(textBox_RF_Output_Power.Text) > 11)
+                // The power range is -36 to 11 inclusive. Text that is not a number, such as a
+                // lone '-', is counted the same way.
+                try
+                {
+                    if (Convert.ToDouble(textBox_RF_Output_Power.Text) < -36 || Convert.ToDouble(textBox_RF_Output_Power.Text) > 11)
+                    {
+                        MessageBox.Show("RF Output Power Range  MIN:-36 MAX :11", "Message", MessageBoxButton.OK, MessageBoxImage.Error);
+                        flag_send_all++;
+                    }
+                }
+                catch (Exception)
                 {
                     MessageBox.Show("RF Output Power Range  MIN:-36 MAX :11", "Message", MessageBoxButton.OK, MessageBoxImage.Error);
                     flag_send_all++;
@@ -579,7 +604,8 @@ namespace WirelessMBusGUI
                 try
                 {
                     // Thirty-two characters means 16 bytes written as hex digits. An empty key is
-                    // not checked.
+                    // not checked, and a character that is not hex lands in the catch.
+                    foreach (char c in textBox_Key.Text) Convert.ToInt32(c.ToString(), 16);
                     if (textBox_Key.Text.Length > 32)
                     {
                         MessageBox.Show("Encryption Key cannot be more than 16 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -611,6 +637,12 @@ namespace WirelessMBusGUI
                 flag_send_all++;
                 MessageBox.Show("Baud Rate cannot be more than 4 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 
+            }
+            // Flow control and parity go out as their list indices, so each needs a selection.
+            if (comboBox_flowControl.SelectedIndex == -1 || comboBox_Parity.SelectedIndex == -1)
+            {
+                flag_send_all++;
+                MessageBox.Show("Select Flow Control and Parity.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         private void meter_reading_validation()

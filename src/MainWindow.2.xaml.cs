@@ -13,9 +13,9 @@ namespace WirelessMBusGUI
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// Opens the board connection. On success it reads the capability report into the role,
-        /// mode and channel controls and enables the configuration buttons. A failed open calls
-        /// disconnect() instead.
+        /// Opens the board connection. On success it enables the configuration buttons and reads
+        /// the capability report into the role, mode and channel controls. A failed open or
+        /// capability read calls disconnect() instead.
         /// </summary>
         private void Connected_Click(object sender, RoutedEventArgs e)
         {
@@ -38,6 +38,98 @@ namespace WirelessMBusGUI
 
                 if (result == 0)
                 {
+                    // The buttons are enabled and the settings cleared first, so the report
+                    // below decides the role's buttons and the settings shown.
+                    button_devicetype_send.IsEnabled = true;
+                    button_devicetype_receive.IsEnabled = true;
+                    button_WMBusMode_Send.IsEnabled = true;
+                    button_WMBusMode_receive.IsEnabled = true;
+                    button_WMBusHeader_Send.IsEnabled = true;
+                    button_WMBusHeader_Receive.IsEnabled = true;
+                    button_Power_Send.IsEnabled = true;
+                    button_Power_Receive.IsEnabled = true;
+                    button_DeviceMode_Send.IsEnabled = true;
+                    button_DeviceMode_Receive.IsEnabled = true;
+                    button_DeviceID_Send.IsEnabled = true;
+                    button_DeviceID_Receive.IsEnabled = true;
+
+                    button19.IsEnabled = true;
+                    button18.IsEnabled = true;
+
+                    button_MeterReading_Send.IsEnabled = true;
+                    button_MeterReading_Receive.IsEnabled = true;
+                    button_ResponseDelay_Send.IsEnabled = true;
+                    button_ResponseDelay_Receive.IsEnabled = true;
+                    button_Settings_Send.IsEnabled = true;
+                    button_Settings_Receive.IsEnabled = true;
+                    button_AT_Command_Send.IsEnabled = true;
+                    button_AT_Command_Receive.IsEnabled = true;
+
+                    button4.IsEnabled = true;
+                    button5.IsEnabled = true;
+
+                    Receive.IsEnabled = true;
+                    Start.IsEnabled = true;
+
+                    button_monitor_search.IsEnabled = true;
+                    button_Add.IsEnabled = true;
+                    button_Create.IsEnabled = true;
+                    button_meters_refresh.IsEnabled = true;
+                    button_meters_search.IsEnabled = true;
+                    button_Delete.IsEnabled = true;
+                    button_Edit.IsEnabled = true;
+                    button_AssignGroup.IsEnabled = true;
+
+                    buttonAdvanced.IsEnabled = true;
+            
+                    buttonFrameFormat_Send.IsEnabled = true;
+                    buttonFrameFormat_Receive.IsEnabled = true;
+              
+                
+
+                    radioButton_Concentrator.IsChecked = false;
+                    radioButton_Meter.IsChecked = false;
+                    radioButton_Router.IsChecked = false;
+                    radioButton_sniffer.IsChecked = false;
+
+                    radioButton_t1.IsChecked = false;
+                    radioButton_t2.IsChecked = false;
+                    radioButton_S1.IsChecked = false;
+                    radioButton_S1_m.IsChecked = false;
+                    radioButton_S2.IsChecked = false;
+                    radioButton_R2.IsChecked = false;
+
+                    comboBox_ChannelSelect.IsEnabled = false;
+             
+                    comboBox_device_type_config.IsEnabled = true;
+
+                    radioButton_InstallMode.IsChecked = false;
+                    radioButton_DataCommMode.IsChecked = false;
+
+                    comboBox_BaudRate.IsEnabled = true;
+                    comboBox_flowControl.IsEnabled = true;
+                    comboBox_Parity.IsEnabled = true;
+                    radioButton_Default_Key.IsEnabled = true;
+                    radioButton_Encryption.IsEnabled = true;
+                    radioButton_no_encryption.IsEnabled = true;
+                    dateTimePicker2DataLog.IsEnabled = true;
+                    checkBox_enable_RSSI.IsChecked = false;
+                    checkBox_Clear_Installed.IsChecked = false;
+                    checkBox_Enable_LED_Control.IsChecked = false;
+                    comboBox_GroupName.IsEnabled = true;
+                    comboBox_DeviceType.IsEnabled = true;
+                    textBox_GroupID.IsEnabled = true;
+                    textBox_EncryptionKey.IsEnabled = true;
+                    comboBox_KeyType.IsEnabled = true;
+                    buttonRSSISend.IsEnabled = true;
+                    buttonRSSIReceive.IsEnabled = true;
+            
+            
+                
+                    buttonRSSIReceive.IsEnabled=true;
+                    buttonRSSISend.IsEnabled=true;
+                    textBoxRSSI.IsEnabled=true;
+
                     // The first byte is compared as uppercase hex text without padding. Case "10"
                     // therefore matches byte 0x10 (16) and "11" matches 0x11 (17), not decimal 10
                     // and 11. "0" is byte 0 and "FF" is 255. Any other value, such as 0x0A giving
@@ -202,99 +294,6 @@ namespace WirelessMBusGUI
                 }
                 else
                     disconnect();
-
-                button_devicetype_send.IsEnabled = true;
-                button_devicetype_receive.IsEnabled = true;
-                button_WMBusMode_Send.IsEnabled = true;
-                button_WMBusMode_receive.IsEnabled = true;
-                button_WMBusHeader_Send.IsEnabled = true;
-                button_WMBusHeader_Receive.IsEnabled = true;
-                button_Power_Send.IsEnabled = true;
-                button_Power_Receive.IsEnabled = true;
-                button_DeviceMode_Send.IsEnabled = true;
-                button_DeviceMode_Receive.IsEnabled = true;
-                button_DeviceID_Send.IsEnabled = true;
-                button_DeviceID_Receive.IsEnabled = true;
-
-                button19.IsEnabled = true;
-                button18.IsEnabled = true;
-
-                button_MeterReading_Send.IsEnabled = true;
-                button_MeterReading_Receive.IsEnabled = true;
-                button_ResponseDelay_Send.IsEnabled = true;
-                button_ResponseDelay_Receive.IsEnabled = true;
-                button_Settings_Send.IsEnabled = true;
-                button_Settings_Receive.IsEnabled = true;
-                button_AT_Command_Send.IsEnabled = true;
-                button_AT_Command_Receive.IsEnabled = true;
-
-                button4.IsEnabled = true;
-                button5.IsEnabled = true;
-
-                Receive.IsEnabled = true;
-                Start.IsEnabled = true;
-
-                button_monitor_search.IsEnabled = true;
-                button_Add.IsEnabled = true;
-                button_Create.IsEnabled = true;
-                button_meters_refresh.IsEnabled = true;
-                button_meters_search.IsEnabled = true;
-                button_Delete.IsEnabled = true;
-                button_Edit.IsEnabled = true;
-                button_AssignGroup.IsEnabled = true;
-
-                buttonAdvanced.IsEnabled = true;
-            
-                buttonFrameFormat_Send.IsEnabled = true;
-                buttonFrameFormat_Receive.IsEnabled = true;
-              
-                
-
-                radioButton_Concentrator.IsChecked = false;
-                radioButton_Meter.IsChecked = false;
-                radioButton_Router.IsChecked = false;
-                radioButton_sniffer.IsChecked = false;
-
-                radioButton_t1.IsChecked = false;
-                radioButton_t2.IsChecked = false;
-                radioButton_S1.IsChecked = false;
-                radioButton_S1_m.IsChecked = false;
-                radioButton_S2.IsChecked = false;
-                radioButton_R2.IsChecked = false;
-
-                comboBox_ChannelSelect.IsEnabled = false;
-             
-                comboBox_device_type_config.IsEnabled = true;
-
-                radioButton_InstallMode.IsChecked = false;
-                radioButton_DataCommMode.IsChecked = false;
-
-                comboBox_BaudRate.IsEnabled = true;
-                comboBox_flowControl.IsEnabled = true;
-                comboBox_Parity.IsEnabled = true;
-                radioButton_Default_Key.IsEnabled = true;
-                radioButton_Encryption.IsEnabled = true;
-                radioButton_no_encryption.IsEnabled = true;
-                dateTimePicker2DataLog.IsEnabled = true;
-                checkBox_enable_RSSI.IsChecked = false;
-                checkBox_Clear_Installed.IsChecked = false;
-                checkBox_Enable_LED_Control.IsChecked = false;
-                comboBox_GroupName.IsEnabled = true;
-                comboBox_DeviceType.IsEnabled = true;
-                textBox_GroupID.IsEnabled = true;
-                textBox_EncryptionKey.IsEnabled = true;
-                comboBox_KeyType.IsEnabled = true;
-                buttonRSSISend.IsEnabled = true;
-                buttonRSSIReceive.IsEnabled = true;
-            
-            
-                
-                buttonRSSIReceive.IsEnabled=true;
-                buttonRSSISend.IsEnabled=true;
-                textBoxRSSI.IsEnabled=true;
-            
-            
-                    
             }
             else
                 disconnect();
@@ -354,6 +353,7 @@ namespace WirelessMBusGUI
                                 SqlCeDataReader rs_check4 = command_check1.ExecuteReader();
                                 while (rs_check4.Read())
                                     group_check_count = Convert.ToInt32(rs_check4[0].ToString());
+                                rs_check4.Close();
                                 // Group 0 is never inserted, and a name already in the table is
                                 // not inserted again, so repeated loads keep one row per group.
                                 if (group_check_count == 0 && interimg_group!=0)
@@ -650,12 +650,20 @@ namespace WirelessMBusGUI
             {
                 // The time bytes are day at 0, month at 1, two-digit year at 2, second at 4,
                 // minute at 5 and hour at 6. The string puts the month before the day because the
-                // invariant culture reads dates as month/day/year. A month of 0, or a day past the
-                // end of the month, makes DateTime.Parse throw a FormatException.
-                time_string = time_get[1] + "/" + time_get[0] + "/20" + time_get[2] + " " + time_get[6] + ":" + time_get[5] + ":" + time_get[4];
-                DateTime dateTime11 = DateTime.Parse(time_string, System.Globalization.CultureInfo.InvariantCulture);
-                dateTimePicker2DataLog.DateTimeSelected = dateTime11;
-                label_Status.Content = "Time was Received Successfully";
+                // invariant culture reads dates as month/day/year. The year byte keeps two digits,
+                // so 5 gives 2005. A month of 0, or a day past the end of the month, is no date:
+                // the picker is left as it was and the status shows the error.
+                time_string = time_get[1] + "/" + time_get[0] + "/20" + time_get[2].ToString("D2") + " " + time_get[6] + ":" + time_get[5] + ":" + time_get[4];
+                try
+                {
+                    DateTime dateTime11 = DateTime.Parse(time_string, System.Globalization.CultureInfo.InvariantCulture);
+                    dateTimePicker2DataLog.DateTimeSelected = dateTime11;
+                    label_Status.Content = "Time was Received Successfully";
+                }
+                catch (Exception)
+                {
+                    label_Status.Content = "Error";
+                }
             }
             else
             {
@@ -743,9 +751,16 @@ namespace WirelessMBusGUI
             uint result;
             byte[] MeterReading = new byte[64];
             int error_check = 0;
-            // Bytes 0 and 1 carry the device type and WM-Bus mode currently selected in the
-            // window, ahead of the interval values.
-            MeterReading[0] = (byte)Convert.ToInt32(Device_Type_GET());
+            // Bytes 0 and 1 carry the device type and WM-Bus mode read from the board, ahead of
+            // the interval values. A failed device type read stops the send.
+            string device_type = Device_Type_GET();
+            if (device_type == "")
+            {
+                label_Status.Content = "Error";
+                disconnect();
+                return;
+            }
+            MeterReading[0] = (byte)Convert.ToInt32(device_type);
             MeterReading[1] = (byte)WM_Bus_Mode_GET();
 
             // An empty field is counted here and also fails the final check. The user therefore
@@ -864,7 +879,14 @@ namespace WirelessMBusGUI
                 uint result;
                 byte[] RespIntervals = new byte[64];
                 ulong tempdata;
-                RespIntervals[0] = (byte)Convert.ToInt32(Device_Type_GET());
+                string device_type = Device_Type_GET();
+                if (device_type == "")
+                {
+                    label_Status.Content = "Error";
+                    disconnect();
+                    return;
+                }
+                RespIntervals[0] = (byte)Convert.ToInt32(device_type);
                 RespIntervals[1] = (byte)WM_Bus_Mode_GET();
                 try
                 {

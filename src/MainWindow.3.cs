@@ -294,8 +294,8 @@ namespace WirelessMBusGUI
                             {
 
 
-                                // Text that is not a number throws here, because only the Int32
-                                // conversion below is wrapped in try.
+                                // RF_Power_Validation has already refused text that is not a
+                                // number.
                                 num1 = Convert.ToDouble(textBox_RF_Output_Power.Text);
 
                             }
@@ -487,12 +487,13 @@ namespace WirelessMBusGUI
                         try
                         {
                             // The version is read as hex and only its low byte goes to byte 35.
-                            // Parse failures are swallowed.
+                            // Empty or unparsable text is sent as 0.
                             deviceString = Convert.ToString(Convert.ToInt32(textBox_version.Text, 16), 10);
                             deviceidnew = Convert.ToUInt64(deviceString);
                         }
                         catch (Exception)
                         {
+                            deviceidnew = 0;
                         }
                         parameters[35] = (byte)deviceidnew;
 
@@ -529,8 +530,8 @@ namespace WirelessMBusGUI
                         }
 
                         // Bytes 37-52 take the sixteen hex pairs of encryption_full's result, in
-                        // string order. That result must hold at least 32 characters. The pair
-                        // conversions are not caught, so a non-hex pair throws.
+                        // string order. That result must hold at least 32 characters.
+                        // encryption_validation has already refused a key that is not hex.
                         key = encryption_full(keys12);
                         datakey = key;
 
@@ -660,9 +661,8 @@ namespace WirelessMBusGUI
                         baudrate >>= 8;
                         parameters[58] = (byte)baudrate;
 
-                        // Flow control and parity are sent as their combo indices. With nothing
-                        // selected, SelectedIndex is -1 and Convert.ToUInt32 throws
-                        // OverflowException, so both combos need a selection.
+                        // Flow control and parity are sent as their combo indices.
+                        // baud_rate_validation has already refused an empty selection (-1).
                         parameters[59] = (byte)Convert.ToUInt32(comboBox_flowControl.SelectedIndex);
 
                         parameters[60] = (byte)Convert.ToUInt32(comboBox_Parity.SelectedIndex);
@@ -861,9 +861,9 @@ namespace WirelessMBusGUI
                                     for (int j = 18 + i * 62; (data[j] != 0x00) && (j <= (54 + 2 + i * 62)); j++)
                                         receiveframe += (char)data[j];
                                     // Offsets 57-60 hold RSSI as a signed 32-bit little-endian
-                                    // value in tenths. Example: -853 shows as "-85.3". A whole
-                                    // value such as 850 gives "85", so ".0" is appended to make
-                                    // "85.0".
+                                    // value in tenths. Example: -853 shows as "-85.3", with a '.'
+                                    // in any culture. A whole value such as 850 gives "85", so ".0"
+                                    // is appended to make "85.0".
                                     rssimeter = 0;
                                     rssimeter |= data[60 + (i * 62)];
                                     rssimeter <<= 8;
@@ -873,13 +873,13 @@ namespace WirelessMBusGUI
                                     rssimeter <<= 8;
                                     rssimeter |= data[57 + (i * 62)];
                                     double f = Convert.ToDouble(rssimeter) / 10;
-                                    if (Convert.ToString(f).Contains('.'))
+                                    if (Convert.ToString(f, System.Globalization.CultureInfo.InvariantCulture).Contains('.'))
                                     {
-                                        rssi = f.ToString();
+                                        rssi = f.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     }
                                     else
                                     {
-                                        rssi = (Convert.ToString(f) + ".0");
+                                        rssi = (Convert.ToString(f, System.Globalization.CultureInfo.InvariantCulture) + ".0");
                                     }
                                     m_status = 0;
                                     // Offset 61 is the status byte, turned into text by
@@ -894,6 +894,7 @@ namespace WirelessMBusGUI
                                     {
                                         count_id = Convert.ToInt32(dr[0].ToString());
                                     }
+                                    dr.Close();
                                     // A count of 0 inserts a new row and a count of 1 updates the
                                     // existing row. Any other count changes nothing.
                                     if (count_id == 0)
@@ -939,6 +940,7 @@ namespace WirelessMBusGUI
                                             upadte_online.ExecuteNonQuery();
                                         }
                                     }
+                                    dr1.Close();
                                 }
                                 label_Status.Content = "Meters Data Received with Success";
                             }
@@ -1015,6 +1017,9 @@ namespace WirelessMBusGUI
                 }
                 catch (Exception)
                 {
+                    // Without the selected row's ID nothing is deleted.
+                    MessageBox.Show("Select Meter Row to Delete", "Message", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    return;
                 }
                 parameters[0] = 0x01;
 

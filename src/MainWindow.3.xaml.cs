@@ -22,7 +22,8 @@ namespace WirelessMBusGUI
                 try
                 {
                     // 32 hex characters make 16 bytes. The length is checked only when the box
-                    // holds text.
+                    // holds text, and a character that is not hex lands in the catch.
+                    foreach (char c in textBox_Key.Text) Convert.ToInt32(c.ToString(), 16);
                     if (textBox_Key.Text.Length > 32)
                     {
                         MessageBox.Show("Encryption Key must be of 16 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -31,6 +32,8 @@ namespace WirelessMBusGUI
                 }
                 catch (Exception ex)
                 {
+                    MessageBox.Show("Enter Valid Encryption Key (HEX)", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    flag++;
                 }
             }
 
@@ -55,8 +58,7 @@ namespace WirelessMBusGUI
                 }
 
                 // key1 is read in two-character slices up to offset 30. The returned string must
-                // therefore have at least 32 characters, each pair hex digits; otherwise Substring
-                // or Convert.ToInt32 throws, and nothing in this handler catches it.
+                // therefore have at least 32 characters, each pair hex digits, as checked above.
                 data = encryption_full(k);
                 key1 = data;
                 // Each pair is parsed as base 16, and the round trip through a decimal string
@@ -271,6 +273,12 @@ namespace WirelessMBusGUI
                 flag++;
                 MessageBox.Show("Baud Rate cannot be more than 4 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
+            // Flow control and parity go out as their list indices, so each needs a selection.
+            if (comboBox_flowControl.SelectedIndex == -1 || comboBox_Parity.SelectedIndex == -1)
+            {
+                flag++;
+                MessageBox.Show("Select Flow Control and Parity.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
 
             if (flag == 0)
             {
@@ -284,8 +292,8 @@ namespace WirelessMBusGUI
                 j >>= 8;
                 machtdat[3] = (byte)j;
                 // The selected index itself is sent as the code, so the item order in the
-                // flow-control and parity lists must match the module's numbering. With nothing
-                // selected the index is -1, and Convert.ToUInt32 throws.
+                // flow-control and parity lists must match the module's numbering. An empty
+                // selection (-1) was refused above.
                 machtdat[4] = (byte)Convert.ToUInt32(comboBox_flowControl.SelectedIndex);
                 machtdat[5] = (byte)Convert.ToUInt32(comboBox_Parity.SelectedIndex);
                 ulReturn = WMBusSDKInterface.WMBUSAPI_SetSerialPortParam(machtdat);
@@ -787,6 +795,18 @@ namespace WirelessMBusGUI
                     flag_preamble++;
                     MessageBox.Show("Invalid Value.Post-Amble MIN: 0  MAX: 16", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
+                // The preamble is two bytes in every mode, including those validation_check
+                // does not check and a mode that could not be read.
+                try
+                {
+                    if (textBox_Preamble.Text != "")
+                        Convert.ToUInt16(textBox_Preamble.Text);
+                }
+                catch (Exception ex)
+                {
+                    flag_preamble++;
+                    MessageBox.Show("Invalid Value.[MAX: 2 Byte]", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
                 // The preamble is range-checked only against the module's current mode, read
                 // inside validation_check.
                 validation_check();
@@ -799,12 +819,18 @@ namespace WirelessMBusGUI
                 byte[] machtdat = new byte[10];
 
                 // Bytes 0 and 1 are read back from the module at send time, not taken from the
-                // window.
-                machtdat[0] = (byte)Convert.ToInt32(Device_Type_GET());
+                // window. A failed device type read stops the send.
+                string device_type = Device_Type_GET();
+                if (device_type == "")
+                {
+                    label_Status.Content = "Unable to Send WM-Bus Header";
+                    disconnect();
+                    return;
+                }
+                machtdat[0] = (byte)Convert.ToInt32(device_type);
                 machtdat[1] = (byte)WM_Bus_Mode_GET();
                 // The preamble goes out as two bytes, least significant first. For example 576 =
-                // 0x0240 gives 0x40 then 0x02. Anything above 65535 would lose its upper bits, and
-                // 65535 is the maximum validation_check allows in every mode it checks.
+                // 0x0240 gives 0x40 then 0x02. Values above 65535 were refused above.
                 UInt32 k = Convert.ToUInt32(textBox_Preamble.Text);
                 machtdat[2] = (byte)k;
                 k >>= 8;
@@ -839,8 +865,8 @@ namespace WirelessMBusGUI
             }
             else
             {
-                // Returns an empty string when the read fails. Callers that pass the result to
-                // Convert.ToInt32 get a FormatException in that case.
+                // Returns an empty string when the read fails. Callers stop their send and
+                // disconnect in that case.
                 return "";
             }
         }
@@ -1056,8 +1082,17 @@ namespace WirelessMBusGUI
                 flag++;
             }
 
-            // The range -36 to 11 becomes -360 to 110 tenths once scaled.
-            if ((Convert.ToDouble(textBox_RF_Output_Power.Text) < -36) || (Convert.ToDouble(textBox_RF_Output_Power.Text) > 11))
+            // The range -36 to 11 becomes -360 to 110 tenths once scaled. Text that is not a
+            // number, such as a lone '-', is refused the same way.
+            try
+            {
+                if ((Convert.ToDouble(textBox_RF_Output_Power.Text) < -36) || (Convert.ToDouble(textBox_RF_Output_Power.Text) > 11))
+                {
+                    MessageBox.Show("Rf Output Power Range  MIN:-36 MAX :11", "Message", MessageBoxButton.OK, MessageBoxImage.Error);
+                    flag++;
+                }
+            }
+            catch (Exception)
             {
                 MessageBox.Show("Rf Output Power Range  MIN:-36 MAX :11", "Message", MessageBoxButton.OK, MessageBoxImage.Error);
                 flag++;
@@ -1065,7 +1100,14 @@ namespace WirelessMBusGUI
             if (flag == 0)
             {
                 // Bytes 0 and 1 come from the module, as in the header send.
-                machtdat[0] = (byte)Convert.ToInt32(Device_Type_GET());
+                string device_type = Device_Type_GET();
+                if (device_type == "")
+                {
+                    label_Status.Content = "Unable to Send RF Power";
+                    disconnect();
+                    return;
+                }
+                machtdat[0] = (byte)Convert.ToInt32(device_type);
                 machtdat[1] = (byte)WM_Bus_Mode_GET();
                 // The power is sent as a signed count of tenths. The text is multiplied by 10 and
                 // rounded to the nearest integer, so binary fraction error such as 1.1 * 10 giving

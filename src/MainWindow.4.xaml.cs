@@ -64,7 +64,9 @@ namespace WirelessMBusGUI
                 {
                     try
                     {
-                        // Length is counted in hex characters, so 8 characters make 4 bytes.
+                        // Length is counted in hex characters, so 8 characters make 4 bytes. A
+                        // character that is not hex lands in the catch.
+                        foreach (char c in this.textBox_add_identification.Text) Convert.ToInt32(c.ToString(), 0x10);
                         if (this.textBox_add_identification.Text.Length > 8)
                         {
                             MessageBox.Show("Identification Number cannot be greater than 4 byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -130,6 +132,15 @@ namespace WirelessMBusGUI
                 if (this.textBox_EncryptionKey.Text.Length > 0x20)
                 {
                     MessageBox.Show("Encryption Key cannot be more than 16 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    num++;
+                }
+                try
+                {
+                    foreach (char c in this.textBox_EncryptionKey.Text) Convert.ToInt32(c.ToString(), 0x10);
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("Enter Valid Encryption Key (HEX)", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                     num++;
                 }
             }

@@ -264,8 +264,16 @@ namespace WirelessMBusGUI
             int assign_group_dec_val=0;
             if (textBox_GroupName.Text != "")
             {
-                assign_group_dec= Convert.ToString(Convert.ToInt32(textBox_GroupName.Text, 16),10);
-                assign_group_dec_val = Convert.ToInt32(assign_group_dec);
+                try
+                {
+                    assign_group_dec= Convert.ToString(Convert.ToInt32(textBox_GroupName.Text, 16),10);
+                    assign_group_dec_val = Convert.ToInt32(assign_group_dec);
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("Group ID Range HEX[0-63]", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    erro++;
+                }
             }
             if (textBox_GroupName.Text == "")
             {
@@ -430,7 +438,7 @@ namespace WirelessMBusGUI
             catch (Exception) { MessageBox.Show("Version Number cannot be greater than 1 byte long.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand); }
             if (dummy != "")
             {
-                if (Convert.ToInt32(dummy) > 255)
+                if (Convert.ToInt64(dummy) > 255)
                     MessageBox.Show("Version Number cannot be greater than 1 byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
 
@@ -525,7 +533,7 @@ namespace WirelessMBusGUI
             catch (Exception) { MessageBox.Show("Version Number cannot be greater than 1 byte long.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand); }
             if (dummy != "")
             {
-                if (Convert.ToInt32(dummy) > 255)
+                if (Convert.ToInt64(dummy) > 255)
                     MessageBox.Show("Version Number cannot be greater than 1 byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
@@ -647,13 +655,26 @@ namespace WirelessMBusGUI
                     dr.Close();
 
                     str_gen.Append("\n");
-                    using (StreamWriter outfile = new StreamWriter(exportedPath))
+                    try
                     {
-                        outfile.Write(str_gen.ToString());
+                        using (StreamWriter outfile = new StreamWriter(exportedPath))
+                        {
+                            outfile.Write(str_gen.ToString());
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // The captured rows are kept when the file can't be written.
+                        MessageBox.Show("Close the Log File and then Try Again.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        return;
                     }
                 }
-                // Here the log is cleared once Yes was chosen, even if the save dialog was
-                // cancelled.
+                else
+                {
+                    // A cancelled save keeps the captured rows.
+                    return;
+                }
+                // Here the log is cleared once the file was written.
                 SqlCeCommand cmd11 = new SqlCeCommand("delete from sniffer", conn);
                 cmd11.ExecuteNonQuery();
                 SqlCeDataAdapter adapter11 = new SqlCeDataAdapter("select * from sniffer", conn);

@@ -34,6 +34,87 @@ namespace WirelessMBusGUI
                 Connected.IsEnabled = false;
                 if (result == 0)
                 {
+                    #region enableFeatures
+                    // This block runs before the capability decode, so the role switch below
+                    // decides the meter and monitor buttons.
+                    button_devicetype_send.IsEnabled = true;
+                    button_devicetype_receive.IsEnabled = true;
+                    button_WMBusMode_Send.IsEnabled = true;
+                    button_WMBusMode_receive.IsEnabled = true;
+                    button_WMBusHeader_Send.IsEnabled = true;
+                    button_WMBusHeader_Receive.IsEnabled = true;
+                    button_Power_Send.IsEnabled = true;
+                    button_Power_Receive.IsEnabled = true;
+                    button_DeviceMode_Send.IsEnabled = true;
+                    button_DeviceMode_Receive.IsEnabled = true;
+                    button_DeviceID_Send.IsEnabled = true;
+                    button_DeviceID_Receive.IsEnabled = true;
+                    button19.IsEnabled = true;
+                    button18.IsEnabled = true;
+                    button_MeterReading_Send.IsEnabled = true;
+                    button_MeterReading_Receive.IsEnabled = true;
+                    button_ResponseDelay_Send.IsEnabled = true;
+                    button_ResponseDelay_Receive.IsEnabled = true;
+                    button_Settings_Send.IsEnabled = true;
+                    button_Settings_Receive.IsEnabled = true;
+                    button4.IsEnabled = true;
+                    button5.IsEnabled = true;
+                    Receive.IsEnabled = true;
+                    Start.IsEnabled = true;
+                    button_monitor_search.IsEnabled = true;
+                    button_Add.IsEnabled = true;
+                    button_Create.IsEnabled = true;
+                    button_meters_refresh.IsEnabled = true;
+                    button_meters_search.IsEnabled = true;
+                    button_Delete.IsEnabled = true;
+                    button_Edit.IsEnabled = true;
+                    button_AssignGroup.IsEnabled = true;
+                    buttonFrameFormat_Send.IsEnabled = true;
+                    button_WMBusMode_receive.IsEnabled = true;
+                    buttonAdvanced.IsEnabled = true;
+                    #endregion
+
+                    #region clearFeatures
+                    // This block runs before the capability decode, so the role, mode and WM-Bus
+                    // mode radio buttons are then set from the board.
+                    radioButton_Concentrator.IsChecked = false;
+                    radioButton_Meter.IsChecked = false;
+                    radioButton_Router.IsChecked = false;
+                    radioButton_sniffer.IsChecked = false;
+                    radioButton_t1.IsChecked = false;
+                    radioButton_t2.IsChecked = false;
+                    radioButton_S1.IsChecked = false;
+                    radioButton_S1_m.IsChecked = false;
+                    radioButton_S2.IsChecked = false;
+                    radioButton_R2.IsChecked = false;
+                    comboBox_ChannelSelect.IsEnabled = false;
+                    comboBox_device_type_config.IsEnabled = true;
+                    radioButton_InstallMode.IsChecked = false;
+                    radioButton_DataCommMode.IsChecked = false;
+                    comboBox_BaudRate.IsEnabled = true;
+                    comboBox_flowControl.IsEnabled = true;
+                    comboBox_Parity.IsEnabled = true;
+                    radioButton_Default_Key.IsEnabled = true;
+                    radioButton_Encryption.IsEnabled = true;
+                    radioButton_no_encryption.IsEnabled = true;
+                    dateTimePicker2DataLog.IsEnabled = true;
+                    checkBox_enable_RSSI.IsChecked = false;
+                    checkBox_Clear_Installed.IsChecked = false;
+                    checkBox_Enable_LED_Control.IsChecked = false;
+                    comboBox_GroupName.IsEnabled = true;
+                    comboBox_DeviceType.IsEnabled = true;
+                    textBox_GroupID.IsEnabled = true;
+                    textBox_EncryptionKey.IsEnabled = true;
+                    comboBox_KeyType.IsEnabled = true;
+                    // The frame format buttons are disabled and then enabled again, so both end up
+                    // enabled.
+                    buttonFrameFormat_Send.IsEnabled = false;
+                    buttonFrameFormat_Receive.IsEnabled = false;
+                    buttonFrameFormat_Send.IsEnabled = true;
+                    buttonFrameFormat_Receive.IsEnabled = true;
+               
+                    #endregion
+
                     #region Board_Type
 
                     // The byte is switched on as uppercase hex text without zero padding. For
@@ -238,87 +319,6 @@ namespace WirelessMBusGUI
                 {
                     disconnect();
                 }
-                
-                #region enableFeatures
-                // This block runs whether or not the capability read succeeded. It also re-enables
-                // the meter and monitor buttons that the role switch may have just disabled.
-                button_devicetype_send.IsEnabled = true;
-                button_devicetype_receive.IsEnabled = true;
-                button_WMBusMode_Send.IsEnabled = true;
-                button_WMBusMode_receive.IsEnabled = true;
-                button_WMBusHeader_Send.IsEnabled = true;
-                button_WMBusHeader_Receive.IsEnabled = true;
-                button_Power_Send.IsEnabled = true;
-                button_Power_Receive.IsEnabled = true;
-                button_DeviceMode_Send.IsEnabled = true;
-                button_DeviceMode_Receive.IsEnabled = true;
-                button_DeviceID_Send.IsEnabled = true;
-                button_DeviceID_Receive.IsEnabled = true;
-                button19.IsEnabled = true;
-                button18.IsEnabled = true;
-                button_MeterReading_Send.IsEnabled = true;
-                button_MeterReading_Receive.IsEnabled = true;
-                button_ResponseDelay_Send.IsEnabled = true;
-                button_ResponseDelay_Receive.IsEnabled = true;
-                button_Settings_Send.IsEnabled = true;
-                button_Settings_Receive.IsEnabled = true;
-                button4.IsEnabled = true;
-                button5.IsEnabled = true;
-                Receive.IsEnabled = true;
-                Start.IsEnabled = true;
-                button_monitor_search.IsEnabled = true;
-                button_Add.IsEnabled = true;
-                button_Create.IsEnabled = true;
-                button_meters_refresh.IsEnabled = true;
-                button_meters_search.IsEnabled = true;
-                button_Delete.IsEnabled = true;
-                button_Edit.IsEnabled = true;
-                button_AssignGroup.IsEnabled = true;
-                buttonFrameFormat_Send.IsEnabled = true;
-                button_WMBusMode_receive.IsEnabled = true;
-                buttonAdvanced.IsEnabled = true;
-                #endregion
-
-                #region clearFeatures
-                // This block runs after the capability decode, so it unchecks the role, mode and
-                // WM-Bus mode radio buttons that were just set from the board.
-                radioButton_Concentrator.IsChecked = false;
-                radioButton_Meter.IsChecked = false;
-                radioButton_Router.IsChecked = false;
-                radioButton_sniffer.IsChecked = false;
-                radioButton_t1.IsChecked = false;
-                radioButton_t2.IsChecked = false;
-                radioButton_S1.IsChecked = false;
-                radioButton_S1_m.IsChecked = false;
-                radioButton_S2.IsChecked = false;
-                radioButton_R2.IsChecked = false;
-                comboBox_ChannelSelect.IsEnabled = false;
-                comboBox_device_type_config.IsEnabled = true;
-                radioButton_InstallMode.IsChecked = false;
-                radioButton_DataCommMode.IsChecked = false;
-                comboBox_BaudRate.IsEnabled = true;
-                comboBox_flowControl.IsEnabled = true;
-                comboBox_Parity.IsEnabled = true;
-                radioButton_Default_Key.IsEnabled = true;
-                radioButton_Encryption.IsEnabled = true;
-                radioButton_no_encryption.IsEnabled = true;
-                dateTimePicker2DataLog.IsEnabled = true;
-                checkBox_enable_RSSI.IsChecked = false;
-                checkBox_Clear_Installed.IsChecked = false;
-                checkBox_Enable_LED_Control.IsChecked = false;
-                comboBox_GroupName.IsEnabled = true;
-                comboBox_DeviceType.IsEnabled = true;
-                textBox_GroupID.IsEnabled = true;
-                textBox_EncryptionKey.IsEnabled = true;
-                comboBox_KeyType.IsEnabled = true;
-                // The frame format buttons are disabled and then enabled again, so both end up
-                // enabled.
-                buttonFrameFormat_Send.IsEnabled = false;
-                buttonFrameFormat_Receive.IsEnabled = false;
-                buttonFrameFormat_Send.IsEnabled = true;
-                buttonFrameFormat_Receive.IsEnabled = true;
-               
-                #endregion
             }
             else
             {
@@ -743,16 +743,31 @@ namespace WirelessMBusGUI
             UInt32 result = 0;
             Byte[] buffer = new Byte[10];
             string value = textBoxRSSI.Text;
-            // Accepted range is -130 to 2 inclusive. Out-of-range input shows a message and
-            // nothing is sent.
-            if (Convert.ToDouble(textBoxRSSI.Text) < -130 || Convert.ToDouble(textBoxRSSI.Text) > 2)
+            // Accepted range is -130 to 2 inclusive. Out-of-range or non-numeric input shows a
+            // message and nothing is sent.
+            try
+            {
+                if (Convert.ToDouble(textBoxRSSI.Text) < -130 || Convert.ToDouble(textBoxRSSI.Text) > 2)
+                {
+                    MessageBox.Show("RSSI Range  MIN:-130 MAX :2", "Message", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    invalid += 1;
+                }
+            }
+            catch (Exception)
             {
                 MessageBox.Show("RSSI Range  MIN:-130 MAX :2", "Message", MessageBoxButton.OK, MessageBoxImage.Hand);
                 invalid += 1;
             }
             if (invalid == 0)
             {
-                buffer[0] = (Byte)Convert.ToInt32(Device_Type_GET());
+                string device_type = Device_Type_GET();
+                if (device_type == "")
+                {
+                    label_Status.Content = "Unable to Send RSSI";
+                    disconnect();
+                    return;
+                }
+                buffer[0] = (Byte)Convert.ToInt32(device_type);
                 buffer[1] = (Byte)WM_Bus_Mode_GET();
                 double dValue = Convert.ToDouble(textBoxRSSI.Text);
                 // Convert.ToInt32 rounds to the nearest integer, with halves going to the even
@@ -795,14 +810,29 @@ namespace WirelessMBusGUI
             Byte[] buffer = new Byte[10];
             string value = textBoxRSSI.Text;
             // Same -130 to 2 range check as Send_All_RSSI.
-            if (Convert.ToDouble(textBoxRSSI.Text) < -130 || Convert.ToDouble(textBoxRSSI.Text) > 2)
+            try
+            {
+                if (Convert.ToDouble(textBoxRSSI.Text) < -130 || Convert.ToDouble(textBoxRSSI.Text) > 2)
+                {
+                    MessageBox.Show("RSSI Range  MIN:-130 MAX :2", "Message", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    invalid += 1;
+                }
+            }
+            catch (Exception)
             {
                 MessageBox.Show("RSSI Range  MIN:-130 MAX :2", "Message", MessageBoxButton.OK, MessageBoxImage.Hand);
                 invalid += 1;
             }
             if (invalid == 0)
             {
-                buffer[0] = (Byte)Convert.ToInt32(Device_Type_GET());
+                string device_type = Device_Type_GET();
+                if (device_type == "")
+                {
+                    label_Status.Content = "Unable to Send RSSI";
+                    disconnect();
+                    return;
+                }
+                buffer[0] = (Byte)Convert.ToInt32(device_type);
                 buffer[1] = (Byte)WM_Bus_Mode_GET();
                 double dValue = Convert.ToDouble(textBoxRSSI.Text);
                 // Rounds to the nearest integer and encodes little-endian into bytes 2 to 5, as in

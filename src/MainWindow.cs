@@ -661,12 +661,18 @@ namespace WirelessMBusGUI
                 textBoxTimeOut.Text = MeterTimeout.ToString();
 
                 // Builds month/day/year hour:minute:second text for the invariant culture, which
-                // reads it as M/d/yyyy. Byte 17 is the month, 16 the day, 18 the year after "20",
-                // 22 the hour, 21 the minute and 20 the second; bytes 19 and 23 are not read. A
-                // month or day of 0 makes DateTime.Parse throw FormatException.
-                temp_date = bDataBuffer[17] + "/" + bDataBuffer[16] + "/20" + bDataBuffer[18] + " " + bDataBuffer[22] + ":" + bDataBuffer[21] + ":" + bDataBuffer[20];
-                DateTime temp_date_format = DateTime.Parse(temp_date, System.Globalization.CultureInfo.InvariantCulture);
-                dateTimePicker2DataLog.DateTimeSelected = temp_date_format;
+                // reads it as M/d/yyyy. Byte 17 is the month, 16 the day, 18 the year after "20"
+                // as two digits, 22 the hour, 21 the minute and 20 the second; bytes 19 and 23 are
+                // not read. A month or day of 0 is no date, and the picker is left as it was.
+                temp_date = bDataBuffer[17] + "/" + bDataBuffer[16] + "/20" + bDataBuffer[18].ToString("D2") + " " + bDataBuffer[22] + ":" + bDataBuffer[21] + ":" + bDataBuffer[20];
+                try
+                {
+                    DateTime temp_date_format = DateTime.Parse(temp_date, System.Globalization.CultureInfo.InvariantCulture);
+                    dateTimePicker2DataLog.DateTimeSelected = temp_date_format;
+                }
+                catch (Exception)
+                {
+                }
 
                 // Bytes 24..25 hold the response delay and 26..27 the preamble, each a 16-bit
                 // little-endian value. Byte 28 is the postamble.
@@ -1113,12 +1119,12 @@ namespace WirelessMBusGUI
                     {
                         outfile.Write(sb.ToString());
                     }
+                    label_Status.Content = "Data Exported to csv File";
                 }
                 catch (Exception)
                 {
                     MessageBox.Show("Close the Log File and then Try Again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-                label_Status.Content = "Data Exported to csv File";
             }
         }
 

@@ -156,6 +156,8 @@ namespace WirelessMBusGUI
                     // button_moreparam_receive_Click reads back the same offsets, so a change to
                     // the layout must be made in both places.
                     res = WMBusSDKInterface.WMBUSAPI_Set_TRX_CALIB_DATA(buffer6);   // API function to update Transceiver Communication chip which is connected to the Serial port with Calibration data obtained form the user input
+                    if (res != 0)
+                        MessageBox.Show("Unable to Send RF Compensation Parameters.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 else
                 {
@@ -270,10 +272,10 @@ namespace WirelessMBusGUI
         }
 
         /// <summary>
-        /// A leading '.' is rejected. More than four digits after the first '.' is rejected. Text
-        /// without a '.' must parse as an Int32 no greater than 50000, and 50000 itself passes. The
-        /// range limit is applied only when there is no '.'. For example, ".5", "1.23456" and
-        /// "50001" fail, while "1.2" passes.
+        /// A leading '.' is rejected. More than four digits after the first '.' is rejected, and so
+        /// is text with a '.' that is no number. Text without a '.' must parse as an Int32 no
+        /// greater than 50000, and 50000 itself passes. The range limit is applied only when there
+        /// is no '.'. For example, ".5", "1.23456", "1.2.3" and "50001" fail, while "1.2" passes.
         /// </summary>
         private void valid_freq_dev()
         {
@@ -288,6 +290,16 @@ namespace WirelessMBusGUI
                 {
                     flag_validation++;
                     MessageBox.Show("Enter Value upto 4 Decimal Places","Error",MessageBoxButton.OK,MessageBoxImage.Error);
+                }
+                // Text with a '.' that is still no number, such as a second '.', is counted
+                // without a message.
+                try
+                {
+                    Convert.ToSingle(test);
+                }
+                catch (Exception)
+                {
+                    flag_validation++;
                 }
             }
             if (index == 0)
@@ -340,6 +352,14 @@ namespace WirelessMBusGUI
                     flag_validation++;
                     MessageBox.Show("Enter Value upto 4 Decimal Places","Error",MessageBoxButton.OK, MessageBoxImage.Error);
                 }
+                try
+                {
+                    Convert.ToSingle(test);
+                }
+                catch (Exception)
+                {
+                    flag_validation++;
+                }
             }
             if (index == 0)
             {
@@ -386,6 +406,14 @@ namespace WirelessMBusGUI
                     flag_validation++;
                     MessageBox.Show("Enter Value upto 4 Decimal Places","Error",MessageBoxButton.OK,MessageBoxImage.Error);
                 }
+                try
+                {
+                    Convert.ToSingle(test);
+                }
+                catch (Exception)
+                {
+                    flag_validation++;
+                }
             }
             if (index == 0)
             {
@@ -429,6 +457,14 @@ namespace WirelessMBusGUI
                 {
                     flag_validation++;
                     MessageBox.Show("Enter Value upto 4 Decimal Places","Error",MessageBoxButton.OK,MessageBoxImage.Error);
+                }
+                try
+                {
+                    Convert.ToSingle(test);
+                }
+                catch (Exception)
+                {
+                    flag_validation++;
                 }
             }
             if (index == 0)
