@@ -1,5 +1,3 @@
-#pragma warning disable 1591
-
 using System;
 using System.Text;
 
@@ -9,23 +7,7 @@ namespace WirelessMBusGUI {
     /// <summary>
     /// Meter_Details
     /// </summary>
-    public class Meter_Details : System.Windows.Window, System.Windows.Markup.IComponentConnector {
-        
-        
-        #line 19 "..\..\Meter_Details.xaml"
-        internal Microsoft.Windows.Controls.DataGrid Meter_Details_DataGrid;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 22 "..\..\Meter_Details.xaml"
-        internal System.Windows.Controls.Button button1;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
+    public partial class Meter_Details : System.Windows.Window {
         
         /// <summary>
         /// Meter_Details
@@ -106,48 +88,5 @@ namespace WirelessMBusGUI {
                 }
             }
         }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/WirelessMBusGUI;component/meter_details.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\Meter_Details.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            // Ids follow the XAML: 1 is the grid and 2 the export button, whose Click handler is
-            // attached here.
-            switch (connectionId)
-            {
-            case 1:
-                this.Meter_Details_DataGrid = ((Microsoft.Windows.Controls.DataGrid)(target));
-                return;
-            case 2:
-                this.button1 = ((System.Windows.Controls.Button)(target));
-                
-                #line 22 "..\..\Meter_Details.xaml"
-                this.button1.Click += new System.Windows.RoutedEventHandler(this.button1_Click);
-                
-                #line default
-                #line hidden
-                return;
-            }
-            this._contentLoaded = true;
-        }
     }
 }
-
-#pragma warning restore 1591
