@@ -8,56 +8,55 @@ namespace WirelessMBusGUI
     using System.Threading;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Markup;
     using System.Windows.Threading;
 
-    public partial class MainWindow : Window, IComponentConnector
+    public partial class MainWindow : Window
     {
         /// <summary>
         /// Validates the form, packs one meter into a 64-byte record and passes it to
-        /// WMBUSAPI_AddUpdateMeter. num counts failed checks, and the record is sent only while it
-        /// stays 0.
+        /// WMBUSAPI_AddUpdateMeter. error_count counts failed checks, and the record is sent only
+        /// while it stays 0.
         /// </summary>
         private void button_Add_Click(object sender, RoutedEventArgs e)
         {
             this.disable_thread();
-            int num = 0;
+            int error_count = 0;
             // Any empty field counts as an error. The checks below still run when at least one
             // field has text, so one click can show several messages.
             if (((this.textBox_Add_MeterID.Text == "") || (this.textBox_add_identification.Text == "")) || ((this.textBox_add_version.Text == "") || (this.textBox_GroupID.Text == "")) || (this.textBox_EncryptionKey.Text == ""))
             {
                 MessageBox.Show("Enter Valid Values for Meter to Add", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                num++;
+                error_count++;
             }
             if (((this.textBox_Add_MeterID.Text != "") || (this.textBox_add_identification.Text != "")) || ((this.textBox_add_version.Text != "") || (this.textBox_GroupID.Text != "")) || (this.textBox_EncryptionKey.Text != ""))
             {
-                string str = "";
+                string mfr_id_dec = "";
                 try
                 {
                     // Converting the hex text to a decimal string and parsing it again amounts to
                     // a hex parse. Text that is not hex lands in the catch and counts as an error.
-                    str = Convert.ToString(Convert.ToInt64(this.textBox_Add_MeterID.Text, 0x10), 10);
+                    mfr_id_dec = Convert.ToString(Convert.ToInt64(this.textBox_Add_MeterID.Text, 16), 10);
                 }
                 catch (Exception)
                 {
                     MessageBox.Show("Mfr ID cannot be greater than 2 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    num++;
+                    error_count++;
                 }
-                if (str != "")
+                if (mfr_id_dec != "")
                 {
                     try
                     {
                         // The manufacturer ID must fit 2 bytes: "FFFF" passes and "10000" fails.
-                        if (Convert.ToInt64(str) > 0xffffL)
+                        if (Convert.ToInt64(mfr_id_dec) > 0xFFFF)
                         {
                             MessageBox.Show("Max Length for Mfr ID- 2 byte (Enter in HEX)", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                            num++;
+                            error_count++;
                         }
                     }
                     catch (Exception)
                     {
                         MessageBox.Show("Max Length for Mfr ID- 2 byte (Enter in HEX)", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        num++;
+                        error_count++;
                     }
                 }
                 if (this.textBox_add_identification.Text != "")
@@ -66,227 +65,227 @@ namespace WirelessMBusGUI
                     {
                         // Length is counted in hex characters, so 8 characters make 4 bytes. A
                         // character that is not hex lands in the catch.
-                        foreach (char c in this.textBox_add_identification.Text) Convert.ToInt32(c.ToString(), 0x10);
+                        foreach (char c in this.textBox_add_identification.Text) Convert.ToInt32(c.ToString(), 16);
                         if (this.textBox_add_identification.Text.Length > 8)
                         {
                             MessageBox.Show("Identification Number cannot be greater than 4 byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                            num++;
+                            error_count++;
                         }
                     }
                     catch (Exception)
                     {
                         MessageBox.Show("Identification Number cannot be greater than 4 byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        num++;
+                        error_count++;
                     }
                 }
-                string str2 = "";
+                string version_dec = "";
                 try
                 {
-                    str2 = Convert.ToString(Convert.ToInt64(this.textBox_add_version.Text, 0x10), 10);
+                    version_dec = Convert.ToString(Convert.ToInt64(this.textBox_add_version.Text, 16), 10);
                 }
                 catch (Exception)
                 {
                     MessageBox.Show("Version Number cannot be greater than 1 byte long.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    num++;
+                    error_count++;
                 }
-                if (str2 != "")
+                if (version_dec != "")
                 {
                     try
                     {
-                        if (Convert.ToInt32(str2) > 0xff)
+                        if (Convert.ToInt32(version_dec) > 0xFF)
                         {
                             MessageBox.Show("Version Number cannot be greater than 1 byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                            num++;
+                            error_count++;
                         }
                     }
                     catch (Exception)
                     {
                         MessageBox.Show("Version Number cannot be greater than 1 byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        num++;
+                        error_count++;
                     }
                 }
                 if (this.textBox_GroupID.Text != "")
                 {
-                    string str3 = "";
+                    string group_dec = "";
                     try
                     {
                         if (this.textBox_GroupID.Text != "")
                         {
-                            str3 = Convert.ToString(Convert.ToInt32(this.textBox_GroupID.Text, 0x10), 10);
-                            // The bound 0x63 applies to the hex-parsed value, so the largest
+                            group_dec = Convert.ToString(Convert.ToInt32(this.textBox_GroupID.Text, 16), 10);
+                            // The bound applies to the hex-parsed value, so the largest
                             // accepted entry is "63" (decimal 99).
-                            if ((Convert.ToInt32(str3) < 0) || (Convert.ToInt32(str3) > 0x63))
+                            if ((Convert.ToInt32(group_dec) < 0) || (Convert.ToInt32(group_dec) > 99))
                             {
                                 MessageBox.Show("Group ID Range [0-63]", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                                num++;
+                                error_count++;
                             }
                         }
                     }
                     catch (Exception)
                     {
                         MessageBox.Show("Group ID Range [0-63]", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        num++;
+                        error_count++;
                     }
                 }
                 // 32 hex characters fill the 16 key bytes at buffer[11] to buffer[26].
-                if (this.textBox_EncryptionKey.Text.Length > 0x20)
+                if (this.textBox_EncryptionKey.Text.Length > 32)
                 {
                     MessageBox.Show("Encryption Key cannot be more than 16 Byte.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    num++;
+                    error_count++;
                 }
                 try
                 {
-                    foreach (char c in this.textBox_EncryptionKey.Text) Convert.ToInt32(c.ToString(), 0x10);
+                    foreach (char c in this.textBox_EncryptionKey.Text) Convert.ToInt32(c.ToString(), 16);
                 }
                 catch (Exception)
                 {
                     MessageBox.Show("Enter Valid Encryption Key (HEX)", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    num++;
+                    error_count++;
                 }
             }
-            if (num == 0)
+            if (error_count == 0)
             {
-                uint num2 = 0;
+                uint add_result = 0;
                 // Record layout: [0] is 0, [1] group, [2] and [10] meter type, [3] version, [4–7]
                 // identification, [8–9] manufacturer ID, [11–26] key and [27] key type. All other
                 // bytes stay 0.
-                byte[] buffer = new byte[0x40];
+                byte[] buffer = new byte[64];
                 buffer[0] = 0;
-                string str4 = Convert.ToString(Convert.ToInt64(this.textBox_Add_MeterID.Text, 0x10), 10);
-                long num3 = Convert.ToInt64(str4);
+                string dec_text = Convert.ToString(Convert.ToInt64(this.textBox_Add_MeterID.Text, 16), 10);
+                long dec_value = Convert.ToInt64(dec_text);
                 // The manufacturer ID is stored low byte first: "1A2B" gives [8]=0x2B and
                 // [9]=0x1A.
-                buffer[8] = (byte) num3;
-                num3 = num3 >> 8;
-                buffer[9] = (byte) num3;
-                string str5 = "";
-                uint num4 = 0;
-                string str6 = "";
+                buffer[8] = (byte) dec_value;
+                dec_value = dec_value >> 8;
+                buffer[9] = (byte) dec_value;
+                string id_byte_text = "";
+                uint id_byte = 0;
+                string full_identification = "";
                 // The identification is stored byte-reversed: "12345678" gives [7]=0x12, [6]=0x34,
                 // [5]=0x56 and [4]=0x78.
-                str6 = this.identificaton_full(this.textBox_add_identification.Text);
-                str5 = Convert.ToString(Convert.ToInt32(str6.Substring(0, 2), 0x10), 10);
-                num4 = Convert.ToUInt32(str5);
-                buffer[7] = (byte) num4;
-                str5 = "";
-                num4 = 0;
-                str5 = Convert.ToString(Convert.ToInt32(str6.Substring(2, 2), 0x10), 10);
-                num4 = Convert.ToUInt32(str5);
-                buffer[6] = (byte) num4;
-                str5 = "";
-                num4 = 0;
-                str5 = Convert.ToString(Convert.ToInt32(str6.Substring(4, 2), 0x10), 10);
-                num4 = Convert.ToUInt32(str5);
-                buffer[5] = (byte) num4;
-                str5 = "";
-                num4 = 0;
-                str5 = Convert.ToString(Convert.ToInt32(str6.Substring(6, 2), 0x10), 10);
-                num4 = Convert.ToUInt32(str5);
-                buffer[4] = (byte) num4;
-                str4 = Convert.ToString(Convert.ToInt64(this.textBox_add_version.Text, 0x10), 10);
-                num3 = Convert.ToInt64(str4);
-                buffer[3] = (byte) num3;
+                full_identification = this.identificaton_full(this.textBox_add_identification.Text);
+                id_byte_text = Convert.ToString(Convert.ToInt32(full_identification.Substring(0, 2), 16), 10);
+                id_byte = Convert.ToUInt32(id_byte_text);
+                buffer[7] = (byte) id_byte;
+                id_byte_text = "";
+                id_byte = 0;
+                id_byte_text = Convert.ToString(Convert.ToInt32(full_identification.Substring(2, 2), 16), 10);
+                id_byte = Convert.ToUInt32(id_byte_text);
+                buffer[6] = (byte) id_byte;
+                id_byte_text = "";
+                id_byte = 0;
+                id_byte_text = Convert.ToString(Convert.ToInt32(full_identification.Substring(4, 2), 16), 10);
+                id_byte = Convert.ToUInt32(id_byte_text);
+                buffer[5] = (byte) id_byte;
+                id_byte_text = "";
+                id_byte = 0;
+                id_byte_text = Convert.ToString(Convert.ToInt32(full_identification.Substring(6, 2), 16), 10);
+                id_byte = Convert.ToUInt32(id_byte_text);
+                buffer[4] = (byte) id_byte;
+                dec_text = Convert.ToString(Convert.ToInt64(this.textBox_add_version.Text, 16), 10);
+                dec_value = Convert.ToInt64(dec_text);
+                buffer[3] = (byte) dec_value;
                 int selectedIndex = this.comboBox_DeviceType.SelectedIndex;
                 // The meter type sent is the code returned by meter_type_reverse, not the combo
                 // index itself.
-                str4 = Convert.ToString(Convert.ToInt64(this.meter_type_reverse(selectedIndex), 0x10), 10);
-                num3 = Convert.ToInt64(str4);
-                buffer[2] = (byte) num3;
-                string str7 = "";
-                str7 = Convert.ToString(Convert.ToInt64(this.textBox_GroupID.Text, 0x10), 10);
-                buffer[1] = (byte) Convert.ToInt32(str7);
+                dec_text = Convert.ToString(Convert.ToInt64(this.meter_type_reverse(selectedIndex), 16), 10);
+                dec_value = Convert.ToInt64(dec_text);
+                buffer[2] = (byte) dec_value;
+                string group_dec = "";
+                group_dec = Convert.ToString(Convert.ToInt64(this.textBox_GroupID.Text, 16), 10);
+                buffer[1] = (byte) Convert.ToInt32(group_dec);
                 selectedIndex = this.comboBox_DeviceType.SelectedIndex;
-                string str8 = "";
-                str8 = Convert.ToString(Convert.ToInt64(this.meter_type_reverse(selectedIndex), 0x10), 10);
-                buffer[10] = (byte) Convert.ToInt32(str8);
-                string str9 = "";
-                uint num5 = 0;
-                string str10 = "";
+                string type_dec = "";
+                type_dec = Convert.ToString(Convert.ToInt64(this.meter_type_reverse(selectedIndex), 16), 10);
+                buffer[10] = (byte) Convert.ToInt32(type_dec);
+                string key_byte_text = "";
+                uint key_byte = 0;
+                string full_key = "";
                 // Key bytes keep the entered order, two hex characters per byte: "0A1B…" gives
                 // [11]=0x0A and [12]=0x1B.
-                str10 = this.encryption_full(this.textBox_EncryptionKey.Text);
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(0, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[11] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(2, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[12] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(4, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[13] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(6, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[14] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(8, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[15] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(10, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x10] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(12, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x11] = (byte) num5;
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(14, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x12] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(0x10, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x13] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(0x12, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[20] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(20, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x15] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(0x16, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x16] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(0x18, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x17] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(0x1a, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x18] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(0x1c, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x19] = (byte) num5;
-                str9 = "";
-                num5 = 0;
-                str9 = Convert.ToString(Convert.ToInt32(str10.Substring(30, 2), 0x10), 10);
-                num5 = Convert.ToUInt32(str9);
-                buffer[0x1a] = (byte) num5;
-                buffer[0x1b] = (byte) this.comboBox_KeyType.SelectedIndex;
+                full_key = this.encryption_full(this.textBox_EncryptionKey.Text);
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(0, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[11] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(2, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[12] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(4, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[13] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(6, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[14] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(8, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[15] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(10, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[16] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(12, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[17] = (byte) key_byte;
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(14, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[18] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(16, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[19] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(18, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[20] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(20, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[21] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(22, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[22] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(24, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[23] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(26, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[24] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(28, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[25] = (byte) key_byte;
+                key_byte_text = "";
+                key_byte = 0;
+                key_byte_text = Convert.ToString(Convert.ToInt32(full_key.Substring(30, 2), 16), 10);
+                key_byte = Convert.ToUInt32(key_byte_text);
+                buffer[26] = (byte) key_byte;
+                buffer[27] = (byte) this.comboBox_KeyType.SelectedIndex;
                 // Zero means the module accepted the record, and the meter list is reloaded. Any
                 // other result disconnects.
-                num2 = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(buffer);
-                if (num2 == 0)
+                add_result = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(buffer);
+                if (add_result == 0)
                 {
                     this.refresh_meter();
                 }
@@ -417,19 +416,19 @@ namespace WirelessMBusGUI
                     str = encrypt_enter + "00000000000000000";
                     break;
 
-                case 0x10:
+                case 16:
                     str = encrypt_enter + "0000000000000000";
                     break;
 
-                case 0x11:
+                case 17:
                     str = encrypt_enter + "000000000000000";
                     break;
 
-                case 0x12:
+                case 18:
                     str = encrypt_enter + "00000000000000";
                     break;
 
-                case 0x13:
+                case 19:
                     str = encrypt_enter + "0000000000000";
                     break;
 
@@ -437,39 +436,39 @@ namespace WirelessMBusGUI
                     str = encrypt_enter + "000000000000";
                     break;
 
-                case 0x15:
+                case 21:
                     str = encrypt_enter + "00000000000";
                     break;
 
-                case 0x16:
+                case 22:
                     str = encrypt_enter + "0000000000";
                     break;
 
-                case 0x17:
+                case 23:
                     str = encrypt_enter + "000000000";
                     break;
 
-                case 0x18:
+                case 24:
                     str = encrypt_enter + "00000000";
                     break;
 
-                case 0x19:
+                case 25:
                     str = encrypt_enter + "0000000";
                     break;
 
-                case 0x1a:
+                case 26:
                     str = encrypt_enter + "000000";
                     break;
 
-                case 0x1b:
+                case 27:
                     str = encrypt_enter + "00000";
                     break;
 
-                case 0x1c:
+                case 28:
                     str = encrypt_enter + "0000";
                     break;
 
-                case 0x1d:
+                case 29:
                     str = encrypt_enter + "000";
                     break;
 
@@ -477,7 +476,7 @@ namespace WirelessMBusGUI
                     str = encrypt_enter + "00";
                     break;
 
-                case 0x1f:
+                case 31:
                     str = encrypt_enter + "0";
                     break;
             }
@@ -558,19 +557,19 @@ namespace WirelessMBusGUI
                     str = "F";
                     break;
 
-                case 0x10:
+                case 16:
                     str = "10";
                     break;
 
-                case 0x11:
+                case 17:
                     str = "15";
                     break;
 
-                case 0x12:
+                case 18:
                     str = "16";
                     break;
 
-                case 0x13:
+                case 19:
                     str = "17";
                     break;
 
@@ -578,7 +577,7 @@ namespace WirelessMBusGUI
                     str = "18";
                     break;
 
-                case 0x15:
+                case 21:
                     str = "19";
                     break;
             }
@@ -596,14 +595,11 @@ namespace WirelessMBusGUI
         /// </summary>
         private void sniffer_get_data()
         {
-            int num3 = 12;
-            uint num4 = 0;
-            byte[] buffer = new byte[0xc8];
-            uint num5 = 0;
-            double num6 = 0.0;
-            string str = "";
-            string str2 = "";
-            string str3 = "";
+            int header_length = 12;
+            uint poll_result = 0;
+            byte[] buffer = new byte[200];
+            string data_text = "";
+            string ci_text = "";
             while (this.IsRunning)
             {
                 // Controls may only be touched on the UI thread, so this goes through the
@@ -613,154 +609,149 @@ namespace WirelessMBusGUI
                     button_Sniffer_Export.IsEnabled = true;
                 }
                 ));
-                num4 = 0;
+                poll_result = 0;
                 // A fresh 200-byte buffer is used for each poll so no bytes from the previous
                 // frame remain.
                 buffer = new byte[200];
-                num5 = 0;
-                num6 = 0.0;
-                str = "";
-                str2 = "";
+                data_text = "";
                 // A non-zero result from polling or from reading the frame disconnects. The loop
                 // itself ends only when IsRunning is false.
-                num4 = WMBusSDKInterface.WMBUSAPI_PollForEvent(buffer);
-                if (num4 == 0)
+                poll_result = WMBusSDKInterface.WMBUSAPI_PollForEvent(buffer);
+                if (poll_result == 0)
                 {
-                    uint num7 = buffer[0];
-                    int index = buffer[1];
+                    uint event_type = buffer[0];
+                    int frame_length = buffer[1];
                     // buffer[0] is the event type and buffer[1] the frame length. A frame is read
                     // only for type 2, when the length leaves room for the header block and the 7
                     // trailing bytes (at least 19) and fits the 200-byte buffer.
-                    if (((num7 == 2) && (index >= (num3 + 7))) && (index <= buffer.Length))
+                    if (((event_type == 2) && (frame_length >= (header_length + 7))) && (frame_length <= buffer.Length))
                     {
                         // The frame is read into the same buffer, overwriting the polled event.
-                        num4 = WMBusSDKInterface.WMBUSAPI_GetWMBusFrame(buffer, index);
-                        if (num4 == 0)
+                        poll_result = WMBusSDKInterface.WMBUSAPI_GetWMBusFrame(buffer, frame_length);
+                        if (poll_result == 0)
                         {
-                            num5 = 0;
-                            str3 = "";
-                            uint num8 = buffer[0];
-                            string str5 = num8.ToString("X");
-                            uint num9 = buffer[1];
-                            string str6 = num9.ToString("X");
+                            ci_text = "";
+                            uint field_byte = buffer[0];
+                            string l_text = field_byte.ToString("X");
+                            uint c_byte = buffer[1];
+                            string c_text = c_byte.ToString("X");
                             // ToString("X") does not pad, so byte 0x05 gives "5", and concatenated
                             // fields such as M and A have no fixed width.
-                            string str7 = buffer[2].ToString("X") + buffer[3].ToString("X");
-                            string[] strArray = new string[] { buffer[4].ToString("X"), buffer[5].ToString("X"), buffer[6].ToString("X"), buffer[7].ToString("X"), buffer[8].ToString("X"), buffer[9].ToString("X") };
-                            string str8 = string.Concat(strArray);
-                            string str9 = buffer[10].ToString("X") + buffer[11].ToString("X");
+                            string m_text = buffer[2].ToString("X") + buffer[3].ToString("X");
+                            string[] address_bytes = new string[] { buffer[4].ToString("X"), buffer[5].ToString("X"), buffer[6].ToString("X"), buffer[7].ToString("X"), buffer[8].ToString("X"), buffer[9].ToString("X") };
+                            string a_text = string.Concat(address_bytes);
+                            string crc_text = buffer[10].ToString("X") + buffer[11].ToString("X");
                             // The final byte of the frame is stored as RSSI on the row that closes
                             // the frame.
-                            string str10 = buffer[index - 1].ToString("X");
-                            // The six bytes from index-7 to index-2 are joined as a date and time
-                            // in the order written here.
-                            object[] args = new object[] { buffer[index - 6], "/", buffer[index - 7], "/", buffer[index - 5], " ", buffer[index - 2], ":", buffer[index - 3], ":", buffer[index - 4] };
-                            string str11 = string.Concat(args);
+                            string rssi_text = buffer[frame_length - 1].ToString("X");
+                            // The six bytes from frame_length-7 to frame_length-2 are joined as a
+                            // date and time in the order written here.
+                            object[] time_parts = new object[] { buffer[frame_length - 6], "/", buffer[frame_length - 7], "/", buffer[frame_length - 5], " ", buffer[frame_length - 2], ":", buffer[frame_length - 3], ":", buffer[frame_length - 4] };
+                            string time_text = string.Concat(time_parts);
                             // This is the header row with L, C, M, A and CRC. CI, Data, RSSI and
-                            // TimeStamp are empty because str3 is "" at this point.
-                            SqlCeCommand command7 = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values(@L,@C,@M,@A,@CI,@Data,@CRC,@RSSI,@TimeStamp)", conn);
-                            command7.Parameters.AddWithValue("@L", str5);
-                            command7.Parameters.AddWithValue("@C", str6);
-                            command7.Parameters.AddWithValue("@M", str7);
-                            command7.Parameters.AddWithValue("@A", str8);
-                            command7.Parameters.AddWithValue("@CI", str3);
-                            command7.Parameters.AddWithValue("@Data", str3);
-                            command7.Parameters.AddWithValue("@CRC", str9);
-                            command7.Parameters.AddWithValue("@RSSI", str3);
-                            command7.Parameters.AddWithValue("@TimeStamp", str3);
-                            command7.ExecuteNonQuery();
+                            // TimeStamp are empty because ci_text is "" at this point.
+                            SqlCeCommand insert_header = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values(@L,@C,@M,@A,@CI,@Data,@CRC,@RSSI,@TimeStamp)", conn);
+                            insert_header.Parameters.AddWithValue("@L", l_text);
+                            insert_header.Parameters.AddWithValue("@C", c_text);
+                            insert_header.Parameters.AddWithValue("@M", m_text);
+                            insert_header.Parameters.AddWithValue("@A", a_text);
+                            insert_header.Parameters.AddWithValue("@CI", ci_text);
+                            insert_header.Parameters.AddWithValue("@Data", ci_text);
+                            insert_header.Parameters.AddWithValue("@CRC", crc_text);
+                            insert_header.Parameters.AddWithValue("@RSSI", ci_text);
+                            insert_header.Parameters.AddWithValue("@TimeStamp", ci_text);
+                            insert_header.ExecuteNonQuery();
                             // Counts the bytes between the 12-byte header block (L, C, M, A, CRC)
                             // and the 7 trailing bytes. These bytes are stored as rows of 18-byte
-                            // blocks. For example, index 59 gives 40.
-                            int num10 = index - (num3 + 7);
+                            // blocks. For example, frame_length 59 gives 40.
+                            int payload_length = frame_length - (header_length + 7);
                             // The block count is the quotient rounded up. For example, 40 / 18 =
                             // 2.22…, so there are 3 blocks.
-                            int num12 = (num10 + 17) / 18;
-                            int num13 = num12;
-                            for (int i = 1; i <= num13; i++)
+                            int block_count = (payload_length + 17) / 18;
+                            for (int i = 1; i <= block_count; i++)
                             {
                                 // In the single-block case, CI is byte 12 and Data runs from byte
-                                // 13 up to the block CRC at index-9 and index-8, which the 7
-                                // trailing bytes follow. For example, index 30 gives Data at 13–20
-                                // and CRC at 21–22.
-                                if ((i == 1) && (num10 <= 0x12))
+                                // 13 up to the block CRC at frame_length-9 and frame_length-8, which
+                                // the 7 trailing bytes follow. For example, frame_length 30 gives
+                                // Data at 13–20 and CRC at 21–22.
+                                if ((i == 1) && (payload_length <= 18))
                                 {
-                                    str3 = "";
-                                    str2 = "";
-                                    num8 = buffer[12];
-                                    str3 = num8.ToString("X");
-                                    int num15 = ((index - 13) - 2) - 7;
-                                    str9 = buffer[(index - 2) - 7].ToString("X") + buffer[(index - 7) - 1].ToString("X");
-                                    for (int k = 13; k <= (13 + num15) - 1; k++)
+                                    ci_text = "";
+                                    data_text = "";
+                                    field_byte = buffer[12];
+                                    ci_text = field_byte.ToString("X");
+                                    int data_length = ((frame_length - 13) - 2) - 7;
+                                    crc_text = buffer[(frame_length - 2) - 7].ToString("X") + buffer[(frame_length - 7) - 1].ToString("X");
+                                    for (int k = 13; k <= (13 + data_length) - 1; k++)
                                     {
-                                        str2 = str2 + buffer[k].ToString("X");
+                                        data_text = data_text + buffer[k].ToString("X");
                                     }
-                                    SqlCeCommand command = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values( '','' ,'' ,'' ,@CI,@Data,@CRC, @RSSI,@TimeStamp )", conn);
-                                    command.Parameters.AddWithValue("@CI", str3);
-                                    command.Parameters.AddWithValue("@Data", str2);
-                                    command.Parameters.AddWithValue("@CRC", str9);
-                                    command.Parameters.AddWithValue("@RSSI", str10);
-                                    command.Parameters.AddWithValue("@TimeStamp", str11);
-                                    command.ExecuteNonQuery();
+                                    SqlCeCommand insert_single = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values( '','' ,'' ,'' ,@CI,@Data,@CRC, @RSSI,@TimeStamp )", conn);
+                                    insert_single.Parameters.AddWithValue("@CI", ci_text);
+                                    insert_single.Parameters.AddWithValue("@Data", data_text);
+                                    insert_single.Parameters.AddWithValue("@CRC", crc_text);
+                                    insert_single.Parameters.AddWithValue("@RSSI", rssi_text);
+                                    insert_single.Parameters.AddWithValue("@TimeStamp", time_text);
+                                    insert_single.ExecuteNonQuery();
                                 }
                                 // When there are several blocks, the first one occupies bytes
                                 // 12–29: CI at 12, 15 data bytes at 13–27 and the CRC at 28–29.
-                                if ((i == 1) && (num10 > 0x12))
+                                if ((i == 1) && (payload_length > 18))
                                 {
-                                    str9 = "";
-                                    str2 = "";
-                                    num8 = buffer[12];
-                                    str3 = num8.ToString("X");
-                                    str9 = buffer[(11 + (0x12 * i)) - 1].ToString("X") + buffer[11 + (0x12 * i)].ToString("X");
-                                    string[] textArray2 = new string[] { 
-                                        buffer[((12 + (0x12 * i)) - 0x10) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 15) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 14) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 13) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 12) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 11) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 10) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 9) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 8) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 7) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 6) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 5) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 4) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 3) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 2) - 1].ToString("X")
+                                    crc_text = "";
+                                    data_text = "";
+                                    field_byte = buffer[12];
+                                    ci_text = field_byte.ToString("X");
+                                    crc_text = buffer[(11 + (18 * i)) - 1].ToString("X") + buffer[11 + (18 * i)].ToString("X");
+                                    string[] first_block_bytes = new string[] { 
+                                        buffer[((12 + (18 * i)) - 16) - 1].ToString("X"), buffer[((12 + (18 * i)) - 15) - 1].ToString("X"), buffer[((12 + (18 * i)) - 14) - 1].ToString("X"), buffer[((12 + (18 * i)) - 13) - 1].ToString("X"), buffer[((12 + (18 * i)) - 12) - 1].ToString("X"), buffer[((12 + (18 * i)) - 11) - 1].ToString("X"), buffer[((12 + (18 * i)) - 10) - 1].ToString("X"), buffer[((12 + (18 * i)) - 9) - 1].ToString("X"), buffer[((12 + (18 * i)) - 8) - 1].ToString("X"), buffer[((12 + (18 * i)) - 7) - 1].ToString("X"), buffer[((12 + (18 * i)) - 6) - 1].ToString("X"), buffer[((12 + (18 * i)) - 5) - 1].ToString("X"), buffer[((12 + (18 * i)) - 4) - 1].ToString("X"), buffer[((12 + (18 * i)) - 3) - 1].ToString("X"), buffer[((12 + (18 * i)) - 2) - 1].ToString("X")
                                      };
-                                    str2 = string.Concat(textArray2);
-                                    SqlCeCommand command2 = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values( '','' ,'' , '',@CI,@Data,@CRC,'' ,'')", conn);
-                                    command2.Parameters.AddWithValue("@CI", str3);
-                                    command2.Parameters.AddWithValue("@Data", str2);
-                                    command2.Parameters.AddWithValue("@CRC", str9);
-                                    command2.ExecuteNonQuery();
+                                    data_text = string.Concat(first_block_bytes);
+                                    SqlCeCommand insert_first = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values( '','' ,'' , '',@CI,@Data,@CRC,'' ,'')", conn);
+                                    insert_first.Parameters.AddWithValue("@CI", ci_text);
+                                    insert_first.Parameters.AddWithValue("@Data", data_text);
+                                    insert_first.Parameters.AddWithValue("@CRC", crc_text);
+                                    insert_first.ExecuteNonQuery();
                                 }
                                 // Middle block i holds 16 data bytes at 18*i-6 to 18*i+9 and its
                                 // CRC at 18*i+10 and 18*i+11. For i = 2 that is data at 30–45 and
                                 // CRC at 46–47. Only the first block's row carries CI.
-                                if (((i > 1) && (num10 > 0x12)) && (i < num13))
+                                if (((i > 1) && (payload_length > 18)) && (i < block_count))
                                 {
-                                    str9 = "";
-                                    str2 = "";
-                                    str3 = "";
-                                    str9 = buffer[(11 + (0x12 * i)) - 1].ToString("X") + buffer[11 + (0x12 * i)].ToString("X");
-                                    string[] textArray3 = new string[] { 
-                                        buffer[((12 + (0x12 * i)) - 0x11) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 0x10) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 15) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 14) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 13) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 12) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 11) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 10) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 9) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 8) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 7) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 6) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 5) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 4) - 1].ToString("X"), buffer[((12 + (0x12 * i)) - 3) - 1].ToString("X"), 
-                                        buffer[((12 + (0x12 * i)) - 2) - 1].ToString("X")
+                                    crc_text = "";
+                                    data_text = "";
+                                    ci_text = "";
+                                    crc_text = buffer[(11 + (18 * i)) - 1].ToString("X") + buffer[11 + (18 * i)].ToString("X");
+                                    string[] block_bytes = new string[] { 
+                                        buffer[((12 + (18 * i)) - 17) - 1].ToString("X"), buffer[((12 + (18 * i)) - 16) - 1].ToString("X"), buffer[((12 + (18 * i)) - 15) - 1].ToString("X"), buffer[((12 + (18 * i)) - 14) - 1].ToString("X"), buffer[((12 + (18 * i)) - 13) - 1].ToString("X"), buffer[((12 + (18 * i)) - 12) - 1].ToString("X"), buffer[((12 + (18 * i)) - 11) - 1].ToString("X"), buffer[((12 + (18 * i)) - 10) - 1].ToString("X"), buffer[((12 + (18 * i)) - 9) - 1].ToString("X"), buffer[((12 + (18 * i)) - 8) - 1].ToString("X"), buffer[((12 + (18 * i)) - 7) - 1].ToString("X"), buffer[((12 + (18 * i)) - 6) - 1].ToString("X"), buffer[((12 + (18 * i)) - 5) - 1].ToString("X"), buffer[((12 + (18 * i)) - 4) - 1].ToString("X"), buffer[((12 + (18 * i)) - 3) - 1].ToString("X"), 
+                                        buffer[((12 + (18 * i)) - 2) - 1].ToString("X")
                                      };
-                                    str2 = string.Concat(textArray3);
-                                    SqlCeCommand command3 = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values('', '', '', '' ,'',@Data,@CRC,'' ,'')", conn);
-                                    command3.Parameters.AddWithValue("@Data", str2);
-                                    command3.Parameters.AddWithValue("@CRC", str9);
-                                    command3.ExecuteNonQuery();
+                                    data_text = string.Concat(block_bytes);
+                                    SqlCeCommand insert_middle = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values('', '', '', '' ,'',@Data,@CRC,'' ,'')", conn);
+                                    insert_middle.Parameters.AddWithValue("@Data", data_text);
+                                    insert_middle.Parameters.AddWithValue("@CRC", crc_text);
+                                    insert_middle.ExecuteNonQuery();
                                 }
                                 // The last block starts right after block i-1, at 12 + 18*(i-1).
                                 // Data is built by prepending, so the text keeps buffer order.
                                 // Only this row and the single-block row carry RSSI and TimeStamp.
-                                if (((i > 1) && (i == num13)) && (num10 > 0x12))
+                                if (((i > 1) && (i == block_count)) && (payload_length > 18))
                                 {
-                                    str2 = "";
-                                    str9 = "";
-                                    str9 = buffer[(index - 2) - 7].ToString("X") + buffer[(index - 1) - 7].ToString("X");
-                                    int num16 = 10;
-                                    while ((index - num16) > (11 + (0x12 * (i - 1))))
+                                    data_text = "";
+                                    crc_text = "";
+                                    crc_text = buffer[(frame_length - 2) - 7].ToString("X") + buffer[(frame_length - 1) - 7].ToString("X");
+                                    int data_offset = 10;
+                                    while ((frame_length - data_offset) > (11 + (18 * (i - 1))))
                                     {
-                                        str2 = buffer[index - num16].ToString("X") + str2;
-                                        num16++;
+                                        data_text = buffer[frame_length - data_offset].ToString("X") + data_text;
+                                        data_offset++;
                                     }
-                                    SqlCeCommand command4 = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values('', '', '', '' ,'',@Data,@CRC,@RSSI,@TimeStamp)", conn);
-                                    command4.Parameters.AddWithValue("@Data", str2);
-                                    command4.Parameters.AddWithValue("@CRC", str9);
-                                    command4.Parameters.AddWithValue("@RSSI", str10);
-                                    command4.Parameters.AddWithValue("@TimeStamp", str11);
-                                    command4.ExecuteNonQuery();
+                                    SqlCeCommand insert_last = new SqlCeCommand("insert into sniffer(L,C,M,A,CI,Data,CRC,RSSI,TimeStamp)values('', '', '', '' ,'',@Data,@CRC,@RSSI,@TimeStamp)", conn);
+                                    insert_last.Parameters.AddWithValue("@Data", data_text);
+                                    insert_last.Parameters.AddWithValue("@CRC", crc_text);
+                                    insert_last.Parameters.AddWithValue("@RSSI", rssi_text);
+                                    insert_last.Parameters.AddWithValue("@TimeStamp", time_text);
+                                    insert_last.ExecuteNonQuery();
                                 }
                             }
                         }
