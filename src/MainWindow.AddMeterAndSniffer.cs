@@ -671,9 +671,9 @@ namespace WirelessMBusGUI
                             for (int i = 1; i <= block_count; i++)
                             {
                                 // In the single-block case, CI is byte 12 and Data runs from byte
-                                // 13 up to the block CRC at frame_length-9 and frame_length-8, which
-                                // the 7 trailing bytes follow. For example, frame_length 30 gives
-                                // Data at 13–20 and CRC at 21–22.
+                                // 13 up to the block CRC at frame_length-9 and frame_length-8,
+                                // which the 7 trailing bytes follow. For example, frame_length 30
+                                // gives Data at 13–20 and CRC at 21–22.
                                 if ((i == 1) && (payload_length <= 18))
                                 {
                                     ci_text = "";

@@ -40,145 +40,146 @@ namespace WirelessMBusGUI
             if (flag == 0)
             {
                 UInt32 ulReturn = 0;
-                byte[] machtdat = new byte[64];
+                byte[] board_data = new byte[64];
                 string data = "";
-                string k = "";
+                string padded_key = "";
                 UInt32 i = 0;
-                string key1 = "";
+                string full_key = "";
 
-                k = textBox_Key.Text;
+                padded_key = textBox_Key.Text;
                 // Left-pads with '0' to exactly 32 characters. For example "ABC" becomes 29 zeros
                 // followed by "ABC".
                 if (textBox_Key.Text.Length < 32)
                 {
                     for (int a = 1; a <= (32 - textBox_Key.Text.Length); a++)
                     {
-                        k = "0" + k;
+                        padded_key = "0" + padded_key;
                     }
                 }
 
-                // key1 is read in two-character slices up to offset 30. The returned string must
-                // therefore have at least 32 characters, each pair hex digits, as checked above.
-                data = encryption_full(k);
-                key1 = data;
+                // full_key is read in two-character slices up to offset 30. The returned string
+                // must therefore have at least 32 characters, each pair hex digits, as checked
+                // above.
+                data = encryption_full(padded_key);
+                full_key = data;
                 // Each pair is parsed as base 16, and the round trip through a decimal string
-                // keeps the same number, e.g. "1F" becomes 31. Pair n lands at machtdat[8 + n],
+                // keeps the same number, e.g. "1F" becomes 31. Pair n lands at board_data[8 + n],
                 // filling bytes 8 to 23.
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(0, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(0, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[8] = (byte)i;
+                board_data[8] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(2, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(2, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[9] = (byte)i;
+                board_data[9] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(4, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(4, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[10] = (byte)i;
+                board_data[10] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(6, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(6, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[11] = (byte)i;
+                board_data[11] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(8, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(8, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[12] = (byte)i;
+                board_data[12] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(10, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(10, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[13] = (byte)i;
+                board_data[13] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(12, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(12, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[14] = (byte)i;
+                board_data[14] = (byte)i;
 
 
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(14, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(14, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[15] = (byte)i;
+                board_data[15] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(16, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(16, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[16] = (byte)i;
+                board_data[16] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(18, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(18, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[17] = (byte)i;
+                board_data[17] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(20, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(20, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[18] = (byte)i;
+                board_data[18] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(22, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(22, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[19] = (byte)i;
+                board_data[19] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(24, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(24, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[20] = (byte)i;
+                board_data[20] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(26, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(26, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[21] = (byte)i;
+                board_data[21] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(28, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(28, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[22] = (byte)i;
+                board_data[22] = (byte)i;
 
                 data = "";
                 i = 0;
-                data = Convert.ToString(Convert.ToInt32(key1.Substring(30, 2), 16), 10);
+                data = Convert.ToString(Convert.ToInt32(full_key.Substring(30, 2), 16), 10);
                 i = System.Convert.ToUInt32(data);
-                machtdat[23] = (byte)i;
+                board_data[23] = (byte)i;
 
 
                 // Byte 24 is the encryption mode: 0 for none, 1 for the default key, 2 for the
                 // entered key. If none of the three is checked, it stays 0.
                 if (radioButton_no_encryption.IsChecked == true)
                 {
-                    machtdat[24] = 0;
+                    board_data[24] = 0;
                 }
 
                 if (radioButton_Default_Key.IsChecked == true)
                 {
-                    machtdat[24] = 1;
+                    board_data[24] = 1;
                 }
 
                 if (radioButton_Encryption.IsChecked == true)
                 {
-                    machtdat[24] = 2;
+                    board_data[24] = 2;
                 }
 
 
                 // A zero result means success. Any other value goes through disconnect().
-                ulReturn = WMBusSDKInterface.WMBUSAPI_SetEncryptKey(machtdat);
+                ulReturn = WMBusSDKInterface.WMBUSAPI_SetEncryptKey(board_data);
                 if (0 == ulReturn)
                 {
                     label_Status.Content = "Encryption Key Set with Success";
@@ -198,16 +199,16 @@ namespace WirelessMBusGUI
         {
             disable_thread();
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[64];
+            byte[] board_data = new byte[64];
             string key = "";
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_GetEncryptKey(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_GetEncryptKey(board_data);
             if (0 == ulReturn)
             {
                 // Bytes 8..23 hold the 16 key bytes, two hex digits each.
                 for (int i = 8; i < 24; i++)
                 {
-                    key += machtdat[i].ToString("X2");
+                    key += board_data[i].ToString("X2");
                 }
                 textBox_Key.Text = key;
 
@@ -215,17 +216,17 @@ namespace WirelessMBusGUI
 
                 
                 // Values other than 0, 1 and 2 leave all three radio buttons as they were.
-                if (machtdat[24] == 0)
+                if (board_data[24] == 0)
                 {
                     radioButton_no_encryption.IsChecked = true;
                 }
 
-                if (machtdat[24] == 1)
+                if (board_data[24] == 1)
                 {
                     radioButton_Default_Key.IsChecked = true;
                 }
 
-                if (machtdat[24] == 2)
+                if (board_data[24] == 2)
                 {
                     radioButton_Encryption.IsChecked = true;
                 }
@@ -254,11 +255,11 @@ namespace WirelessMBusGUI
             disable_thread();
             int flag = 0;
             uint ulReturn = 0;
-            byte[] machtdat = new byte[64];
-            UInt64 j=0;
+            byte[] board_data = new byte[64];
+            UInt64 baud_rate=0;
             try
             {
-                j = Convert.ToUInt64(comboBox_BaudRate.Text);
+                baud_rate = Convert.ToUInt64(comboBox_BaudRate.Text);
                 // Convert.ToUInt64 already throws for negative or non-numeric text, which lands in
                 // the catch with the same message. The upper limit 4294967295 is UInt32.MaxValue,
                 // the largest value the four bytes can hold.
@@ -284,19 +285,19 @@ namespace WirelessMBusGUI
             {
                 // The baud rate goes out as four bytes, least significant first. For example
                 // 115200 = 0x0001C200 gives 0x00, 0xC2, 0x01, 0x00.
-                machtdat[0] = (byte)j;
-                j >>= 8;
-                machtdat[1] = (byte)j;
-                j >>= 8;
-                machtdat[2] = (byte)j;
-                j >>= 8;
-                machtdat[3] = (byte)j;
+                board_data[0] = (byte)baud_rate;
+                baud_rate >>= 8;
+                board_data[1] = (byte)baud_rate;
+                baud_rate >>= 8;
+                board_data[2] = (byte)baud_rate;
+                baud_rate >>= 8;
+                board_data[3] = (byte)baud_rate;
                 // The selected index itself is sent as the code, so the item order in the
                 // flow-control and parity lists must match the module's numbering. An empty
                 // selection (-1) was refused above.
-                machtdat[4] = (byte)Convert.ToUInt32(comboBox_flowControl.SelectedIndex);
-                machtdat[5] = (byte)Convert.ToUInt32(comboBox_Parity.SelectedIndex);
-                ulReturn = WMBusSDKInterface.WMBUSAPI_SetSerialPortParam(machtdat);
+                board_data[4] = (byte)Convert.ToUInt32(comboBox_flowControl.SelectedIndex);
+                board_data[5] = (byte)Convert.ToUInt32(comboBox_Parity.SelectedIndex);
+                ulReturn = WMBusSDKInterface.WMBUSAPI_SetSerialPortParam(board_data);
                 if (0 == ulReturn)
                 {
                     label_Status.Content = "Serial Port Parameters Set with Success";
@@ -317,26 +318,26 @@ namespace WirelessMBusGUI
         {
             disable_thread();
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[64];
-            ulReturn = WMBusSDKInterface.WMBUSAPI_GetSerialPortParam(machtdat);
+            byte[] board_data = new byte[64];
+            ulReturn = WMBusSDKInterface.WMBUSAPI_GetSerialPortParam(board_data);
             if (0 == ulReturn)
             {
                 // Reassembles the four baud-rate bytes with byte 3 as the most significant, the
                 // reverse of the send order.
                 UInt32 BaudRate = 0;
-                BaudRate |= machtdat[3];
+                BaudRate |= board_data[3];
                 BaudRate <<= 8;
-                BaudRate |= machtdat[2];
+                BaudRate |= board_data[2];
                 BaudRate <<= 8;
-                BaudRate |= machtdat[1];
+                BaudRate |= board_data[1];
                 BaudRate <<= 8;
-                BaudRate |= machtdat[0];
+                BaudRate |= board_data[0];
 
                 comboBox_BaudRate.Text = BaudRate.ToString();
                 // The received bytes are used directly as list indices, so they must be within
                 // each list's item count.
-                comboBox_flowControl.SelectedIndex = Convert.ToInt32(machtdat[4]);
-                comboBox_Parity.SelectedIndex = Convert.ToInt32(machtdat[5]);
+                comboBox_flowControl.SelectedIndex = Convert.ToInt32(board_data[4]);
+                comboBox_Parity.SelectedIndex = Convert.ToInt32(board_data[5]);
                 label_Status.Content = "Serial Port Param Received with Success";
             }
             else
@@ -356,19 +357,19 @@ namespace WirelessMBusGUI
         {
             disable_thread();
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[5];
+            byte[] board_data = new byte[5];
 
             if (radioButton_InstallMode.IsChecked == true)
             {
-                machtdat[0] = 1;
+                board_data[0] = 1;
             }
 
             if (radioButton_DataCommMode.IsChecked == true)
             {
-                machtdat[0] = 0;
+                board_data[0] = 0;
             }
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_SetWMBusDeviceMode(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_SetWMBusDeviceMode(board_data);
             if (0 == ulReturn)
             {
                 label_Status.Content = "Device Mode Sent Successfully";
@@ -389,85 +390,85 @@ namespace WirelessMBusGUI
         {
             disable_thread();
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
+            byte[] board_data = new byte[10];
 
             if (radioButton_S1.IsChecked == true)
             {
-                machtdat[0] = 0;
+                board_data[0] = 0;
             }
 
             if (radioButton_S1_m.IsChecked == true)
             {
-                machtdat[0] = 1;
+                board_data[0] = 1;
             }
             if (radioButton_S2.IsChecked == true)
             {
-                machtdat[0] = 2;
+                board_data[0] = 2;
             }
             if (radioButton_t1.IsChecked == true)
             {
-                machtdat[0] = 3;
+                board_data[0] = 3;
             }
             if (radioButton_t2.IsChecked == true)
             {
-                machtdat[0] = 4;
+                board_data[0] = 4;
             }
             if (radioButton_R2.IsChecked == true)
             {
-                machtdat[0] = 5;
+                board_data[0] = 5;
                 // The channel code equals the list index. R2 accepts indices 0 to 9; any other
                 // index, including -1 with nothing selected, leaves byte 1 at 0.
                 switch (comboBox_ChannelSelect.SelectedIndex)
                 {
                     case 0:
                         {
-                            machtdat[1] = 0;
+                            board_data[1] = 0;
                             break;
                         }
                     case 1:
                         {
-                            machtdat[1] = 1;
+                            board_data[1] = 1;
                             break;
                         }
                     case 2:
                         {
-                            machtdat[1] = 2;
+                            board_data[1] = 2;
                             break;
                         }
                     case 3:
                         {
-                            machtdat[1] = 3;
+                            board_data[1] = 3;
                             break;
                         }
                     case 4:
                         {
-                            machtdat[1] = 4;
+                            board_data[1] = 4;
                             break;
                         }
                     case 5:
                         {
-                            machtdat[1] = 5;
+                            board_data[1] = 5;
                             break;
                         }
                     case 6:
                         {
-                            machtdat[1] = 6;
+                            board_data[1] = 6;
                             break;
                         }
 
                     case 7:
                         {
-                            machtdat[1] = 7;
+                            board_data[1] = 7;
                             break;
                         }
                     case 8:
                         {
-                            machtdat[1] = 8;
+                            board_data[1] = 8;
                             break;
                         }
                     case 9:
                         {
-                            machtdat[1] = 9;
+                            board_data[1] = 9;
                             break;
                         }
                     default:
@@ -479,38 +480,38 @@ namespace WirelessMBusGUI
             }
             if (radioButton_N1.IsChecked == true)
             {
-                machtdat[0] = 7;
+                board_data[0] = 7;
                 // N1 and N2 accept only indices 0 to 5. A higher index leaves byte 1 at 0.
                 switch (comboBox_ChannelSelect.SelectedIndex)
                 {
                     case 0:
                         {
-                            machtdat[1] = 0;
+                            board_data[1] = 0;
                             break;
                         }
                     case 1:
                         {
-                            machtdat[1] = 1;
+                            board_data[1] = 1;
                             break;
                         }
                     case 2:
                         {
-                            machtdat[1] = 2;
+                            board_data[1] = 2;
                             break;
                         }
                     case 3:
                         {
-                            machtdat[1] = 3;
+                            board_data[1] = 3;
                             break;
                         }
                     case 4:
                         {
-                            machtdat[1] = 4;
+                            board_data[1] = 4;
                             break;
                         }
                     case 5:
                         {
-                            machtdat[1] = 5;
+                            board_data[1] = 5;
                             break;
                         }
 
@@ -523,37 +524,37 @@ namespace WirelessMBusGUI
             }
             if (radioButton_N2.IsChecked == true)
             {
-                machtdat[0] = 8;
+                board_data[0] = 8;
                 switch (comboBox_ChannelSelect.SelectedIndex)
                 {
                     case 0:
                         {
-                            machtdat[1] = 0;
+                            board_data[1] = 0;
                             break;
                         }
                     case 1:
                         {
-                            machtdat[1] = 1;
+                            board_data[1] = 1;
                             break;
                         }
                     case 2:
                         {
-                            machtdat[1] = 2;
+                            board_data[1] = 2;
                             break;
                         }
                     case 3:
                         {
-                            machtdat[1] = 3;
+                            board_data[1] = 3;
                             break;
                         }
                     case 4:
                         {
-                            machtdat[1] = 4;
+                            board_data[1] = 4;
                             break;
                         }
                     case 5:
                         {
-                            machtdat[1] = 5;
+                            board_data[1] = 5;
                             break;
                         }
 
@@ -566,7 +567,7 @@ namespace WirelessMBusGUI
        
 
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_SetWMBusMode(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_SetWMBusMode(board_data);
             if (0 == ulReturn)
             {
                 label_Status.Content = "WM-Bus Mode Sent Successfully";
@@ -584,13 +585,13 @@ namespace WirelessMBusGUI
         {
 
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
+            byte[] board_data = new byte[10];
 
-            machtdat[0] = 0;
-            machtdat[0] = 1;
-            machtdat[0] = 2;
+            board_data[0] = 0;
+            board_data[0] = 1;
+            board_data[0] = 2;
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_SetSleepModeConfig(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_SetSleepModeConfig(board_data);
             if (0 == ulReturn)
             {
                 label_Status.Content = "Auto Sleep sent successfully";
@@ -613,14 +614,14 @@ namespace WirelessMBusGUI
         private void validation_check()
         {
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[64];
+            byte[] board_data = new byte[64];
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWMBusMode(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWMBusMode(board_data);
 
             if (ulReturn == 0)
             {
 
-                if (machtdat[0] == 0)
+                if (board_data[0] == 0)
                 {
                     // An empty box is not checked here. Non-numeric text throws inside the try and
                     // is counted the same way as an out-of-range value.
@@ -645,7 +646,7 @@ namespace WirelessMBusGUI
 
 
                 }
-                if (machtdat[0] == 1)
+                if (board_data[0] == 1)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -666,7 +667,7 @@ namespace WirelessMBusGUI
                         }
                     }
                 }
-                if (machtdat[0] == 2)
+                if (board_data[0] == 2)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -688,7 +689,7 @@ namespace WirelessMBusGUI
                         }
                     }
                 }
-                if (machtdat[0] == 3)
+                if (board_data[0] == 3)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -710,7 +711,7 @@ namespace WirelessMBusGUI
                         }
                     }
                 }
-                if (machtdat[0] == 4)
+                if (board_data[0] == 4)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -731,7 +732,7 @@ namespace WirelessMBusGUI
                         }
                     }
                 }
-                if (machtdat[0] == 5)
+                if (board_data[0] == 5)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -753,7 +754,7 @@ namespace WirelessMBusGUI
                     }
                 }
                 // Mode 6, and codes such as 7 and 8 with no branch, get no preamble check.
-                if (machtdat[0] == 6)
+                if (board_data[0] == 6)
                 {
                     //Nothing TO be Done
                 }
@@ -816,7 +817,7 @@ namespace WirelessMBusGUI
             if (flag_preamble == 0)
             {
                 UInt32 ulReturn = 0;
-                byte[] machtdat = new byte[10];
+                byte[] board_data = new byte[10];
 
                 // Bytes 0 and 1 are read back from the module at send time, not taken from the
                 // window. A failed device type read stops the send.
@@ -827,17 +828,17 @@ namespace WirelessMBusGUI
                     disconnect();
                     return;
                 }
-                machtdat[0] = (byte)Convert.ToInt32(device_type);
-                machtdat[1] = (byte)WM_Bus_Mode_GET();
+                board_data[0] = (byte)Convert.ToInt32(device_type);
+                board_data[1] = (byte)WM_Bus_Mode_GET();
                 // The preamble goes out as two bytes, least significant first. For example 576 =
                 // 0x0240 gives 0x40 then 0x02. Values above 65535 were refused above.
-                UInt32 k = Convert.ToUInt32(textBox_Preamble.Text);
-                machtdat[2] = (byte)k;
-                k >>= 8;
-                machtdat[3] = (byte)k;
+                UInt32 preamble_length = Convert.ToUInt32(textBox_Preamble.Text);
+                board_data[2] = (byte)preamble_length;
+                preamble_length >>= 8;
+                board_data[3] = (byte)preamble_length;
                 // The post-amble is one byte, range 0 to 16 as checked above.
-                machtdat[4] = (byte)Convert.ToInt32(textBox_PostAmble.Text);
-                ulReturn = WMBusSDKInterface.WMBUSAPI_SetPrePostAmble_Length(machtdat);
+                board_data[4] = (byte)Convert.ToInt32(textBox_PostAmble.Text);
+                ulReturn = WMBusSDKInterface.WMBUSAPI_SetPrePostAmble_Length(board_data);
                 if (0 == ulReturn)
                 {
                     label_Status.Content = "WM-Bus Header was sent successfully";
@@ -857,11 +858,11 @@ namespace WirelessMBusGUI
         private string Device_Type_GET()
         {
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
-            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWMBusDeviceType(machtdat);
+            byte[] board_data = new byte[10];
+            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWMBusDeviceType(board_data);
             if (0 == ulReturn)
             {
-                return machtdat[0].ToString();
+                return board_data[0].ToString();
             }
             else
             {
@@ -874,12 +875,12 @@ namespace WirelessMBusGUI
         private int WM_Bus_Mode_GET()
         {
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
+            byte[] board_data = new byte[10];
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWMBusMode(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWMBusMode(board_data);
             if (ulReturn == 0)
             {
-                return Convert.ToInt32(machtdat[0]);
+                return Convert.ToInt32(board_data[0]);
             }
             else
             {
@@ -892,13 +893,13 @@ namespace WirelessMBusGUI
         private int WM_Bus_Device_Mode_GET()
         {
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
+            byte[] board_data = new byte[10];
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWMBusDeviceMode(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWMBusDeviceMode(board_data);
 
             if (ulReturn == 0)
             {
-                return Convert.ToInt32(machtdat[0]);
+                return Convert.ToInt32(board_data[0]);
             }
             else
             {
@@ -1020,25 +1021,25 @@ namespace WirelessMBusGUI
         {
             disable_thread();
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
+            byte[] board_data = new byte[10];
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_GetPrePostAmble_Length(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_GetPrePostAmble_Length(board_data);
             if (ulReturn == 0)
             {
 
 
-                Device_Type_SET_GUI(machtdat[0]);
-                WM_Bus_Mode_SET_GUI(machtdat[1]);
+                Device_Type_SET_GUI(board_data[0]);
+                WM_Bus_Mode_SET_GUI(board_data[1]);
 
                 // Rebuilds the preamble from bytes 2 and 3, with byte 3 as the high byte,
                 // mirroring the send handler.
-                UInt32 k = 0;
-                k |= machtdat[3];
-                k <<= 8;
-                k |= machtdat[2];
+                UInt32 preamble_length = 0;
+                preamble_length |= board_data[3];
+                preamble_length <<= 8;
+                preamble_length |= board_data[2];
 
-                textBox_Preamble.Text = k.ToString();
-                textBox_PostAmble.Text = machtdat[4].ToString();
+                textBox_Preamble.Text = preamble_length.ToString();
+                textBox_PostAmble.Text = board_data[4].ToString();
                 label_Status.Content = "WM-Bus Header was Received Successfully";
             }
             else
@@ -1063,20 +1064,20 @@ namespace WirelessMBusGUI
                 return;
             }
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
-            double j;
-            string x = "";
-            string y = "";
-            x = textBox_RF_Output_Power.Text;
+            byte[] board_data = new byte[10];
+            double power_value;
+            string power_text = "";
+            string power_decimals = "";
+            power_text = textBox_RF_Output_Power.Text;
             int index = 0;
-            index = x.IndexOf('.');
+            index = power_text.IndexOf('.');
             // Only the digits after the first '.' are counted. More than one digit would be lost
             // when the value is scaled to whole tenths below.
             if (index != -1)
             {
-                y = x.Substring(index + 1);
+                power_decimals = power_text.Substring(index + 1);
             }
-            if (y.Length > 1)
+            if (power_decimals.Length > 1)
             {
                 MessageBox.Show("Enter value upto one Decimal Place", "Message", MessageBoxButton.OK, MessageBoxImage.Error);
                 flag++;
@@ -1107,26 +1108,26 @@ namespace WirelessMBusGUI
                     disconnect();
                     return;
                 }
-                machtdat[0] = (byte)Convert.ToInt32(device_type);
-                machtdat[1] = (byte)WM_Bus_Mode_GET();
+                board_data[0] = (byte)Convert.ToInt32(device_type);
+                board_data[1] = (byte)WM_Bus_Mode_GET();
                 // The power is sent as a signed count of tenths. The text is multiplied by 10 and
                 // rounded to the nearest integer, so binary fraction error such as 1.1 * 10 giving
                 // 11.000000000000002 still lands on 11.
-                j = Convert.ToDouble(textBox_RF_Output_Power.Text);
-                j = j * 10;
-                int i = Convert.ToInt32(j);
+                power_value = Convert.ToDouble(textBox_RF_Output_Power.Text);
+                power_value = power_value * 10;
+                int power_tenths = Convert.ToInt32(power_value);
                 // The four bytes go out least significant first, in two's complement. For example
                 // -12.5 becomes -125, sent as 0x83, 0xFF, 0xFF, 0xFF. Right shift on an int is
                 // arithmetic, so the upper bytes of a negative value stay 0xFF.
-                machtdat[2] = (byte)i;
-                i >>= 8;
-                machtdat[3] = (byte)i;
-                i >>= 8;
-                machtdat[4] = (byte)i;
-                i >>= 8;
-                machtdat[5] = (byte)i;
+                board_data[2] = (byte)power_tenths;
+                power_tenths >>= 8;
+                board_data[3] = (byte)power_tenths;
+                power_tenths >>= 8;
+                board_data[4] = (byte)power_tenths;
+                power_tenths >>= 8;
+                board_data[5] = (byte)power_tenths;
 
-                ulReturn = WMBusSDKInterface.WMBUSAPI_SetWmBusRfPower(machtdat);
+                ulReturn = WMBusSDKInterface.WMBUSAPI_SetWmBusRfPower(board_data);
                 if (0 == ulReturn)
                 {
                     label_Status.Content = "RF Power was sent Successfully";
@@ -1147,32 +1148,32 @@ namespace WirelessMBusGUI
         {
             disable_thread();
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
-            int l;
-            double m = 0;
+            byte[] board_data = new byte[10];
+            int power_tenths;
+            double power_value = 0;
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWmBusRfPower(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_GetWmBusRfPower(board_data);
             if (0 == ulReturn)
             {
-                Device_Type_SET_GUI(machtdat[0]);
-                WM_Bus_Mode_SET_GUI(machtdat[1]);
+                Device_Type_SET_GUI(board_data[0]);
+                WM_Bus_Mode_SET_GUI(board_data[1]);
 
                 // Rebuilds the signed tenths value from bytes 2 to 5, least significant first.
                 // Byte 5 ends up in the top eight bits of an int, so 0x83, 0xFF, 0xFF, 0xFF reads
                 // back as -125 and shows as -12.5.
-                l = 0;
-                l |= machtdat[5];
-                l <<= 8;
-                l |= machtdat[4];
-                l <<= 8;
-                l |= machtdat[3];
-                l <<= 8;
-                l |= machtdat[2];
+                power_tenths = 0;
+                power_tenths |= board_data[5];
+                power_tenths <<= 8;
+                power_tenths |= board_data[4];
+                power_tenths <<= 8;
+                power_tenths |= board_data[3];
+                power_tenths <<= 8;
+                power_tenths |= board_data[2];
 
-                m = l * 0.1;
+                power_value = power_tenths * 0.1;
 
 
-                textBox_RF_Output_Power.Text = m.ToString();
+                textBox_RF_Output_Power.Text = power_value.ToString();
 
                 label_Status.Content = "RF Power was Recived Successfully";
             }
@@ -1193,11 +1194,11 @@ namespace WirelessMBusGUI
             string rssi;
             string led_control;
             string clear_inst;
-            string rssi_format;
-            string end_device;
+            string frame_type_a;
+            string frame_type_b;
 
             UInt32 ulReturn = 0;
-            byte[] machtdat = new byte[10];
+            byte[] board_data = new byte[10];
 
             if (checkBox_enable_RSSI.IsChecked == true)
             {
@@ -1226,35 +1227,35 @@ namespace WirelessMBusGUI
 
             if (radioButtonTypeA.IsChecked == true)
             {
-                rssi_format = "1";
+                frame_type_a = "1";
             }
             else
             {
-                rssi_format = "0";
+                frame_type_a = "0";
             }
             if (radioButtonTypeB.IsChecked == true)
             {
-                end_device = "1";
+                frame_type_b = "1";
             }
             else
             {
-                end_device = "0";
+                frame_type_b = "0";
             }
 
-            byte j;
-            j = 0;
+            byte settings_byte;
+            settings_byte = 0;
             // The eight characters are read as a binary number, most significant bit first. Bit 7
             // comes from radioButtonTypeB, bit 6 from radioButtonTypeA, bits 5 to 3 are always
             // zero, bit 2 is LED control, bit 1 is clear installed and bit 0 is RSSI. For example,
             // TypeA with LED control and RSSI gives "01000101", which is 69 (0x45).
-            string data = end_device + rssi_format + "000" + led_control + clear_inst + rssi;
+            string data = frame_type_b + frame_type_a + "000" + led_control + clear_inst + rssi;
             // The largest string this can build is "11000111", which is 199, so the result always
             // fits in the single byte sent.
             data = Convert.ToString(Convert.ToInt32(data, 2), 10);
-            j = (byte)Convert.ToInt32(data);
-            machtdat[0] = j;
+            settings_byte = (byte)Convert.ToInt32(data);
+            board_data[0] = settings_byte;
 
-            ulReturn = WMBusSDKInterface.WMBUSAPI_SetBoardLEDRSSIConfig(machtdat);
+            ulReturn = WMBusSDKInterface.WMBUSAPI_SetBoardLEDRSSIConfig(board_data);
             if (0 == ulReturn)
             {
                 label_Status.Content = "LED RSSI Settings sent Successfully";
