@@ -321,7 +321,7 @@ namespace WirelessMBusGUI
                 track_flag = false;
                 uint result = 0;
                 byte[] group_attr = new byte[4];
-                UInt32 interimg_group = 0;
+                UInt32 group_number = 0;
                 ComboBoxItem myComboBoxItem = new ComboBoxItem();
                
                     result = WMBusSDKInterface.WMBUSAPI_GetGroupAttr(group_attr, 0);
@@ -342,24 +342,24 @@ namespace WirelessMBusGUI
                                 // number sits at offset 2 of the record. With three meters the
                                 // buffer is 186 bytes and the group bytes are read at indexes 2,
                                 // 64 and 126.
-                                interimg_group = group_data[j * 62 + 2];
+                                group_number = group_data[j * 62 + 2];
 
                                 SqlCeCommand command_check1 = new SqlCeCommand("select COUNT(Group_Name) from Group_Details where Group_Name=@group_name", conn);
                                 // Group names are stored as uppercase hex without leading zeros,
                                 // so group byte 10 is looked up and stored as "A" and 255 as "FF".
                                 // Any search of Group_Details by name has to use the same format.
-                                command_check1.Parameters.AddWithValue("@group_name", interimg_group.ToString("X"));
+                                command_check1.Parameters.AddWithValue("@group_name", group_number.ToString("X"));
                                 int group_check_count = 0;
-                                SqlCeDataReader rs_check4 = command_check1.ExecuteReader();
-                                while (rs_check4.Read())
-                                    group_check_count = Convert.ToInt32(rs_check4[0].ToString());
-                                rs_check4.Close();
+                                SqlCeDataReader count_reader = command_check1.ExecuteReader();
+                                while (count_reader.Read())
+                                    group_check_count = Convert.ToInt32(count_reader[0].ToString());
+                                count_reader.Close();
                                 // Group 0 is never inserted, and a name already in the table is
                                 // not inserted again, so repeated loads keep one row per group.
-                                if (group_check_count == 0 && interimg_group!=0)
+                                if (group_check_count == 0 && group_number!=0)
                                 {
                                     SqlCeCommand SP_insert_Group_Details = new SqlCeCommand("insert into Group_Details(Group_Name)values(@group_name)", conn);
-                                    SP_insert_Group_Details.Parameters.AddWithValue("@group_name", interimg_group.ToString("X"));
+                                    SP_insert_Group_Details.Parameters.AddWithValue("@group_name", group_number.ToString("X"));
                                     SP_insert_Group_Details.ExecuteNonQuery();
                                 }
                             }
@@ -656,8 +656,8 @@ namespace WirelessMBusGUI
                 time_string = time_get[1] + "/" + time_get[0] + "/20" + time_get[2].ToString("D2") + " " + time_get[6] + ":" + time_get[5] + ":" + time_get[4];
                 try
                 {
-                    DateTime dateTime11 = DateTime.Parse(time_string, System.Globalization.CultureInfo.InvariantCulture);
-                    dateTimePicker2DataLog.DateTimeSelected = dateTime11;
+                    DateTime board_time = DateTime.Parse(time_string, System.Globalization.CultureInfo.InvariantCulture);
+                    dateTimePicker2DataLog.DateTimeSelected = board_time;
                     label_Status.Content = "Time was Received Successfully";
                 }
                 catch (Exception)

@@ -702,7 +702,7 @@ namespace WirelessMBusGUI
         {
             UInt32 result = 0;
             Byte[] buffer = new Byte[10];
-            Int32 stackvalue = 0;
+            Int32 rssi_level = 0;
             double tempvalue = 0;
             result = WMBusSDKInterface.WMBUSAPI_GetWmBusRSSI(buffer);
             if (result == 0)
@@ -712,14 +712,14 @@ namespace WirelessMBusGUI
                 // Bytes are packed from most significant (5) down to least (2). For example, BA FF
                 // FF FF in bytes 2 to 5 becomes 0xFFFFFFBA, which is -70. The top byte lands in
                 // the sign bit, so negative values come back intact.
-                stackvalue = buffer[5];
-                stackvalue <<= 8;
-                stackvalue |= buffer[4];
-                stackvalue <<= 8;
-                stackvalue |= buffer[3];
-                stackvalue <<= 8;
-                stackvalue |= buffer[2];
-                tempvalue = stackvalue;
+                rssi_level = buffer[5];
+                rssi_level <<= 8;
+                rssi_level |= buffer[4];
+                rssi_level <<= 8;
+                rssi_level |= buffer[3];
+                rssi_level <<= 8;
+                rssi_level |= buffer[2];
+                tempvalue = rssi_level;
                 textBoxRSSI.Text = tempvalue.ToString(); label_Status.Content = "Data was Received Successfully";
             }
             else
@@ -773,17 +773,17 @@ namespace WirelessMBusGUI
                 // Convert.ToInt32 rounds to the nearest integer, with halves going to the even
                 // one. For example, -70.5 becomes -70 and 1.5 becomes 2, so fractional input is
                 // not sent as typed.
-                Int32 stackvalue = Convert.ToInt32(dValue);
+                Int32 rssi_level = Convert.ToInt32(dValue);
                 // The value is written little-endian into bytes 2 to 5. For example, -70 is
                 // 0xFFFFFFBA, so the bytes are BA FF FF FF. The device role and WM-Bus mode from
                 // the GUI go in bytes 0 and 1 of the same frame.
-                buffer[2] = (Byte)(stackvalue);
-                stackvalue >>= 8;
-                buffer[3] = (Byte)(stackvalue);
-                stackvalue >>= 8;
-                buffer[4] = (Byte)(stackvalue);
-                stackvalue >>= 8;
-                buffer[5] = (Byte)(stackvalue);
+                buffer[2] = (Byte)(rssi_level);
+                rssi_level >>= 8;
+                buffer[3] = (Byte)(rssi_level);
+                rssi_level >>= 8;
+                buffer[4] = (Byte)(rssi_level);
+                rssi_level >>= 8;
+                buffer[5] = (Byte)(rssi_level);
                 result = WMBusSDKInterface.WMBUSAPI_SetWmBusRSSI(buffer);
                 if (result == 0)
                 {
@@ -837,14 +837,14 @@ namespace WirelessMBusGUI
                 double dValue = Convert.ToDouble(textBoxRSSI.Text);
                 // Rounds to the nearest integer and encodes little-endian into bytes 2 to 5, as in
                 // Send_All_RSSI.
-                Int32 stackvalue = Convert.ToInt32(dValue);
-                buffer[2] = (Byte)(stackvalue);
-                stackvalue >>= 8;
-                buffer[3] = (Byte)(stackvalue);
-                stackvalue >>= 8;
-                buffer[4] = (Byte)(stackvalue);
-                stackvalue >>= 8;
-                buffer[5] = (Byte)(stackvalue);
+                Int32 rssi_level = Convert.ToInt32(dValue);
+                buffer[2] = (Byte)(rssi_level);
+                rssi_level >>= 8;
+                buffer[3] = (Byte)(rssi_level);
+                rssi_level >>= 8;
+                buffer[4] = (Byte)(rssi_level);
+                rssi_level >>= 8;
+                buffer[5] = (Byte)(rssi_level);
                 result = WMBusSDKInterface.WMBUSAPI_SetWmBusRSSI(buffer);
                 if (result == 0)
                 {
@@ -863,7 +863,7 @@ namespace WirelessMBusGUI
             disable_thread();
             UInt32 result = 0;
             Byte[] buffer = new Byte[10];
-            Int32 stackvalue = 0;
+            Int32 rssi_level = 0;
             double tempvalue = 0;
             result = WMBusSDKInterface.WMBUSAPI_GetWmBusRSSI(buffer);
             if (result == 0)
@@ -874,14 +874,14 @@ namespace WirelessMBusGUI
                 WM_Bus_Mode_SET_GUI(buffer[1]);
                 // Reassembles bytes 5 down to 2 into a signed 32-bit value. A top byte of 0xFF
                 // yields a negative number, for example BA FF FF FF gives -70.
-                stackvalue = buffer[5];
-                stackvalue <<= 8;
-                stackvalue |= buffer[4];
-                stackvalue <<= 8;
-                stackvalue |= buffer[3];
-                stackvalue <<= 8;
-                stackvalue |= buffer[2];
-                tempvalue = stackvalue;
+                rssi_level = buffer[5];
+                rssi_level <<= 8;
+                rssi_level |= buffer[4];
+                rssi_level <<= 8;
+                rssi_level |= buffer[3];
+                rssi_level <<= 8;
+                rssi_level |= buffer[2];
+                tempvalue = rssi_level;
                 textBoxRSSI.Text = tempvalue.ToString(); label_Status.Content = "RF Power was Received Successfully";
             }
             else

@@ -33,15 +33,15 @@ namespace WirelessMBusGUI
                     button_export.IsEnabled = true;
                     uint ret = 0;
                     byte[] monitor_info = new byte[4];
-                    ulong id1 = 0;
-                    uint type1 = 0;
+                    ulong meter_id_value = 0;
+                    uint group_number = 0;
                     uint meter_type_code = 0;
                     uint time_stamp1 = 0;
-                    uint status1 = 0;
-                    int value1 = 0;
+                    uint status_byte = 0;
+                    int rssi_tenths = 0;
                     string cmd_reading = "";
                     string cmd_type = "";
-                    string cmd_timestamp = "";
+                    string cmd_status = "";
                     string cmd_Rssi = "";
                     // Fills monitor_info, and only byte 1 is used, as the number of records ready.
                     // Any nonzero return is treated as a lost module and leads to disconnect().
@@ -59,29 +59,29 @@ namespace WirelessMBusGUI
                             {
                                 cmd_reading = "";
                                 // Byte 2 is the group ID, stored in hex text.
-                                type1 = rx_data[i * 62 + 2];
-                                id1 = 0x00;
+                                group_number = rx_data[i * 62 + 2];
+                                meter_id_value = 0x00;
                                 // Bytes 3 to 10 of the record form an 8-byte meter ID, least
                                 // significant byte first, so byte 10 ends up highest. For example,
                                 // bytes 3..6 = 78 56 34 12 with the rest zero give 0x12345678,
                                 // stored as "12345678". ToString("X") drops leading zeros, so ID
                                 // strings vary in width.
-                                id1 |= rx_data[i * 62 + 10];
-                                id1 <<= 8;
-                                id1 |= rx_data[i * 62 + 9];
-                                id1 <<= 8;
-                                id1 |= rx_data[i * 62 + 8];
-                                id1 <<= 8;
-                                id1 |= rx_data[i * 62 + 7];
-                                id1 <<= 8;
-                                id1 |= rx_data[i * 62 + 6];
-                                id1 <<= 8;
-                                id1 |= rx_data[i * 62 + 5];
-                                id1 <<= 8;
-                                id1 |= rx_data[i * 62 + 4];
-                                id1 <<= 8;
-                                id1 |= rx_data[i * 62 + 3];
-                                string id2 = id1.ToString("X");
+                                meter_id_value |= rx_data[i * 62 + 10];
+                                meter_id_value <<= 8;
+                                meter_id_value |= rx_data[i * 62 + 9];
+                                meter_id_value <<= 8;
+                                meter_id_value |= rx_data[i * 62 + 8];
+                                meter_id_value <<= 8;
+                                meter_id_value |= rx_data[i * 62 + 7];
+                                meter_id_value <<= 8;
+                                meter_id_value |= rx_data[i * 62 + 6];
+                                meter_id_value <<= 8;
+                                meter_id_value |= rx_data[i * 62 + 5];
+                                meter_id_value <<= 8;
+                                meter_id_value |= rx_data[i * 62 + 4];
+                                meter_id_value <<= 8;
+                                meter_id_value |= rx_data[i * 62 + 3];
+                                string meter_id_text = meter_id_value.ToString("X");
                                 // Byte 11 is the meter type code and is passed on as hex text.
                                 meter_type_code = rx_data[i * 62 + 11];
                                 cmd_type = meter_type1(meter_type_code.ToString("X"));
@@ -90,56 +90,56 @@ namespace WirelessMBusGUI
                                 // The date is built from bytes 13, 12 and 14 in that order,
                                 // without zero padding. For example, byte12 = 5, byte13 = 3 and
                                 // byte14 = 24 give "3/5/24".
-                                string dd1 = rx_data[i * 62 + 13] + "/" + rx_data[i * 62 + 12] + "/" + rx_data[i * 62 + 14];
+                                string date_text = rx_data[i * 62 + 13] + "/" + rx_data[i * 62 + 12] + "/" + rx_data[i * 62 + 14];
                                 time_stamp1 = 0x00;
                                 time_stamp1 |= rx_data[i * 62 + 17];
                                 time_stamp1 <<= 8;
                                 time_stamp1 |= rx_data[i * 62 + 16];
                                 time_stamp1 <<= 8;
                                 time_stamp1 |= rx_data[i * 62 + 15];
-                                string hh1 = "";
-                                string mm1 = "";
-                                string ss1 = "";
+                                string hour_text = "";
+                                string minute_text = "";
+                                string second_text = "";
                                 // Bytes 17, 16 and 15 become hh, mm and ss, each padded to two
                                 // digits. For example, 9, 5 and 30 give "09:05:30". This string is
                                 // part of the duplicate check on Meter_Details, so changing its
                                 // format would stop new rows matching older ones.
-                                hh1 = rx_data[i * 62 + 17].ToString();
-                                mm1 = rx_data[i * 62 + 16].ToString();
-                                ss1 = rx_data[i * 62 + 15].ToString();
+                                hour_text = rx_data[i * 62 + 17].ToString();
+                                minute_text = rx_data[i * 62 + 16].ToString();
+                                second_text = rx_data[i * 62 + 15].ToString();
                                 if (rx_data[i * 62 + 17] < 10)
                                 {
-                                    hh1 = '0' + hh1;
+                                    hour_text = '0' + hour_text;
                                 }
                                 if (rx_data[i * 62 + 16] < 10)
                                 {
-                                    mm1 = '0' + mm1;
+                                    minute_text = '0' + minute_text;
                                 }
                                 if (rx_data[i * 62 + 15] < 10)
                                 {
-                                    ss1 = '0' + ss1;
+                                    second_text = '0' + second_text;
                                 }
-                                string tt1 = hh1 + ":" + mm1 + ":" + ss1;
-                                string TimeStamp1 = dd1 + " " + tt1;
+                                string time_of_day = hour_text + ":" + minute_text + ":" + second_text;
+                                string time_stamp = date_text + " " + time_of_day;
                                 // The reading is ASCII text in bytes 18 to 56, at most 39
                                 // characters, ending early at the first zero byte.
                                 for (int j = i * 62 + 18; rx_data[j] != 0x00 && j <= (i * 62 + 56); j++)
                                 {
                                     cmd_reading += (char)rx_data[j];
                                 }
-                                value1 = 0x00;
+                                rssi_tenths = 0x00;
                                 // Bytes 57 to 60 form a 32-bit signed value, least significant
-                                // byte first, holding RSSI in tenths. Because value1 is an int, a
-                                // top byte of 0xFF gives a negative number: FFFFFD2B is -725,
-                                // which becomes -72.5.
-                                value1 |= rx_data[i * 62 + 60];
-                                value1 <<= 8;
-                                value1 |= rx_data[i * 62 + 59];
-                                value1 <<= 8;
-                                value1 |= rx_data[i * 62 + 58];
-                                value1 <<= 8;
-                                value1 |= rx_data[i * 62 + 57];
-                                double rssi = Convert.ToDouble(value1) / 10.0;
+                                // byte first, holding RSSI in tenths. Because rssi_tenths is an
+                                // int, a top byte of 0xFF gives a negative number: FFFFFD2B is
+                                // -725, which becomes -72.5.
+                                rssi_tenths |= rx_data[i * 62 + 60];
+                                rssi_tenths <<= 8;
+                                rssi_tenths |= rx_data[i * 62 + 59];
+                                rssi_tenths <<= 8;
+                                rssi_tenths |= rx_data[i * 62 + 58];
+                                rssi_tenths <<= 8;
+                                rssi_tenths |= rx_data[i * 62 + 57];
+                                double rssi = Convert.ToDouble(rssi_tenths) / 10.0;
                                 // A whole value such as -72 gets ".0" appended, so the RSSI column
                                 // shows one decimal place, with a '.' in any culture.
                                 if(Convert.ToString(rssi, System.Globalization.CultureInfo.InvariantCulture).Contains('.'))
@@ -151,14 +151,14 @@ namespace WirelessMBusGUI
                                     cmd_Rssi = Convert.ToString(rssi, System.Globalization.CultureInfo.InvariantCulture) + ".0";
                                 }
                                 // Byte 61 is the status code. Its text goes into the Status column
-                                // through cmd_timestamp.
-                                status1 = rx_data[i * 62 + 61];
-                                cmd_timestamp = status_code(Convert.ToInt32(status1));
+                                // through cmd_status.
+                                status_byte = rx_data[i * 62 + 61];
+                                cmd_status = status_code(Convert.ToInt32(status_byte));
                                 // tab1 keeps one row per MeterID holding the latest reading. A
                                 // count of 0 inserts and a count of 1 updates. Any other count
                                 // leaves the row untouched.
                                 SqlCeCommand existquery = new SqlCeCommand("select COUNT(MeterID) from tab1 where MeterID=@MeterID", conn);
-                                existquery.Parameters.AddWithValue("@MeterID", id2);
+                                existquery.Parameters.AddWithValue("@MeterID", meter_id_text);
                                 int res = 0;
                                 SqlCeDataReader exist_reader = existquery.ExecuteReader();
                                 while (exist_reader.Read())
@@ -173,12 +173,12 @@ namespace WirelessMBusGUI
                                     try
                                     {
                                         SqlCeCommand command1 = new SqlCeCommand("insert into tab1(MeterID,GroupID,LastReading,MeterType,TimeStamp,Status,RSSI)" + "values(@MeterID,@GroupID,@LastReading,@MeterType,@TimeStamp,@Status,@RSSI)", conn);
-                                        command1.Parameters.AddWithValue("@MeterID", id2);
-                                        command1.Parameters.AddWithValue("@GroupID", type1.ToString("X"));
+                                        command1.Parameters.AddWithValue("@MeterID", meter_id_text);
+                                        command1.Parameters.AddWithValue("@GroupID", group_number.ToString("X"));
                                         command1.Parameters.AddWithValue("@LastReading", cmd_reading);
                                         command1.Parameters.AddWithValue("@MeterType", cmd_type);
-                                        command1.Parameters.AddWithValue("@TimeStamp", TimeStamp1);
-                                        command1.Parameters.AddWithValue("@Status", cmd_timestamp);
+                                        command1.Parameters.AddWithValue("@TimeStamp", time_stamp);
+                                        command1.Parameters.AddWithValue("@Status", cmd_status);
                                         command1.Parameters.AddWithValue("@RSSI", cmd_Rssi);
                                         command1.ExecuteNonQuery();
                                     }
@@ -190,50 +190,50 @@ namespace WirelessMBusGUI
                                 if (res == 1)
                                 {
                                     SqlCeCommand resquery = new SqlCeCommand("update tab1 SET GroupID=@GroupID,MeterType=@MeterType,TimeStamp=@TimeStamp,LastReading=@LastReading,Status=@Status,RSSI=@RSSI where MeterID=@MeterID", conn);
-                                    resquery.Parameters.AddWithValue("@GroupID", type1.ToString("X"));
+                                    resquery.Parameters.AddWithValue("@GroupID", group_number.ToString("X"));
                                     resquery.Parameters.AddWithValue("@MeterType", cmd_type);
-                                    resquery.Parameters.AddWithValue("@TimeStamp", TimeStamp1);
+                                    resquery.Parameters.AddWithValue("@TimeStamp", time_stamp);
                                     resquery.Parameters.AddWithValue("@LastReading", cmd_reading);
-                                    resquery.Parameters.AddWithValue("@Status", cmd_timestamp);
+                                    resquery.Parameters.AddWithValue("@Status", cmd_status);
                                     resquery.Parameters.AddWithValue("@RSSI", cmd_Rssi);
-                                    resquery.Parameters.AddWithValue("@MeterID", id2);
+                                    resquery.Parameters.AddWithValue("@MeterID", meter_id_text);
                                     resquery.ExecuteNonQuery();
                                 }
-                                SqlCeCommand some1 = new SqlCeCommand("select MeterID from tab1", conn);
-                                SqlCeDataReader some_reader = some1.ExecuteReader();
-                                while (some_reader.Read())
+                                SqlCeCommand select_ids = new SqlCeCommand("select MeterID from tab1", conn);
+                                SqlCeDataReader ids_reader = select_ids.ExecuteReader();
+                                while (ids_reader.Read())
                                 {
-                                    if (some_reader[0].ToString() == id2)
+                                    if (ids_reader[0].ToString() == meter_id_text)
                                     {
-                                        SqlCeCommand resprot = new SqlCeCommand("update tab1 SET Status='Online' where MeterID=@MeterID", conn);
-                                        resprot.Parameters.AddWithValue("@MeterID", id2);
-                                        resprot.ExecuteNonQuery();
+                                        SqlCeCommand set_online = new SqlCeCommand("update tab1 SET Status='Online' where MeterID=@MeterID", conn);
+                                        set_online.Parameters.AddWithValue("@MeterID", meter_id_text);
+                                        set_online.ExecuteNonQuery();
                                     }
                                 }
-                                some_reader.Close();
+                                ids_reader.Close();
                                 // Meter_Details is the history table. A row is added only for a
                                 // new (MeterID, TimeStamp) pair, so polling the same reading again
                                 // does not duplicate it.
-                                string que = "select COUNT(MeterID) from Meter_Details where MeterID=@MeterID and TimeStamp=@TimeStamp";
-                                SqlCeCommand que1 = new SqlCeCommand(que, conn);
-                                que1.Parameters.AddWithValue("@MeterID", id2);
-                                que1.Parameters.AddWithValue("@TimeStamp", TimeStamp1);
-                                int selRes1 = 0;
-                                SqlCeDataReader reader1 = que1.ExecuteReader();
-                                while (reader1.Read())
+                                string history_query = "select COUNT(MeterID) from Meter_Details where MeterID=@MeterID and TimeStamp=@TimeStamp";
+                                SqlCeCommand history_count = new SqlCeCommand(history_query, conn);
+                                history_count.Parameters.AddWithValue("@MeterID", meter_id_text);
+                                history_count.Parameters.AddWithValue("@TimeStamp", time_stamp);
+                                int history_rows = 0;
+                                SqlCeDataReader history_reader = history_count.ExecuteReader();
+                                while (history_reader.Read())
                                 {
-                                    selRes1 = Convert.ToInt32(reader1[0].ToString());
+                                    history_rows = Convert.ToInt32(history_reader[0].ToString());
                                 }
-                                reader1.Close();
-                                if (selRes1 == 0)
+                                history_reader.Close();
+                                if (history_rows == 0)
                                 {
                                     SqlCeCommand Insertdata = new SqlCeCommand("insert into Meter_Details(MeterID,MeterType,Reading,GroupID,TimeStamp,Status,RSSI)" + "values(@MeterID,@MeterType,@Reading,@GroupID,@TimeStamp,@Status,@RSSI)", conn);
-                                    Insertdata.Parameters.AddWithValue("@MeterID", id2);
+                                    Insertdata.Parameters.AddWithValue("@MeterID", meter_id_text);
                                     Insertdata.Parameters.AddWithValue("@MeterType", cmd_type);
                                     Insertdata.Parameters.AddWithValue("@Reading", cmd_reading);
-                                    Insertdata.Parameters.AddWithValue("@GroupID", type1.ToString("X"));
-                                    Insertdata.Parameters.AddWithValue("@TimeStamp", TimeStamp1);
-                                    Insertdata.Parameters.AddWithValue("@Status", cmd_timestamp);
+                                    Insertdata.Parameters.AddWithValue("@GroupID", group_number.ToString("X"));
+                                    Insertdata.Parameters.AddWithValue("@TimeStamp", time_stamp);
+                                    Insertdata.Parameters.AddWithValue("@Status", cmd_status);
                                     Insertdata.Parameters.AddWithValue("@RSSI", cmd_Rssi);
                                     Insertdata.ExecuteNonQuery();
                                 }
@@ -563,16 +563,16 @@ namespace WirelessMBusGUI
         private void RF_Power_Validation()
         {
             string send_rf_value = "";
-            string strfromat = "";
+            string decimal_text = "";
             send_rf_value = textBox_RF_Output_Power.Text;
-            int ss = 0;
+            int dot_index = 0;
             // At most one digit may follow the '.', so "-12.5" passes and "-12.55" fails.
-            ss = send_rf_value.IndexOf('.');
-            if (ss != -1)
+            dot_index = send_rf_value.IndexOf('.');
+            if (dot_index != -1)
             {
-                strfromat = send_rf_value.Substring(ss+1);
+                decimal_text = send_rf_value.Substring(dot_index+1);
             }
-            if (strfromat.Length > 1)
+            if (decimal_text.Length > 1)
             {
                 MessageBox.Show("Enter RF_Power value upto one Decimal Place", "Message", MessageBoxButton.OK, MessageBoxImage.Error);
                 flag_send_all++;

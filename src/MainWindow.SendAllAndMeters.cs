@@ -20,9 +20,9 @@ namespace WirelessMBusGUI
         /// </summary>
         private void Start_Click(object sender, RoutedEventArgs e)
         {
-                uint reta = 0;
+                uint config_result = 0;
                 byte[] parameters = new byte[200];
-                double num1;
+                double rf_power;
                 DateTime currentDate;
                 string deviceString = "";
 
@@ -34,7 +34,7 @@ namespace WirelessMBusGUI
                 if (flag_send_all == 0)
                 {
 
-                    if (reta == 0)
+                    if (config_result == 0)
                     {
                         // Byte 0 is the board role: 0x01 meter, 0x02 concentrator, 0x03 router,
                         // 0x04 sniffer. Each role also sets which meter and sniffer buttons the
@@ -272,7 +272,7 @@ namespace WirelessMBusGUI
                             }
                         }
                         string rf = "";
-                        string rffind = "";
+                        string rf_decimals = "";
                         rf = textBox_RF_Output_Power.Text;
                         int rfindex = 0;
                         // The RF power may have at most one digit after the '.'. For "12.55" the
@@ -281,9 +281,9 @@ namespace WirelessMBusGUI
                         rfindex = rf.IndexOf('.');
                         if (rfindex != -1)
                         {
-                            rffind = rf.Substring(rfindex + 1, rf.Length - (rfindex + 1));
+                            rf_decimals = rf.Substring(rfindex + 1, rf.Length - (rfindex + 1));
                         }
-                        if (rffind.Length > 1)
+                        if (rf_decimals.Length > 1)
                         {
                             MessageBox.Show("Enter value upto one Decimal Place", "Message", MessageBoxButton.OK, MessageBoxImage.Hand);
                         }
@@ -296,21 +296,21 @@ namespace WirelessMBusGUI
 
                                 // RF_Power_Validation has already refused text that is not a
                                 // number.
-                                num1 = Convert.ToDouble(textBox_RF_Output_Power.Text);
+                                rf_power = Convert.ToDouble(textBox_RF_Output_Power.Text);
 
                             }
                             else
                             {
-                                num1 = 0;
+                                rf_power = 0;
                             }
                             // Power is sent in tenths as a 32-bit little-endian value. Example:
                             // "12.5" becomes 125, sent as bytes 4-7 = 0x7D,0x00,0x00,0x00. A
                             // negative value keeps its two's-complement bytes, so -5 becomes -50,
                             // sent as 0xCE,0xFF,0xFF,0xFF.
-                            num1 = (num1) * 10;
+                            rf_power = (rf_power) * 10;
                             try
                             {
-                                rfpower = Convert.ToInt32(num1);
+                                rfpower = Convert.ToInt32(rf_power);
                             }
                             catch (Exception)
                             {
@@ -453,7 +453,7 @@ namespace WirelessMBusGUI
                         parameters[29] = (byte)deviceidnew;
                         string id;
 
-                        UInt32 me_id = 0;
+                        UInt32 identification_byte = 0;
                         string data = "";
 
                         // Bytes 31-34 take the first four hex pairs of identificaton_full's
@@ -463,26 +463,26 @@ namespace WirelessMBusGUI
                         data = id;
 
                         id = Convert.ToString(Convert.ToInt32(data.Substring(0, 2), 16), 10);
-                        me_id = Convert.ToUInt32(id);
-                        parameters[31] = (byte)me_id;
+                        identification_byte = Convert.ToUInt32(id);
+                        parameters[31] = (byte)identification_byte;
                         id = "";
-                        me_id = 0;
+                        identification_byte = 0;
 
                         id = Convert.ToString(Convert.ToInt32(data.Substring(2, 2), 16), 10);
-                        me_id = Convert.ToUInt32(id);
-                        parameters[32] = (byte)me_id;
+                        identification_byte = Convert.ToUInt32(id);
+                        parameters[32] = (byte)identification_byte;
                         id = "";
-                        me_id = 0;
+                        identification_byte = 0;
 
                         id = Convert.ToString(Convert.ToInt32(data.Substring(4, 2), 16), 10);
-                        me_id = Convert.ToUInt32(id);
-                        parameters[33] = (byte)me_id;
+                        identification_byte = Convert.ToUInt32(id);
+                        parameters[33] = (byte)identification_byte;
                         id = "";
-                        me_id = 0;
+                        identification_byte = 0;
 
                         id = Convert.ToString(Convert.ToInt32(data.Substring(6, 2), 16), 10);
-                        me_id = Convert.ToUInt32(id);
-                        parameters[34] = (byte)me_id;
+                        identification_byte = Convert.ToUInt32(id);
+                        parameters[34] = (byte)identification_byte;
 
                         try
                         {
@@ -516,8 +516,8 @@ namespace WirelessMBusGUI
                         UInt32 keys = 0;
 
                         string datakey = "";
-                        string keys12;
-                        keys12 = textBox_Key.Text;
+                        string padded_key;
+                        padded_key = textBox_Key.Text;
                         // The key is left-padded with '0' to 32 hex characters, which is 16 bytes.
                         // Example: "ABC" becomes 29 zeros followed by "ABC". Text longer than 32
                         // characters is not trimmed.
@@ -525,14 +525,14 @@ namespace WirelessMBusGUI
                         {
                             for (int i = 1; i <= (32 - textBox_Key.Text.Length); i++)
                             {
-                                keys12 = "0" + keys12;
+                                padded_key = "0" + padded_key;
                             }
                         }
 
                         // Bytes 37-52 take the sixteen hex pairs of encryption_full's result, in
                         // string order. That result must hold at least 32 characters.
                         // encryption_validation has already refused a key that is not hex.
-                        key = encryption_full(keys12);
+                        key = encryption_full(padded_key);
                         datakey = key;
 
                         key = Convert.ToString(Convert.ToInt32(datakey.Substring(0, 2), 16), 10);
@@ -671,12 +671,12 @@ namespace WirelessMBusGUI
 
                         string rssi;
                         string Cleardevices;
-                        string meterbarcode;
+                        string led_control;
                         string frametype1;
                         string frametype2;
 
                         byte boardconfig = 0x00;
-                        string data2 = "";
+                        string config_bits = "";
                         if (checkBox_enable_RSSI.IsChecked == true)
                         {
                             rssi = "1";
@@ -695,11 +695,11 @@ namespace WirelessMBusGUI
                         }
                         if (checkBox_Enable_LED_Control.IsChecked == true)
                         {
-                            meterbarcode = "1";
+                            led_control = "1";
                         }
                         else
                         {
-                            meterbarcode = "0";
+                            led_control = "0";
                         }
                         if (radioButtonTypeA.IsChecked == true)
                         {
@@ -724,16 +724,16 @@ namespace WirelessMBusGUI
                         // first. Bit 7 is type B frames, bit 6 type A frames, bits 5-3 are 0, bit
                         // 2 LED control, bit 1 clear installed devices and bit 0 RSSI. Example:
                         // type A with RSSI gives "01000001" = 0x41.
-                        data2 = frametype2 + frametype1 + "000" + meterbarcode + Cleardevices + rssi;
+                        config_bits = frametype2 + frametype1 + "000" + led_control + Cleardevices + rssi;
 
-                        data2 = Convert.ToString(Convert.ToInt32(data2, 2), 10);
-                        boardconfig = (byte)Convert.ToInt32(data2);
+                        config_bits = Convert.ToString(Convert.ToInt32(config_bits, 2), 10);
+                        boardconfig = (byte)Convert.ToInt32(config_bits);
                         parameters[61] = boardconfig;
 
                         // process the request
-                        reta = WMBusSDKInterface.WMBUSAPI_SetBoardControlConfig(parameters);
+                        config_result = WMBusSDKInterface.WMBUSAPI_SetBoardControlConfig(parameters);
                         // A non-zero result from the board call drops the connection.
-                        if (reta != 0)
+                        if (config_result != 0)
                         {
                             disconnect();
                         }
@@ -779,7 +779,7 @@ namespace WirelessMBusGUI
             int rssimeter = 0;
             UInt32 grpid = 0, m_type = 0;
             UInt32 m_status = 0, rssiframe = 0;
-            string receiveframe, status_code, m_time, rssi;
+            string receiveframe, status_text, m_time, rssi;
             byte[] data;
              string hexValues;
 
@@ -835,26 +835,26 @@ namespace WirelessMBusGUI
                                     rssiframe |= data[i * 62 + 16];
                                     rssiframe <<= 8;
                                     rssiframe |= data[i * 62 + 15];
-                                    rssi = "";
-                                    string rssi1 = "";
-                                    string rssi2 = "";
-                                    rssi = data[i * 62 + 17].ToString();
-                                    rssi1 = data[i * 62 + 16].ToString();
-                                    rssi2 = data[i * 62 + 15].ToString();
+                                    string hour_text = "";
+                                    string minute_text = "";
+                                    string second_text = "";
+                                    hour_text = data[i * 62 + 17].ToString();
+                                    minute_text = data[i * 62 + 16].ToString();
+                                    second_text = data[i * 62 + 15].ToString();
                                     if (data[i * 62 + 17] < 10)
                                     {
-                                        rssi = "0" + rssi;
+                                        hour_text = "0" + hour_text;
                                     }
                                     if (data[i * 62 + 16] < 10)
                                     {
-                                        rssi1 = "0" + rssi1;
+                                        minute_text = "0" + minute_text;
                                     }
                                     if (data[i * 62 + 15] < 10)
                                     {
-                                        rssi2 = "0" + rssi2;
+                                        second_text = "0" + second_text;
                                     }
-                                    string rssi_time = rssi + ":" + rssi1 + ":" + rssi2;
-                                    m_time = m_time + " " + rssi_time;
+                                    string time_of_day = hour_text + ":" + minute_text + ":" + second_text;
+                                    m_time = m_time + " " + time_of_day;
 
                                     // Offsets 18-56 hold the reading as single-byte characters.
                                     // The loop stops at the first zero byte or after offset 56.
@@ -872,20 +872,20 @@ namespace WirelessMBusGUI
                                     rssimeter |= data[58 + (i * 62)];
                                     rssimeter <<= 8;
                                     rssimeter |= data[57 + (i * 62)];
-                                    double f = Convert.ToDouble(rssimeter) / 10;
-                                    if (Convert.ToString(f, System.Globalization.CultureInfo.InvariantCulture).Contains('.'))
+                                    double rssi_value = Convert.ToDouble(rssimeter) / 10;
+                                    if (Convert.ToString(rssi_value, System.Globalization.CultureInfo.InvariantCulture).Contains('.'))
                                     {
-                                        rssi = f.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                        rssi = rssi_value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     }
                                     else
                                     {
-                                        rssi = (Convert.ToString(f, System.Globalization.CultureInfo.InvariantCulture) + ".0");
+                                        rssi = (Convert.ToString(rssi_value, System.Globalization.CultureInfo.InvariantCulture) + ".0");
                                     }
                                     m_status = 0;
                                     // Offset 61 is the status byte, turned into text by
                                     // status_code_meter.
                                     m_status |= data[61 + (i * 62)];
-                                    status_code = status_code_meter(Convert.ToInt32(m_status));
+                                    status_text = status_code_meter(Convert.ToInt32(m_status));
                                     SqlCeCommand command = new SqlCeCommand("select COUNT(MeterID) from tab1 where MeterID=@MeterID", conn);
                                     command.Parameters.AddWithValue("@MeterID", hexValues);
                                     int count_id = 0;
@@ -908,7 +908,7 @@ namespace WirelessMBusGUI
                                         insert.Parameters.AddWithValue("@LastReading", receiveframe);
                                         insert.Parameters.AddWithValue("@MeterType", metertype);
                                         insert.Parameters.AddWithValue("@TimeStamp", m_time);
-                                        insert.Parameters.AddWithValue("@Status", status_code);
+                                        insert.Parameters.AddWithValue("@Status", status_text);
                                         insert.Parameters.AddWithValue("@RSSI", rssi);
 
                                         insert.ExecuteNonQuery();
@@ -922,7 +922,7 @@ namespace WirelessMBusGUI
                                         update.Parameters.AddWithValue("@MeterType", metertype);
                                         update.Parameters.AddWithValue("@TimeStamp", m_time);
                                         update.Parameters.AddWithValue("@LastReading", receiveframe);
-                                        update.Parameters.AddWithValue("@Status", status_code);
+                                        update.Parameters.AddWithValue("@Status", status_text);
                                         update.Parameters.AddWithValue("@RSSI", rssi);
                                         update.Parameters.AddWithValue("@MeterID", hexValues);
                                         update.ExecuteNonQuery();
@@ -1023,12 +1023,12 @@ namespace WirelessMBusGUI
                 }
                 parameters[0] = 0x01;
 
-                string id1 = "";
+                string meter_dec = "";
                 // MeterID holds hex text as written by refresh_meter, and is parsed back to a
                 // number here.
-                id1 = Convert.ToString(Convert.ToInt64(Meter_Edit_ID, 16), 10);
+                meter_dec = Convert.ToString(Convert.ToInt64(Meter_Edit_ID, 16), 10);
 
-                Int64 m_id = Convert.ToInt64(id1);
+                Int64 m_id = Convert.ToInt64(meter_dec);
                 // The meter ID goes in bytes 2-9, little-endian. Example: "12345678" gives
                 // 0x78,0x56,0x34,0x12 followed by four zero bytes.
                 parameters[2] = (byte)m_id;

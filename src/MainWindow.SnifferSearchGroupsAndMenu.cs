@@ -112,12 +112,12 @@ namespace WirelessMBusGUI
                          // Clearing the log sits inside the using block after the write. If the
                          // file cannot be opened, for example while it is open in another program,
                          // the catch shows the message and the captured rows are kept.
-                         SqlCeCommand cmd11 = new SqlCeCommand("delete from sniffer", conn);
-                         cmd11.ExecuteNonQuery();
-                         SqlCeDataAdapter adapter11 = new SqlCeDataAdapter("select * from sniffer", conn);
-                         DataSet dataset11 = new DataSet();
-                         adapter11.Fill(dataset11, "sniffer");
-                         sniffer.ItemsSource = dataset11.Tables[0].DefaultView;
+                         SqlCeCommand clear_log = new SqlCeCommand("delete from sniffer", conn);
+                         clear_log.ExecuteNonQuery();
+                         SqlCeDataAdapter log_adapter = new SqlCeDataAdapter("select * from sniffer", conn);
+                         DataSet log_data = new DataSet();
+                         log_adapter.Fill(log_data, "sniffer");
+                         sniffer.ItemsSource = log_data.Tables[0].DefaultView;
                          sniffer.Items.Refresh();
                        
                       }
@@ -128,12 +128,12 @@ namespace WirelessMBusGUI
             else
             {
                 // Choosing No discards the capture without writing a file.
-                SqlCeCommand cmd11 = new SqlCeCommand("delete from sniffer", conn);
-                cmd11.ExecuteNonQuery();
-                SqlCeDataAdapter adapter11 = new SqlCeDataAdapter("select * from sniffer", conn);
-                DataSet dataset11 = new DataSet();
-                adapter11.Fill(dataset11, "sniffer");
-                sniffer.ItemsSource = dataset11.Tables[0].DefaultView;
+                SqlCeCommand clear_log = new SqlCeCommand("delete from sniffer", conn);
+                clear_log.ExecuteNonQuery();
+                SqlCeDataAdapter log_adapter = new SqlCeDataAdapter("select * from sniffer", conn);
+                DataSet log_data = new DataSet();
+                log_adapter.Fill(log_data, "sniffer");
+                sniffer.ItemsSource = log_data.Tables[0].DefaultView;
                 sniffer.Items.Refresh();
             }
 
@@ -250,12 +250,12 @@ namespace WirelessMBusGUI
             disable_thread();
             int erro=0;
             string meter_wmid_asc = "";
-            int rowcount = datagrid_meters.SelectedIndex;
+            int selected_row = datagrid_meters.SelectedIndex;
             string meter_status = "";
 
             // Every check runs and counts into erro, so several messages can appear for one click
             // before anything is sent.
-            if (rowcount == -1)
+            if (selected_row == -1)
             {
                 MessageBox.Show("Select Meter Row to Update", "Message", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 erro++;
@@ -675,22 +675,22 @@ namespace WirelessMBusGUI
                     return;
                 }
                 // Here the log is cleared once the file was written.
-                SqlCeCommand cmd11 = new SqlCeCommand("delete from sniffer", conn);
-                cmd11.ExecuteNonQuery();
-                SqlCeDataAdapter adapter11 = new SqlCeDataAdapter("select * from sniffer", conn);
-                DataSet dataset11 = new DataSet();
-                adapter11.Fill(dataset11, "sniffer");
-                sniffer.ItemsSource = dataset11.Tables[0].DefaultView;
+                SqlCeCommand clear_log = new SqlCeCommand("delete from sniffer", conn);
+                clear_log.ExecuteNonQuery();
+                SqlCeDataAdapter log_adapter = new SqlCeDataAdapter("select * from sniffer", conn);
+                DataSet log_data = new DataSet();
+                log_adapter.Fill(log_data, "sniffer");
+                sniffer.ItemsSource = log_data.Tables[0].DefaultView;
                 sniffer.Items.Refresh();
             }
             else
             {
-                SqlCeCommand cmd11 = new SqlCeCommand("delete from sniffer", conn);
-                cmd11.ExecuteNonQuery();
-                SqlCeDataAdapter adapter11 = new SqlCeDataAdapter("select * from sniffer", conn);
-                DataSet dataset11 = new DataSet();
-                adapter11.Fill(dataset11, "sniffer");
-                sniffer.ItemsSource = dataset11.Tables[0].DefaultView;
+                SqlCeCommand clear_log = new SqlCeCommand("delete from sniffer", conn);
+                clear_log.ExecuteNonQuery();
+                SqlCeDataAdapter log_adapter = new SqlCeDataAdapter("select * from sniffer", conn);
+                DataSet log_data = new DataSet();
+                log_adapter.Fill(log_data, "sniffer");
+                sniffer.ItemsSource = log_data.Tables[0].DefaultView;
                 sniffer.Items.Refresh();
             }
 
@@ -746,12 +746,12 @@ namespace WirelessMBusGUI
 
             // The sniffer table is emptied on exit, so captured frames never carry over to the
             // next session. This must run before the connection is closed below.
-            SqlCeCommand cmd11 = new SqlCeCommand("delete from sniffer", conn);
-            cmd11.ExecuteNonQuery();
-            SqlCeDataAdapter adapter11 = new SqlCeDataAdapter("select * from sniffer", conn);
-            DataSet dataset11 = new DataSet();
-            adapter11.Fill(dataset11, "sniffer");
-            sniffer.ItemsSource = dataset11.Tables[0].DefaultView;
+            SqlCeCommand clear_log = new SqlCeCommand("delete from sniffer", conn);
+            clear_log.ExecuteNonQuery();
+            SqlCeDataAdapter log_adapter = new SqlCeDataAdapter("select * from sniffer", conn);
+            DataSet log_data = new DataSet();
+            log_adapter.Fill(log_data, "sniffer");
+            sniffer.ItemsSource = log_data.Tables[0].DefaultView;
             sniffer.Items.Refresh();
 
             conn.Close();

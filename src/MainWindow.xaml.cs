@@ -167,8 +167,8 @@ namespace WirelessMBusGUI
                 if (ret == 0)
                 {
                     //store the selected rows in the DS
-                    int allRowsCount = datagrid_meters.SelectedIndex;
-                    if (allRowsCount != -1)
+                    int selected_row = datagrid_meters.SelectedIndex;
+                    if (selected_row != -1)
                     {
                         string ItemArrayContents = datagrid_meters.SelectedCells[0].Item.ToString();
 
