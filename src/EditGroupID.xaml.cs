@@ -21,7 +21,7 @@ namespace WirelessMBusGUI
         string selected_content = "";
         string selected_meter = "";
         string selected_encryption = "";                              // encryption of the selected meter
-        string selected_key = "";                                     // key of the selected meter
+        string selected_key_type = "";                                     // key of the selected meter
         string device_type = "";                                      // device type of the selected meter
 
         public EditGroupID()
@@ -44,9 +44,9 @@ namespace WirelessMBusGUI
                 MessageBox.Show(fault.ToString(), "Message",MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
             uint res = 0;
-            byte[] buffer3 = new byte[4];
+            byte[] group_attr = new byte[4];
             byte[] buffer;
-            int lenmem, numbytes;
+            int member_count, block_count;
             ulong meter;
             string MeterType = "", LastReading = "", Time = "", status = "", MeterID = "";
             try
@@ -71,7 +71,7 @@ namespace WirelessMBusGUI
             }
             try
             {
-                res = WMBusSDKInterface.WMBUSAPI_GetGroupAttr(buffer3, Convert.ToInt32(selected_content));
+                res = WMBusSDKInterface.WMBUSAPI_GetGroupAttr(group_attr, Convert.ToInt32(selected_content));
             }
             catch (Exception exception)
             {
@@ -85,26 +85,27 @@ namespace WirelessMBusGUI
             {
                 // Byte 1 of the group attributes is the member count, and each member takes 8
                 // bytes in buffer.
-                lenmem = buffer3[1];
-                // numbytes is the number of 61-byte blocks needed for lenmem*8 bytes, rounded up.
-                // For example, 7 members need 56 bytes, which is 1 block. 8 members need 64 bytes,
-                // so 64/61+1 = 2 blocks. 16 members need 128 bytes, so 128/61+1 = 3 blocks.
-                if ((lenmem * 8) < 61)
-                    numbytes = 1;
+                member_count = group_attr[1];
+                // block_count is the number of 61-byte blocks needed for member_count*8 bytes,
+                // rounded up. For example, 7 members need 56 bytes, which is 1 block. 8 members
+                // need 64 bytes, so 64/61+1 = 2 blocks. 16 members need 128 bytes, so 128/61+1 = 3
+                // blocks.
+                if ((member_count * 8) < 61)
+                    block_count = 1;
                 else
                 {
-                    numbytes = (lenmem * 8) / 61;
-                    numbytes += 1;
+                    block_count = (member_count * 8) / 61;
+                    block_count += 1;
                 }
 
                 // The buffer holds all the blocks asked for, so any member count fits.
-                buffer = new byte[numbytes * 61];
-                res = WMBusSDKInterface.WMBUSAPI_GetGroupMembers(buffer, Convert.ToInt32(selected_content), numbytes);
+                buffer = new byte[block_count * 61];
+                res = WMBusSDKInterface.WMBUSAPI_GetGroupMembers(buffer, Convert.ToInt32(selected_content), block_count);
                 // table_temp is emptied first so the grid shows only this group.
                 // button_Remove_Click later reads the ID from the row selected in the grid.
                 SqlCeCommand cmd1 = new SqlCeCommand("delete from table_temp", conn);
                 cmd1.ExecuteNonQuery();
-                for (int j = 0; j < lenmem; j++)
+                for (int j = 0; j < member_count; j++)
                 {
                     // Each member is eight bytes, least significant first, so the bytes 78 56 34
                     // 12 00 00 00 00 give 0x12345678.
@@ -162,12 +163,12 @@ namespace WirelessMBusGUI
         }
         private void button_Remove_Click(object sender, RoutedEventArgs e)
         {
-            byte[] buffer3 = new byte[62];
-            byte[] buffer4 = new byte[62];
+            byte[] meter_record = new byte[62];
+            byte[] edited_record = new byte[62];
             uint res = 0;
             // Nothing read for an earlier click is written for this one.
             device_type = "";
-            selected_key = "";
+            selected_key_type = "";
             // SelectedIndex is -1 when no row is selected.
             int i = Edit_Group_DataGrid.SelectedIndex;
             if (i == -1)
@@ -179,102 +180,102 @@ namespace WirelessMBusGUI
             {
                 // The ID is read from the row the grid shows as selected, whatever its sort.
                 selected_meter = ((DataRowView)Edit_Group_DataGrid.SelectedItem).Row.ItemArray[0].ToString();
-                buffer3[0] = (byte)3;           // meter ID
-                String d1 = "";
+                meter_record[0] = (byte)3;           // meter ID
+                String meter_dec = "";
                 // The hex ID is parsed to a number by way of a decimal string, so "1A2B" becomes
                 // 6699.
-                d1 = Convert.ToString(Convert.ToInt64(selected_meter, 16), 10);
-                long dtoi1 = Convert.ToInt64(d1);
+                meter_dec = Convert.ToString(Convert.ToInt64(selected_meter, 16), 10);
+                long request_id = Convert.ToInt64(meter_dec);
                 // Bytes 2 to 9 take the ID least significant first, which is the inverse of the
                 // decoding in Window_Loaded.
-                buffer3[2] = (byte)dtoi1;
-                dtoi1 >>= 8;
-                buffer3[3] = (byte)dtoi1;
-                dtoi1 >>= 8;
-                buffer3[4] = (byte)dtoi1;
-                dtoi1 >>= 8;
-                buffer3[5] = (byte)dtoi1;
-                dtoi1 >>= 8;
-                buffer3[6] = (byte)dtoi1;
-                dtoi1 >>= 8;
-                buffer3[7] = (byte)dtoi1;
-                dtoi1 >>= 8;
-                buffer3[8] = (byte)dtoi1;
-                dtoi1 >>= 8;
-                buffer3[9] = (byte)dtoi1;
-                res = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(buffer3);
-                buffer3[0] = (byte)0;           // meter ID
-                // The meter's attributes are read back into buffer3. On success, byte 10, bytes 11
-                // to 26 and byte 27 are reused for the write below.
-                res = WMBusSDKInterface.WMBUSAPI_ReadAttriAddUpdateMeter(buffer3);
+                meter_record[2] = (byte)request_id;
+                request_id >>= 8;
+                meter_record[3] = (byte)request_id;
+                request_id >>= 8;
+                meter_record[4] = (byte)request_id;
+                request_id >>= 8;
+                meter_record[5] = (byte)request_id;
+                request_id >>= 8;
+                meter_record[6] = (byte)request_id;
+                request_id >>= 8;
+                meter_record[7] = (byte)request_id;
+                request_id >>= 8;
+                meter_record[8] = (byte)request_id;
+                request_id >>= 8;
+                meter_record[9] = (byte)request_id;
+                res = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(meter_record);
+                meter_record[0] = (byte)0;           // meter ID
+                // The meter's attributes are read back into meter_record. On success, byte 10,
+                // bytes 11 to 26 and byte 27 are reused for the write below.
+                res = WMBusSDKInterface.WMBUSAPI_ReadAttriAddUpdateMeter(meter_record);
                 if (res == 0)
                 {
-                    device_type = buffer3[10].ToString();
-                    selected_key = buffer3[27].ToString();
+                    device_type = meter_record[10].ToString();
+                    selected_key_type = meter_record[27].ToString();
                     System.Numerics.BigInteger encryption = 0;
-                    encryption |= buffer3[26];
+                    encryption |= meter_record[26];
                     encryption <<= 8;
-                    encryption |= buffer3[25];
+                    encryption |= meter_record[25];
                     encryption <<= 8;
-                    encryption |= buffer3[24];
+                    encryption |= meter_record[24];
                     encryption <<= 8;
-                    encryption |= buffer3[23];
+                    encryption |= meter_record[23];
                     encryption <<= 8;
-                    encryption |= buffer3[22];
+                    encryption |= meter_record[22];
                     encryption <<= 8;
-                    encryption |= buffer3[21];
+                    encryption |= meter_record[21];
                     encryption <<= 8;
-                    encryption |= buffer3[20];
+                    encryption |= meter_record[20];
                     encryption <<= 8;
-                    encryption |= buffer3[19];
+                    encryption |= meter_record[19];
                     encryption <<= 8;
-                    encryption |= buffer3[18];
+                    encryption |= meter_record[18];
                     encryption <<= 8;
-                    encryption |= buffer3[17];
+                    encryption |= meter_record[17];
                     encryption <<= 8;
-                    encryption |= buffer3[16];
+                    encryption |= meter_record[16];
                     encryption <<= 8;
-                    encryption |= buffer3[15];
+                    encryption |= meter_record[15];
                     encryption <<= 8;
-                    encryption |= buffer3[14];
+                    encryption |= meter_record[14];
                     encryption <<= 8;
-                    encryption |= buffer3[13];
+                    encryption |= meter_record[13];
                     encryption <<= 8;
-                    encryption |= buffer3[12];
+                    encryption |= meter_record[12];
                     encryption <<= 8;
-                    encryption |= buffer3[11];
+                    encryption |= meter_record[11];
                     selected_encryption = encryption.ToString();
                 }
 
-                // This write must come after the read so that bytes 11 to 26 of buffer3 hold this
-                // meter's values. Byte 1 is written as 0, bytes 2 to 9 are rebuilt from the ID,
-                // and bytes 10 to 27 come from the read.
-                buffer4[0] = (byte)2;           // meter ID
-                buffer4[1] = (byte)0;
-                long dtoi = Convert.ToInt64(d1);
-                buffer4[2] = (byte)dtoi;
-                dtoi >>= 8;
-                buffer4[3] = (byte)dtoi;
-                dtoi >>= 8;
-                buffer4[4] = (byte)dtoi;
-                dtoi >>= 8;
-                buffer4[5] = (byte)dtoi;
-                dtoi >>= 8;
-                buffer4[6] = (byte)dtoi;
-                dtoi >>= 8;
-                buffer4[7] = (byte)dtoi;
-                dtoi >>= 8;
-                buffer4[8] = (byte)dtoi;
-                dtoi >>= 8;
-                buffer4[9] = (byte)dtoi;
+                // This write must come after the read so that bytes 11 to 26 of meter_record hold
+                // this meter's values. Byte 1 is written as 0, bytes 2 to 9 are rebuilt from the
+                // ID, and bytes 10 to 27 come from the read.
+                edited_record[0] = (byte)2;           // meter ID
+                edited_record[1] = (byte)0;
+                long record_id = Convert.ToInt64(meter_dec);
+                edited_record[2] = (byte)record_id;
+                record_id >>= 8;
+                edited_record[3] = (byte)record_id;
+                record_id >>= 8;
+                edited_record[4] = (byte)record_id;
+                record_id >>= 8;
+                edited_record[5] = (byte)record_id;
+                record_id >>= 8;
+                edited_record[6] = (byte)record_id;
+                record_id >>= 8;
+                edited_record[7] = (byte)record_id;
+                record_id >>= 8;
+                edited_record[8] = (byte)record_id;
+                record_id >>= 8;
+                edited_record[9] = (byte)record_id;
                 // If device_type is still empty because this click's read failed, Convert.ToInt32
                 // throws and the catch below ends the click without writing.
-                buffer4[10] = (byte)Convert.ToInt32(device_type);
+                edited_record[10] = (byte)Convert.ToInt32(device_type);
                 // Bytes 11 to 26 are copied unchanged.
                 for (int i1 = 11; i1 <= 26; i1++)
-                    buffer4[i1] = buffer3[i1];
-                buffer4[27] = (byte)Convert.ToInt32(selected_key);
-                res = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(buffer4);
+                    edited_record[i1] = meter_record[i1];
+                edited_record[27] = (byte)Convert.ToInt32(selected_key_type);
+                res = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(edited_record);
             }
             catch (Exception)
             {

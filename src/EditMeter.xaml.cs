@@ -42,25 +42,25 @@ namespace WirelessMBusGUI {
             // digits, throws here and the window is not created.
             meter = System.Convert.ToString(System.Convert.ToInt64(MainWindow.Meter_Edit_ID.ToString(), 16), 10);
             
-            long meter1 = System.Convert.ToInt64(meter);
+            long meter_number = System.Convert.ToInt64(meter);
 
             // Each cast keeps only the low 8 bits, so the ID goes out least significant byte
             // first: 6699 (0x1A2B) gives para[2]=0x2B, para[3]=0x1A and zeros in para[4..9].
-            para[2] = (System.Byte)meter1;
-            meter1 >>= 8;
-            para[3] = (System.Byte)meter1;
-            meter1 >>= 8;
-            para[4] = (System.Byte)meter1;
-            meter1 >>= 8;
-            para[5] = (System.Byte)meter1;
-            meter1 >>= 8;
-            para[6] = (System.Byte)meter1;
-            meter1 >>= 8;
-            para[7] = (System.Byte)meter1;
-            meter1 >>= 8;
-            para[8] = (System.Byte)meter1;
-            meter1 >>= 8;
-            para[9] = (System.Byte)meter1;
+            para[2] = (System.Byte)meter_number;
+            meter_number >>= 8;
+            para[3] = (System.Byte)meter_number;
+            meter_number >>= 8;
+            para[4] = (System.Byte)meter_number;
+            meter_number >>= 8;
+            para[5] = (System.Byte)meter_number;
+            meter_number >>= 8;
+            para[6] = (System.Byte)meter_number;
+            meter_number >>= 8;
+            para[7] = (System.Byte)meter_number;
+            meter_number >>= 8;
+            para[8] = (System.Byte)meter_number;
+            meter_number >>= 8;
+            para[9] = (System.Byte)meter_number;
             // This call is made with para[0]=3 and the read-back below with para[0]=0; both use
             // the same buffer, and the form is filled from what it holds afterwards.
             flag = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(para);
@@ -137,24 +137,24 @@ namespace WirelessMBusGUI {
                 // Meter ID, group and key text are all parsed as hex. A group or key that is not
                 // hex is reported and nothing is saved.
                 meter = System.Convert.ToString(System.Convert.ToInt64(this.textBox_MeterID.Text, 16), 10);
-                long meter1 = System.Convert.ToInt64(meter);
+                long meter_number = System.Convert.ToInt64(meter);
 
                 // Same low-byte-first split as in the constructor, into para[2..9].
-                para[2] = (System.Byte)meter1;
-                meter1 >>= 8;
-                para[3] = (System.Byte)meter1;
-                meter1 >>= 8;
-                para[4] = (System.Byte)meter1;
-                meter1 >>= 8;
-                para[5] = (System.Byte)meter1;
-                meter1 >>= 8;
-                para[6] = (System.Byte)meter1;
-                meter1 >>= 8;
-                para[7] = (System.Byte)meter1;
-                meter1 >>= 8;
-                para[8] = (System.Byte)meter1;
-                meter1 >>= 8;
-                para[9] = (System.Byte)meter1;
+                para[2] = (System.Byte)meter_number;
+                meter_number >>= 8;
+                para[3] = (System.Byte)meter_number;
+                meter_number >>= 8;
+                para[4] = (System.Byte)meter_number;
+                meter_number >>= 8;
+                para[5] = (System.Byte)meter_number;
+                meter_number >>= 8;
+                para[6] = (System.Byte)meter_number;
+                meter_number >>= 8;
+                para[7] = (System.Byte)meter_number;
+                meter_number >>= 8;
+                para[8] = (System.Byte)meter_number;
+                meter_number >>= 8;
+                para[9] = (System.Byte)meter_number;
 
                 string group = "";
                 // Only the low byte is kept: "1A" gives 26 (0x1A), while "1FF" (511) is stored as
@@ -168,14 +168,14 @@ namespace WirelessMBusGUI {
                     System.Windows.MessageBox.Show("Enter Valid Group ID Range HEX[0-63]", "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
                     return;
                 }
-                uint group1 = System.Convert.ToUInt32(group);
-                para[1] = (System.Byte)group1;
+                uint group_number = System.Convert.ToUInt32(group);
+                para[1] = (System.Byte)group_number;
                 string deviceType = "";
                 // The combo index maps to hex text and back to a number, e.g. index 17 gives "15",
                 // which is stored as 21 (0x15).
                 deviceType = System.Convert.ToString(System.Convert.ToInt32(meter_type_reverse(this.comboBox_DeviceType.SelectedIndex), 16), 10);
-                uint devicetype1 = System.Convert.ToUInt32(deviceType);
-                para[10] = (System.Byte)devicetype1;
+                uint device_type_number = System.Convert.ToUInt32(deviceType);
+                para[10] = (System.Byte)device_type_number;
                 string encryption = "";
                 uint encryptionExtracted = 0;
                 string encryptionCompleteString = "";
@@ -295,77 +295,77 @@ namespace WirelessMBusGUI {
         /// "ABC" followed by 29 zeros. Text already 32 characters or longer is returned unchanged.
         /// </summary>
         private string encryption_full(string encrypt_enter) {
-            string encrypt_enter1 = "";
-            encrypt_enter1 = encrypt_enter;
+            string padded_key = "";
+            padded_key = encrypt_enter;
             switch (encrypt_enter.Length) {
                 case 0:
-                    encrypt_enter1 = "00000000000000000000000000000000"; break;
+                    padded_key = "00000000000000000000000000000000"; break;
                 case 1:
-                    encrypt_enter1 = encrypt_enter + "0000000000000000000000000000000"; break;
+                    padded_key = encrypt_enter + "0000000000000000000000000000000"; break;
                 case 2:
-                    encrypt_enter1 = encrypt_enter + "000000000000000000000000000000"; break;
+                    padded_key = encrypt_enter + "000000000000000000000000000000"; break;
                 case 3:
-                    encrypt_enter1 = encrypt_enter + "00000000000000000000000000000"; break;
+                    padded_key = encrypt_enter + "00000000000000000000000000000"; break;
                 case 4:
-                    encrypt_enter1 = encrypt_enter + "0000000000000000000000000000"; break;
+                    padded_key = encrypt_enter + "0000000000000000000000000000"; break;
                 case 5:
-                    encrypt_enter1 = encrypt_enter + "000000000000000000000000000"; break;
+                    padded_key = encrypt_enter + "000000000000000000000000000"; break;
                 case 6:
-                    encrypt_enter1 = encrypt_enter + "00000000000000000000000000"; break;
+                    padded_key = encrypt_enter + "00000000000000000000000000"; break;
                 case 7:
-                    encrypt_enter1 = encrypt_enter + "0000000000000000000000000"; break;
+                    padded_key = encrypt_enter + "0000000000000000000000000"; break;
                 case 8:
-                    encrypt_enter1 = encrypt_enter + "000000000000000000000000"; break;
+                    padded_key = encrypt_enter + "000000000000000000000000"; break;
                 case 9:
-                    encrypt_enter1 = encrypt_enter + "00000000000000000000000"; break;
+                    padded_key = encrypt_enter + "00000000000000000000000"; break;
                 case 10:
-                    encrypt_enter1 = encrypt_enter + "0000000000000000000000"; break;
+                    padded_key = encrypt_enter + "0000000000000000000000"; break;
                 case 11:
-                    encrypt_enter1 = encrypt_enter + "000000000000000000000"; break;
+                    padded_key = encrypt_enter + "000000000000000000000"; break;
                 case 12:
-                    encrypt_enter1 = encrypt_enter + "00000000000000000000"; break;
+                    padded_key = encrypt_enter + "00000000000000000000"; break;
                 case 13:
-                    encrypt_enter1 = encrypt_enter + "0000000000000000000"; break;
+                    padded_key = encrypt_enter + "0000000000000000000"; break;
                 case 14:
-                    encrypt_enter1 = encrypt_enter + "000000000000000000"; break;
+                    padded_key = encrypt_enter + "000000000000000000"; break;
                 case 15:
-                    encrypt_enter1 = encrypt_enter + "00000000000000000"; break;
+                    padded_key = encrypt_enter + "00000000000000000"; break;
                 case 16:
-                    encrypt_enter1 = encrypt_enter + "0000000000000000"; break;
+                    padded_key = encrypt_enter + "0000000000000000"; break;
                 case 17:
-                    encrypt_enter1 = encrypt_enter + "000000000000000"; break;
+                    padded_key = encrypt_enter + "000000000000000"; break;
                 case 18:
-                    encrypt_enter1 = encrypt_enter + "00000000000000"; break;
+                    padded_key = encrypt_enter + "00000000000000"; break;
                 case 19:
-                    encrypt_enter1 = encrypt_enter + "0000000000000"; break;
+                    padded_key = encrypt_enter + "0000000000000"; break;
                 case 20:
-                    encrypt_enter1 = encrypt_enter + "000000000000"; break;
+                    padded_key = encrypt_enter + "000000000000"; break;
                 case 21:
-                    encrypt_enter1 = encrypt_enter + "00000000000"; break;
+                    padded_key = encrypt_enter + "00000000000"; break;
                 case 22:
-                    encrypt_enter1 = encrypt_enter + "0000000000"; break;
+                    padded_key = encrypt_enter + "0000000000"; break;
                 case 23:
-                    encrypt_enter1 = encrypt_enter + "000000000"; break;
+                    padded_key = encrypt_enter + "000000000"; break;
                 case 24:
-                    encrypt_enter1 = encrypt_enter + "00000000"; break;
+                    padded_key = encrypt_enter + "00000000"; break;
                 case 25:
-                    encrypt_enter1 = encrypt_enter + "0000000"; break;
+                    padded_key = encrypt_enter + "0000000"; break;
                 case 26:
-                    encrypt_enter1 = encrypt_enter + "000000"; break;
+                    padded_key = encrypt_enter + "000000"; break;
                 case 27:
-                    encrypt_enter1 = encrypt_enter + "00000"; break;
+                    padded_key = encrypt_enter + "00000"; break;
                 case 28:
-                    encrypt_enter1 = encrypt_enter + "0000"; break;
+                    padded_key = encrypt_enter + "0000"; break;
                 case 29:
-                    encrypt_enter1 = encrypt_enter + "000"; break;
+                    padded_key = encrypt_enter + "000"; break;
                 case 30:
-                    encrypt_enter1 = encrypt_enter + "00"; break;
+                    padded_key = encrypt_enter + "00"; break;
                 case 31:
-                    encrypt_enter1 = encrypt_enter + "0"; break;
+                    padded_key = encrypt_enter + "0"; break;
                 case 32:
                     break;
             }
-            return encrypt_enter1;
+            return padded_key;
         }
 
         /// <summary>

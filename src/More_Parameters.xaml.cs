@@ -85,11 +85,11 @@ namespace WirelessMBusGUI
         private void button_moreparam_send_Click(object sender, RoutedEventArgs e)
         {
             uint res = 0;
-            byte[] buffer6 = new byte[20];
-            // This call is used only to see whether the backend answers. buffer6 is then reused
-            // for the calibration write, so bytes 0, 1, 18 and 19, which are not set below, keep
-            // whatever this call left in them.
-            res = WMBusSDKInterface.WMBUSAPI_GetWMBusMode(buffer6);
+            byte[] calibration_data = new byte[20];
+            // This call is used only to see whether the backend answers. calibration_data is then
+            // reused for the calibration write, so bytes 0, 1, 18 and 19, which are not set below,
+            // keep whatever this call left in them.
+            res = WMBusSDKInterface.WMBUSAPI_GetWMBusMode(calibration_data);
             if (res == 0)                        // res should be 0 only when there is an connection between GUI and Backend  
             {
                 validation_check();             //Validation whether text boxes empty and whether user entered a valid input for the text boxes  
@@ -108,10 +108,10 @@ namespace WirelessMBusGUI
                     unsafe
                     {
                         byte* byteptr = (byte*)ptr.ToPointer();      // byteptr points to 1st byte of ptr   
-                        buffer6[2] = *(byteptr);           // Copies the 1st byte pointed by byteptr into buffer6[2] 
-                        buffer6[3] = *(byteptr + 1);       // Copies the 2nd byte pointed by byteptr into buffer6[3] 
-                        buffer6[4] = *(byteptr + 2);       // Copies the 3rd byte pointed by byteptr into buffer6[4] 
-                        buffer6[5] = *(byteptr + 3);       // Copies the 4th byte pointed by byteptr into buffer6[5]
+                        calibration_data[2] = *(byteptr);           // Copies the 1st byte pointed by byteptr into calibration_data[2] 
+                        calibration_data[3] = *(byteptr + 1);       // Copies the 2nd byte pointed by byteptr into calibration_data[3] 
+                        calibration_data[4] = *(byteptr + 2);       // Copies the 3rd byte pointed by byteptr into calibration_data[4] 
+                        calibration_data[5] = *(byteptr + 3);       // Copies the 4th byte pointed by byteptr into calibration_data[5]
                     }
                     freq = Convert.ToSingle(tcentre_freq.Text);             // Converts to single of 32 bits
                     unsafe
@@ -121,10 +121,10 @@ namespace WirelessMBusGUI
                     unsafe
                     {
                         byte* byteptr = (byte*)ptr.ToPointer();  // byteptr points to 1st byte of ptr     
-                        buffer6[6] = *(byteptr);         // Copies the 1st byte pointed by byteptr into buffer6[6] 
-                        buffer6[7] = *(byteptr + 1);     // Copies the 2nd byte pointed by byteptr into buffer6[7] 
-                        buffer6[8] = *(byteptr + 2);     // Copies the 3rd byte pointed by byteptr into buffer6[8] 
-                        buffer6[9] = *(byteptr + 3);     // Copies the 4th byte pointed by byteptr into buffer6[9] 
+                        calibration_data[6] = *(byteptr);         // Copies the 1st byte pointed by byteptr into calibration_data[6] 
+                        calibration_data[7] = *(byteptr + 1);     // Copies the 2nd byte pointed by byteptr into calibration_data[7] 
+                        calibration_data[8] = *(byteptr + 2);     // Copies the 3rd byte pointed by byteptr into calibration_data[8] 
+                        calibration_data[9] = *(byteptr + 3);     // Copies the 4th byte pointed by byteptr into calibration_data[9] 
                     }
                     freq = Convert.ToSingle(tDataRate.Text);            // Converts to single of 32 bits
                     unsafe
@@ -134,28 +134,28 @@ namespace WirelessMBusGUI
                     unsafe
                     {
                         byte* byteptr = (byte*)ptr.ToPointer();  // byteptr points to 1st byte of ptr     
-                        buffer6[10] = *(byteptr);        // Copies the 1st byte pointed by byteptr into buffer6[10] 
-                        buffer6[11] = *(byteptr + 1);    // Copies the 2nd byte pointed by byteptr into buffer6[11] 
-                        buffer6[12] = *(byteptr + 2);    // Copies the 3rd byte pointed by byteptr into buffer6[12] 
-                        buffer6[13] = *(byteptr + 3);    // Copies the 4th byte pointed by byteptr into buffer6[13] 
+                        calibration_data[10] = *(byteptr);        // Copies the 1st byte pointed by byteptr into calibration_data[10] 
+                        calibration_data[11] = *(byteptr + 1);    // Copies the 2nd byte pointed by byteptr into calibration_data[11] 
+                        calibration_data[12] = *(byteptr + 2);    // Copies the 3rd byte pointed by byteptr into calibration_data[12] 
+                        calibration_data[13] = *(byteptr + 3);    // Copies the 4th byte pointed by byteptr into calibration_data[13] 
                     }
 
-                    float freq0 = Convert.ToSingle(tCrystalfreq.Text);            // Converts to single of 32 bits
+                    float crystal_freq = Convert.ToSingle(tCrystalfreq.Text);            // Converts to single of 32 bits
                     unsafe
                     {
-                        ptr = (IntPtr)(&freq0);                       // directing ptr to point to freq 
+                        ptr = (IntPtr)(&crystal_freq);                       // directing ptr to point to freq 
                     }
                     unsafe
                     {
                         byte* byteptr = (byte*)ptr.ToPointer();  // byteptr points to 1st byte of ptr     
-                        buffer6[14] = *(byteptr);        // Copies the 1st byte pointed by byteptr into buffer6[14] 
-                        buffer6[15] = *(byteptr + 1);    // Copies the 2nd byte pointed by byteptr into buffer6[15] 
-                        buffer6[16] = *(byteptr + 2);    // Copies the 3rd byte pointed by byteptr into buffer6[16] 
-                        buffer6[17] = *(byteptr + 3);    // Copies the 4th byte pointed by byteptr into buffer6[17] 
+                        calibration_data[14] = *(byteptr);        // Copies the 1st byte pointed by byteptr into calibration_data[14] 
+                        calibration_data[15] = *(byteptr + 1);    // Copies the 2nd byte pointed by byteptr into calibration_data[15] 
+                        calibration_data[16] = *(byteptr + 2);    // Copies the 3rd byte pointed by byteptr into calibration_data[16] 
+                        calibration_data[17] = *(byteptr + 3);    // Copies the 4th byte pointed by byteptr into calibration_data[17] 
                     }
                     // button_moreparam_receive_Click reads back the same offsets, so a change to
                     // the layout must be made in both places.
-                    res = WMBusSDKInterface.WMBUSAPI_Set_TRX_CALIB_DATA(buffer6);   // API function to update Transceiver Communication chip which is connected to the Serial port with Calibration data obtained form the user input
+                    res = WMBusSDKInterface.WMBUSAPI_Set_TRX_CALIB_DATA(calibration_data);   // API function to update Transceiver Communication chip which is connected to the Serial port with Calibration data obtained form the user input
                     if (res != 0)
                         MessageBox.Show("Unable to Send RF Compensation Parameters.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
@@ -189,51 +189,51 @@ namespace WirelessMBusGUI
         private void button_moreparam_receive_Click(object sender, RoutedEventArgs e)
         {
             uint res = 0;
-            byte[] buffer6 = new byte[20];
+            byte[] calibration_data = new byte[20];
             // The offsets match the send path. The third float goes to tDataRate and the fourth to
             // tCrystalfreq, although the text boxes are filled in a different order below.
-            res = WMBusSDKInterface.WMBUSAPI_Get_TRX_CALIB_DATA(buffer6);
+            res = WMBusSDKInterface.WMBUSAPI_Get_TRX_CALIB_DATA(calibration_data);
             if (res == 0)
             {
-                float freq1;
-                byte[] f1 = new byte[4];
-                f1[0] = buffer6[2];
-                f1[1] = buffer6[3];
-                f1[2] = buffer6[4];
-                f1[3] = buffer6[5];
-                freq1 = ByteArrayToSingle(f1);
+                float freq_deviation;
+                byte[] deviation_bytes = new byte[4];
+                deviation_bytes[0] = calibration_data[2];
+                deviation_bytes[1] = calibration_data[3];
+                deviation_bytes[2] = calibration_data[4];
+                deviation_bytes[3] = calibration_data[5];
+                freq_deviation = ByteArrayToSingle(deviation_bytes);
 
-                float freq2;
-                byte[] f2 = new byte[4];
-                f2[0] = buffer6[6];
-                f2[1] = buffer6[7];
-                f2[2] = buffer6[8];
-                f2[3] = buffer6[9];
-                freq2 = ByteArrayToSingle(f2);
+                float centre_offset;
+                byte[] centre_offset_bytes = new byte[4];
+                centre_offset_bytes[0] = calibration_data[6];
+                centre_offset_bytes[1] = calibration_data[7];
+                centre_offset_bytes[2] = calibration_data[8];
+                centre_offset_bytes[3] = calibration_data[9];
+                centre_offset = ByteArrayToSingle(centre_offset_bytes);
 
-                float freq3;
-                byte[] f3 = new byte[4];
-                f3[0] = buffer6[10];
-                f3[1] = buffer6[11];
-                f3[2] = buffer6[12];
-                f3[3] = buffer6[13];
-                freq3 = ByteArrayToSingle(f3);
+                float data_rate;
+                byte[] data_rate_bytes = new byte[4];
+                data_rate_bytes[0] = calibration_data[10];
+                data_rate_bytes[1] = calibration_data[11];
+                data_rate_bytes[2] = calibration_data[12];
+                data_rate_bytes[3] = calibration_data[13];
+                data_rate = ByteArrayToSingle(data_rate_bytes);
 
-                float freq4;
-                byte[] f4 = new byte[4];
-                f4[0] = buffer6[14];
-                f4[1] = buffer6[15];
-                f4[2] = buffer6[16];
-                f4[3] = buffer6[17];
-                freq4 = ByteArrayToSingle(f4);
+                float crystal_freq;
+                byte[] crystal_bytes = new byte[4];
+                crystal_bytes[0] = calibration_data[14];
+                crystal_bytes[1] = calibration_data[15];
+                crystal_bytes[2] = calibration_data[16];
+                crystal_bytes[3] = calibration_data[17];
+                crystal_freq = ByteArrayToSingle(crystal_bytes);
 
                 // Setting Text raises TextChanged, so each value is validated as it is filled in.
                 // It can pop an error, for example for a whole number above the limit or for more
                 // than four decimals. flag_validation grows here but is reset by the next send.
-                tfreq_deviation.Text = freq1.ToString();             // The freq deviation value obtained from the Transceiver chip is assigned to the Freq Deviation TextBox
-                tcentre_freq.Text = freq2.ToString();                // The CenterFreq Offset value obtained from the Transceiver chip is assigned to the Center Freq Offset TextBox 
-                tCrystalfreq.Text = freq4.ToString();                // The Crystal Freq value obtained from the Transceiver chip is assigned to the Crystal Freq TextBox 
-                tDataRate.Text = freq3.ToString();                   // The Data Rate value obtained from the Transceiver chip is assigned to the DataRate TextBox  
+                tfreq_deviation.Text = freq_deviation.ToString();             // The freq deviation value obtained from the Transceiver chip is assigned to the Freq Deviation TextBox
+                tcentre_freq.Text = centre_offset.ToString();                // The CenterFreq Offset value obtained from the Transceiver chip is assigned to the Center Freq Offset TextBox 
+                tCrystalfreq.Text = crystal_freq.ToString();                // The Crystal Freq value obtained from the Transceiver chip is assigned to the Crystal Freq TextBox 
+                tDataRate.Text = data_rate.ToString();                   // The Data Rate value obtained from the Transceiver chip is assigned to the DataRate TextBox  
             }
         }
 
