@@ -180,7 +180,7 @@ namespace WirelessMBusGUI
             {
                 // The ID is read from the row the grid shows as selected, whatever its sort.
                 selected_meter = ((DataRowView)Edit_Group_DataGrid.SelectedItem).Row.ItemArray[0].ToString();
-                meter_record[0] = (byte)3;           // meter ID
+                meter_record[0] = 3;           // select the meter
                 String meter_dec = "";
                 // The hex ID is parsed to a number by way of a decimal string, so "1A2B" becomes
                 // 6699.
@@ -204,7 +204,7 @@ namespace WirelessMBusGUI
                 request_id >>= 8;
                 meter_record[9] = (byte)request_id;
                 res = WMBusSDKInterface.WMBUSAPI_AddUpdateMeter(meter_record);
-                meter_record[0] = (byte)0;           // meter ID
+                meter_record[0] = 0;           // read its attributes back
                 // The meter's attributes are read back into meter_record. On success, byte 10,
                 // bytes 11 to 26 and byte 27 are reused for the write below.
                 res = WMBusSDKInterface.WMBUSAPI_ReadAttriAddUpdateMeter(meter_record);
@@ -250,8 +250,8 @@ namespace WirelessMBusGUI
                 // This write must come after the read so that bytes 11 to 26 of meter_record hold
                 // this meter's values. Byte 1 is written as 0, bytes 2 to 9 are rebuilt from the
                 // ID, and bytes 10 to 27 come from the read.
-                edited_record[0] = (byte)2;           // meter ID
-                edited_record[1] = (byte)0;
+                edited_record[0] = 2;           // save
+                edited_record[1] = 0;
                 long record_id = Convert.ToInt64(meter_dec);
                 edited_record[2] = (byte)record_id;
                 record_id >>= 8;

@@ -77,7 +77,7 @@ namespace WirelessMBusGUI {
                 this.comboBox_DeviceType.SelectedIndex = meter_type(para[10].ToString("X"));
                 // The key-type byte is used directly as the combo index, mirroring how para[27] is
                 // written on save.
-                this.comboBox_KeyType.SelectedIndex = (int)para[27];
+                this.comboBox_KeyType.SelectedIndex = para[27];
                 string encryption = "";
                 // Bytes 11..26 hold the 16 key bytes, two hex digits each.
                 for (int i = 11; i < 27; i++) encryption += para[i].ToString("X2");

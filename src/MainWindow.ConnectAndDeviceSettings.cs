@@ -408,16 +408,6 @@ namespace WirelessMBusGUI
             result = WMBusSDKInterface.WMBUSAPI_GetWMBusMode(wmbus_mode_b);
             if (result == 0)
             {
-                uint wmbus_mode=0;
-                wmbus_mode=wmbus_mode_b[3];
-                wmbus_mode <<= 8;
-                wmbus_mode |= wmbus_mode_b[2];
-                wmbus_mode <<= 8;
-                wmbus_mode |= wmbus_mode_b[1];
-                wmbus_mode <<= 8;
-                wmbus_mode |= wmbus_mode_b[0];
-                
-
                 // Modes 0 to 4 have no channel choice, so the channel combo is disabled. Modes 5,
                 // 7 and 8 take the channel index from byte 1 and enable the combo. Mode 6 sets
                 // only the channel, and 9 only disables the combo. A value above 9 leaves the

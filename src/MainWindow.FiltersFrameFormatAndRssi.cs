@@ -703,7 +703,6 @@ namespace WirelessMBusGUI
             UInt32 result = 0;
             Byte[] buffer = new Byte[10];
             Int32 rssi_level = 0;
-            double tempvalue = 0;
             result = WMBusSDKInterface.WMBUSAPI_GetWmBusRSSI(buffer);
             if (result == 0)
             {
@@ -719,8 +718,7 @@ namespace WirelessMBusGUI
                 rssi_level |= buffer[3];
                 rssi_level <<= 8;
                 rssi_level |= buffer[2];
-                tempvalue = rssi_level;
-                textBoxRSSI.Text = tempvalue.ToString(); label_Status.Content = "Data was Received Successfully";
+                textBoxRSSI.Text = rssi_level.ToString(); label_Status.Content = "Data was Received Successfully";
             }
             else
             {
@@ -742,7 +740,6 @@ namespace WirelessMBusGUI
             }
             UInt32 result = 0;
             Byte[] buffer = new Byte[10];
-            string value = textBoxRSSI.Text;
             // Accepted range is -130 to 2 inclusive. Out-of-range or non-numeric input shows a
             // message and nothing is sent.
             try
@@ -808,7 +805,6 @@ namespace WirelessMBusGUI
             }
             UInt32 result = 0;
             Byte[] buffer = new Byte[10];
-            string value = textBoxRSSI.Text;
             // Same -130 to 2 range check as Send_All_RSSI.
             try
             {
@@ -864,7 +860,6 @@ namespace WirelessMBusGUI
             UInt32 result = 0;
             Byte[] buffer = new Byte[10];
             Int32 rssi_level = 0;
-            double tempvalue = 0;
             result = WMBusSDKInterface.WMBUSAPI_GetWmBusRSSI(buffer);
             if (result == 0)
             {
@@ -881,8 +876,7 @@ namespace WirelessMBusGUI
                 rssi_level |= buffer[3];
                 rssi_level <<= 8;
                 rssi_level |= buffer[2];
-                tempvalue = rssi_level;
-                textBoxRSSI.Text = tempvalue.ToString(); label_Status.Content = "RF Power was Received Successfully";
+                textBoxRSSI.Text = rssi_level.ToString(); label_Status.Content = "RF Power was Received Successfully";
             }
             else
             {

@@ -36,7 +36,6 @@ namespace WirelessMBusGUI
                     ulong meter_id_value = 0;
                     uint group_number = 0;
                     uint meter_type_code = 0;
-                    uint time_stamp1 = 0;
                     uint status_byte = 0;
                     int rssi_tenths = 0;
                     string cmd_reading = "";
@@ -86,17 +85,10 @@ namespace WirelessMBusGUI
                                 meter_type_code = rx_data[i * 62 + 11];
                                 cmd_type = meter_type1(meter_type_code.ToString("X"));
 
-                                time_stamp1 = 0x00;
                                 // The date is built from bytes 13, 12 and 14 in that order,
                                 // without zero padding. For example, byte12 = 5, byte13 = 3 and
                                 // byte14 = 24 give "3/5/24".
                                 string date_text = rx_data[i * 62 + 13] + "/" + rx_data[i * 62 + 12] + "/" + rx_data[i * 62 + 14];
-                                time_stamp1 = 0x00;
-                                time_stamp1 |= rx_data[i * 62 + 17];
-                                time_stamp1 <<= 8;
-                                time_stamp1 |= rx_data[i * 62 + 16];
-                                time_stamp1 <<= 8;
-                                time_stamp1 |= rx_data[i * 62 + 15];
                                 string hour_text = "";
                                 string minute_text = "";
                                 string second_text = "";

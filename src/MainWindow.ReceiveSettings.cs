@@ -26,7 +26,7 @@ namespace WirelessMBusGUI
 
             // Turns the byte into binary text such as "101" for 5. The switch below left-pads it
             // to 8 characters, so Substring(7, 1) is bit 0 and Substring(5, 1) is bit 2.
-            string mbinary = Convert.ToString((Convert.ToInt32((bDataBuffer[0]).ToString(), 10)), 2);
+            string mbinary = Convert.ToString(bDataBuffer[0], 2);
 
             switch (mbinary.Length)
             {
@@ -290,45 +290,17 @@ namespace WirelessMBusGUI
 
             if (flag == WMBusSDKInterface.WMBUS_RF_STATUS_SUCCESS)
             {
-                UInt32 MfgID_Full = 0;
-                MfgID_Full |= bDataBuffer[7];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[6];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[5];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[4];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[3];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[2];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[1];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[0];
-
                 // Device ID is rebuilt high byte first from bytes 0..1, the same order the Send
                 // handler writes, and shown as hex.
-                MfgID_Full = 0;
+                UInt32 MfgID_Full = 0;
                 MfgID_Full |= bDataBuffer[0];
                 MfgID_Full <<= 8;
                 MfgID_Full |= bDataBuffer[1];
                 textBox_DeviceID.Text = MfgID_Full.ToString("X");
 
-                MfgID_Full = 0;
-                MfgID_Full |= bDataBuffer[2];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[3];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[4];
-                MfgID_Full <<= 8;
-                MfgID_Full |= bDataBuffer[5];
-                string t = MfgID_Full.ToString();
                 textBox_identification.Text =
                     bDataBuffer[2].ToString("X2") + bDataBuffer[3].ToString("X2") + bDataBuffer[4].ToString("X2") + bDataBuffer[5].ToString("X2");
                 
-                MfgID_Full = 0;
-                MfgID_Full |= bDataBuffer[6];
                 string s = bDataBuffer[6].ToString("X");
                 textBox_version.Text = s;
                 string meter = bDataBuffer[7].ToString("X");
@@ -694,26 +666,14 @@ namespace WirelessMBusGUI
                 // matches bytes 0..1 of the Mfg ID buffer. Identification follows in 31..34,
                 // version in 35 and meter type in 36.
                 uint MfgID = 0;
-                MfgID = 0;
                 MfgID |= bDataBuffer[29];
                 MfgID <<= 8;
                 MfgID |= bDataBuffer[30];
                 textBox_DeviceID.Text = MfgID.ToString("X");
 
-                MfgID = 0;
-                MfgID |= bDataBuffer[31];
-                MfgID <<= 8;
-                MfgID |= bDataBuffer[32];
-                MfgID <<= 8;
-                MfgID |= bDataBuffer[33];
-                MfgID <<= 8;
-                MfgID |= bDataBuffer[34];
-                string t = MfgID.ToString();
                 textBox_identification.Text =
                     bDataBuffer[31].ToString("X2") + bDataBuffer[32].ToString("X2") + bDataBuffer[33].ToString("X2") + bDataBuffer[34].ToString("X2");
 
-                MfgID = 0;
-                MfgID |= bDataBuffer[35];
                 string s = bDataBuffer[35].ToString("X");
                 textBox_version.Text = s;
                 string meter = bDataBuffer[36].ToString("X");
@@ -762,7 +722,7 @@ namespace WirelessMBusGUI
                 // Byte 61 holds option flags. After padding to 8 characters, index 7 is bit 0
                 // (RSSI), 6 is bit 1 (clear installed), 5 is bit 2 (LED control), 1 is bit 6 (type
                 // A) and 0 is bit 7 (type B).
-                string mbinary = Convert.ToString((Convert.ToInt32((bDataBuffer[61]).ToString(), 10)), 2);
+                string mbinary = Convert.ToString(bDataBuffer[61], 2);
 
                 switch (mbinary.Length)
                 {
@@ -774,7 +734,6 @@ namespace WirelessMBusGUI
                     case 5: mbinary = "000" + mbinary; break;
                     case 6: mbinary = "00" + mbinary; break;
                     case 7: mbinary = "0" + mbinary; break;
-                    case 8: mbinary = mbinary; break;
                 }
 
                 if (mbinary.Substring(7, 1) == "1")

@@ -44,7 +44,7 @@ namespace WirelessMBusGUI
                         {
                             parameters[0] = 0x01;
                             button_monitor_search.IsEnabled = false;
-                            bAutorefresh.IsEnabled = false; ;
+                            bAutorefresh.IsEnabled = false;
                             bStopRefresh.IsEnabled = false;
                             button_GetData.IsEnabled = false;
                             button_export.IsEnabled = false;
@@ -373,7 +373,7 @@ namespace WirelessMBusGUI
                         // The year keeps its last two digits, so 2024 gives "24" and byte 18 = 24.
                         // This expects a four-digit year.
                         yearformat = yearformat.Substring(2, 2);
-                        parameters[16] = (byte)currentDate.Day; ;
+                        parameters[16] = (byte)currentDate.Day;
                         parameters[17] = (byte)currentDate.Month;
                         parameters[18] = (byte)Convert.ToInt32(yearformat);
                         parameters[19] = 0x00;
@@ -426,16 +426,6 @@ namespace WirelessMBusGUI
                             deviceString = Convert.ToString(Convert.ToInt32(textBox_DeviceID.Text, 16), 10);
                         }
                         UInt64 deviceidnew = 0;
-                        try
-                        {
-                            if (deviceString != "")
-                            {
-                                deviceidnew = Convert.ToUInt64(deviceString);
-                            }
-                        }
-                        catch (Exception)
-                        {
-                        }
                         try
                         {
                             if (deviceString != "")
@@ -778,7 +768,7 @@ namespace WirelessMBusGUI
             UInt64 m_id = 0;
             int rssimeter = 0;
             UInt32 grpid = 0, m_type = 0;
-            UInt32 m_status = 0, rssiframe = 0;
+            UInt32 m_status = 0;
             string receiveframe, status_text, m_time, rssi;
             byte[] data;
              string hexValues;
@@ -790,7 +780,7 @@ namespace WirelessMBusGUI
                 if (retval == 0)
                 {
                         data = new byte[62 * parameters[1]];
-                        retval = WMBusSDKInterface.WMBUSAPI_ReadMeterData(data, (byte)parameters[1]);
+                        retval = WMBusSDKInterface.WMBUSAPI_ReadMeterData(data, parameters[1]);
                         if (retval == 0)
                         {
                            
@@ -829,12 +819,6 @@ namespace WirelessMBusGUI
                                     // it shows as offset17:offset16:offset15, each padded to two
                                     // digits. Example: bytes 15-17 = 5,30,9 give "09:30:05".
                                     m_time = data[i * 62 + 13].ToString() + "/" + data[i * 62 + 12].ToString() + "/" + data[i * 62 + 14].ToString();
-                                    rssiframe = 0;
-                                    rssiframe |= data[i * 62 + 17];
-                                    rssiframe <<= 8;
-                                    rssiframe |= data[i * 62 + 16];
-                                    rssiframe <<= 8;
-                                    rssiframe |= data[i * 62 + 15];
                                     string hour_text = "";
                                     string minute_text = "";
                                     string second_text = "";
@@ -986,8 +970,7 @@ namespace WirelessMBusGUI
 
         private void datagrid_meters_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int i = datagrid_meters.SelectedIndex;
-            
+
         }
 
         /// <summary>
@@ -1005,7 +988,7 @@ namespace WirelessMBusGUI
                 UInt32 retval = 0;
                // The request is 64 bytes (2 + 8 + 54). Only bytes 0 and 2-9 are written; the rest
                // stay 0.
-               byte[] parameters = new byte[(int)(2 + 8 + 54)];
+               byte[] parameters = new byte[2 + 8 + 54];
                 if (datagrid_meters.SelectedIndex == -1)
                 {
                     MessageBox.Show("Select Meter Row to Delete", "Message", MessageBoxButton.OK, MessageBoxImage.Asterisk);

@@ -915,8 +915,7 @@ namespace WirelessMBusGUI
         /// </summary>
         private void Device_Type_SET_GUI(byte bData)
         {
-            int x = Convert.ToInt32(bData);
-            switch (x)
+            switch (bData)
             {
                 case 1:
                     {
@@ -951,8 +950,7 @@ namespace WirelessMBusGUI
         /// </summary>
         private void WM_Bus_Mode_SET_GUI(byte bData)
         {
-            int y = Convert.ToInt32(bData);
-            switch (y)
+            switch (bData)
             {
                 case 0:
                     {
@@ -997,8 +995,7 @@ namespace WirelessMBusGUI
         /// </summary>
         private void WM_Bus_Device_Mode_SET_GUI(byte bData)
         {
-            int z = Convert.ToInt32(bData);
-            switch (z)
+            switch (bData)
             {
                 case 0:
                     {

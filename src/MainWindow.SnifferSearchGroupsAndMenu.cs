@@ -290,13 +290,10 @@ namespace WirelessMBusGUI
             }
             if (erro == 0)
             {
-                datagrid_meters.SelectedCells[0].Item.ToString();
                 DataRow row = ((DataRowView)datagrid_meters.SelectedItem).Row;
                 // Column 0 holds the meter ID as hex text and column 5 holds the status string
                 // compared below.
                 meter_wmid_asc = row.ItemArray[0].ToString();
-                row.ItemArray[3].ToString(); //Update Group not Implemented
-                row.ItemArray[1].ToString(); //GWY ID
                 meter_status = row.ItemArray[5].ToString(); 
                 // Only a meter whose status reads exactly "Online" is sent to the gateway. Any
                 // other value only shows the message below.
@@ -305,7 +302,7 @@ namespace WirelessMBusGUI
                     uint retcode = 0;
                     byte[] getdetailsdata = new byte[64];
                     byte[] editmetersdata = new byte[64];
-                    getdetailsdata[0] = (byte) 0x03;
+                    getdetailsdata[0] = 0x03;
 
                     string meter_wmid = "";
                     // Round trip through a decimal string gives the same value as parsing the hex
@@ -335,7 +332,7 @@ namespace WirelessMBusGUI
 
                     // The same buffer is reused for the read-back: byte 0 is reset and the call
                     // fills the meter's attributes into it, which the edit below copies from.
-                    getdetailsdata[0]=(byte)0x00;
+                    getdetailsdata[0]=0x00;
                     retcode = WMBusSDKInterface.WMBUSAPI_ReadAttriAddUpdateMeter(getdetailsdata);
 
 
@@ -343,7 +340,7 @@ namespace WirelessMBusGUI
                     {
                         // Bytes 2 to 27 are copied unchanged from the read-back, so only the group
                         // in byte 1 differs from what the gateway reported.
-                        editmetersdata[0] = (byte)0x02;
+                        editmetersdata[0] = 0x02;
                         // The group was checked to be at most 99 (hex 63) above, so the cast to
                         // byte cannot wrap.
                         editmetersdata[1] = (byte) Convert.ToInt32(Convert.ToString(Convert.ToInt64(textBox_GroupName.Text, 16), 10));

@@ -28,10 +28,6 @@ namespace WirelessMBusGUI
         /// </summary>
         public static SqlCeConnection conn;
 
-        private uint MMSB = 0; // used below for storing decoded packet meter ID    
-        private uint MSB = 0;  // used below for storing decoded packet meter ID
-        private uint LLSB = 0; // used below for storing decoded packet meter ID
-        private uint LSB = 0;  // used below for storing decoded packet meter ID
         /// <summary>
         /// A DispatcherTimer raises Tick on the UI thread, so its handlers can touch controls
         /// directly.
@@ -170,8 +166,6 @@ namespace WirelessMBusGUI
                     int selected_row = datagrid_meters.SelectedIndex;
                     if (selected_row != -1)
                     {
-                        string ItemArrayContents = datagrid_meters.SelectedCells[0].Item.ToString();
-
                         DataRow MyRow = ((DataRowView)datagrid_meters.SelectedItem).Row;
 
                         // Columns are read by position: 0 is the meter id, 1 the device type, 3
@@ -273,10 +267,6 @@ namespace WirelessMBusGUI
                 (obj as TextBlock).Foreground = Brushes.White;
             }
 
-            if (obj is TextBlock)
-                (obj as TextBlock).Foreground = Brushes.White;
-
-
             obj = FindVisualElement(groupBoxDeviceID, typeof(TextBlock));
             if (obj is TextBlock)
             {
@@ -294,10 +284,6 @@ namespace WirelessMBusGUI
             {
                 (obj as TextBlock).Foreground = Brushes.White;
             }
-
-            if (obj is TextBlock)
-                (obj as TextBlock).Foreground = Brushes.White;
-
 
             obj = FindVisualElement(groupBoxWMBusHeader, typeof(TextBlock));
             if (obj is TextBlock)

@@ -59,7 +59,6 @@ namespace WirelessMBusGUI
             DependencyObject childTextBlock = FindVisualElement(groupBoxSerialCommand, typeof(TextBlock));
             if (childTextBlock is TextBlock)
                 (childTextBlock as TextBlock).Foreground = System.Windows.Media.Brushes.White;
-            childTextBlock = FindVisualElement(groupBoxSerialCommand, typeof(TextBlock));
         }
 
         /// <summary>
