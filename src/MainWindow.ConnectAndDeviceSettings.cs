@@ -157,7 +157,7 @@ namespace WirelessMBusGUI
                     // every role and disables the role-specific buttons.
                     switch (capability_report[1])
                     {
-                        case ((byte)1):
+                        case WMBusSDKInterface.WMBUS_DEVTYPE_METER:
                             radioButton_Meter.IsChecked = true;
                             button_monitor_search.IsEnabled = false;
                             bAutorefresh.IsEnabled = false;
@@ -176,7 +176,7 @@ namespace WirelessMBusGUI
                             button_Sniffer_Export.IsEnabled = false;
                           
                             break;
-                        case ((byte)2):
+                        case WMBusSDKInterface.WMBUS_DEVTYPE_CONCENTRATOR:
                             radioButton_Concentrator.IsChecked = true;
                             button_Sniffer_Export.IsEnabled = false;
                             button_Refresh_Sniffer.IsEnabled=false;
@@ -193,7 +193,7 @@ namespace WirelessMBusGUI
                             button_AssignGroup.IsEnabled = true;
                          
                             break;
-                        case ((byte)3):
+                        case WMBusSDKInterface.WMBUS_DEVTYPE_ROUTER:
                             radioButton_Router.IsChecked = true;
                             button_monitor_search.IsEnabled = false;
                             button_export.IsEnabled = false;
@@ -211,7 +211,7 @@ namespace WirelessMBusGUI
                             button_Sniffer_Export.IsEnabled = false;
               
                             break;
-                        case ((byte)4):
+                        case WMBusSDKInterface.WMBUS_DEVTYPE_SNIFFER:
                             radioButton_sniffer.IsChecked = true;
                             button_Refresh_Sniffer.IsEnabled = true;
                             bAutorefresh.IsEnabled = false;
@@ -245,11 +245,11 @@ namespace WirelessMBusGUI
                     // Other values leave both radio buttons as they were.
                     switch (capability_report[2])
                     {
-                        case ((byte)0):
+                        case 0:
                             radioButton_DataCommMode.IsChecked = true;
                           
                             break;
-                        case ((byte)1):
+                        case WMBusSDKInterface.WMBUS_MODE_INSTALL:
                             radioButton_InstallMode.IsChecked = true;
             
                             break;
@@ -258,31 +258,31 @@ namespace WirelessMBusGUI
                     // R2. A value of 6 checks no button.
                     switch (capability_report[3])
                     {
-                        case ((byte)0):
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1:
                             radioButton_S1.IsChecked = true;
                        
                             break;
-                        case ((byte)1):
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1_M:
                             radioButton_S1_m.IsChecked = true;
                         
                             break;
-                        case ((byte)2):
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S2:
                             radioButton_S2.IsChecked = true;
                         
                             break;
-                        case ((byte)3):
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T1:
                             radioButton_t1.IsChecked = true;
                        
                             break;
-                        case ((byte)4):
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T2:
                             radioButton_t2.IsChecked = true;
                           
                             break;
-                        case ((byte)5):
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_10:
                             radioButton_R2.IsChecked = true;
                        
                             break;
-                        case ((byte)6):
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_20:
                             break;
                     }
                     // Byte 4 is used directly as the combo index, so the item order in
@@ -412,49 +412,49 @@ namespace WirelessMBusGUI
                 // 7 and 8 take the channel index from byte 1 and enable the combo. Mode 6 sets
                 // only the channel, and 9 only disables the combo. A value above 9 leaves the
                 // controls unchanged while the status still reports success.
-                if (wmbus_mode_b[0] == 0)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1)
                 {
                     radioButton_S1.IsChecked = true;
                     comboBox_ChannelSelect.IsEnabled = false;
                 }
-                if (wmbus_mode_b[0] == 1)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1_M)
                 {
                     radioButton_S1_m.IsChecked = true;
                     comboBox_ChannelSelect.IsEnabled = false;
                 }
-                if (wmbus_mode_b[0] == 2)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S2)
                 {
                     radioButton_S2.IsChecked = true;
                     comboBox_ChannelSelect.IsEnabled = false;
                 }
-                if (wmbus_mode_b[0] == 3)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T1)
                 {
                     radioButton_t1.IsChecked = true;
                     comboBox_ChannelSelect.IsEnabled = false;
                 }
-                if (wmbus_mode_b[0] == 4)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T2)
                 {
                     radioButton_t2.IsChecked = true;
                     comboBox_ChannelSelect.IsEnabled = false;
                 }
-                if (wmbus_mode_b[0] == 5)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_10)
                 {
                     radioButton_R2.IsChecked = true;
                     comboBox_ChannelSelect.SelectedIndex = Convert.ToInt32(wmbus_mode_b[1]);
                     comboBox_ChannelSelect.IsEnabled = true;
                 }
-                if (wmbus_mode_b[0] == 6)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_20)
                 {
                     comboBox_ChannelSelect.SelectedIndex = Convert.ToInt32(wmbus_mode_b[1]);
                     comboBox_ChannelSelect.IsEnabled = true;
                 }
-                if (wmbus_mode_b[0] == 7)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_N1_A)
                 {
                     radioButton_N1.IsChecked = true;
                     comboBox_ChannelSelect.SelectedIndex = Convert.ToInt32(wmbus_mode_b[1]);
                     comboBox_ChannelSelect.IsEnabled = true;
                 }
-                if (wmbus_mode_b[0] == 8)
+                if (wmbus_mode_b[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_N2_A)
                 {
                     radioButton_N2.IsChecked = true;
                     comboBox_ChannelSelect.SelectedIndex = Convert.ToInt32(wmbus_mode_b[1]);
@@ -487,7 +487,7 @@ namespace WirelessMBusGUI
                 {
                     radioButton_DataCommMode.IsChecked = true;
                 }
-                if (device_mode_get[0] == 1)
+                if (device_mode_get[0] == WMBusSDKInterface.WMBUS_MODE_INSTALL)
                 {
                     radioButton_InstallMode.IsChecked = true;
                 }
@@ -514,19 +514,19 @@ namespace WirelessMBusGUI
             // checked, device_type[0] stays 0 and 0 is sent.
             if (radioButton_Meter.IsChecked == true)
             {
-                device_type[0] = 1;
+                device_type[0] = WMBusSDKInterface.WMBUS_DEVTYPE_METER;
             }
             if (radioButton_Concentrator.IsChecked == true)
             {
-                device_type[0] = 2;
+                device_type[0] = WMBusSDKInterface.WMBUS_DEVTYPE_CONCENTRATOR;
             }
             if (radioButton_Router.IsChecked == true)
             {
-                device_type[0] = 3;
+                device_type[0] = WMBusSDKInterface.WMBUS_DEVTYPE_ROUTER;
             }
             if (radioButton_sniffer.IsChecked == true)
             {
-                device_type[0] = 4;
+                device_type[0] = WMBusSDKInterface.WMBUS_DEVTYPE_SNIFFER;
                 // The sniffer buttons are enabled before the board answers. The failure branch
                 // below disables them again.
                 button_Sniffer_Export.IsEnabled = true;
@@ -538,7 +538,7 @@ namespace WirelessMBusGUI
                 label_Status.Content = "Device Type was sent successfully";
                 // Each role enables only the controls that apply to it. Only the concentrator (2)
                 // gets the meter and group buttons, and the sniffer (4) gets the sniffer refresh.
-                if (device_type[0] == 1)
+                if (device_type[0] == WMBusSDKInterface.WMBUS_DEVTYPE_METER)
                 {
                     button_monitor_search.IsEnabled = false;
                     bAutorefresh.IsEnabled=false;
@@ -559,7 +559,7 @@ namespace WirelessMBusGUI
                  
                 }
                 
-                if (device_type[0] == 2)
+                if (device_type[0] == WMBusSDKInterface.WMBUS_DEVTYPE_CONCENTRATOR)
                 {
                     button_Sniffer_Export.IsEnabled = false;
                     button_Refresh_Sniffer.IsEnabled = false;
@@ -578,7 +578,7 @@ namespace WirelessMBusGUI
                     button_AssignGroup.IsEnabled = true;
                  
                 }
-                if (device_type[0] == 3)
+                if (device_type[0] == WMBusSDKInterface.WMBUS_DEVTYPE_ROUTER)
                 {
                     
                     button_monitor_search.IsEnabled = false;
@@ -599,7 +599,7 @@ namespace WirelessMBusGUI
                   
                 }
             
-                if (device_type[0] == 4)
+                if (device_type[0] == WMBusSDKInterface.WMBUS_DEVTYPE_SNIFFER)
                 {
                     button_monitor_search.IsEnabled = false;
                     button_GetData.IsEnabled = false;

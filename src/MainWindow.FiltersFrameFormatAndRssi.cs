@@ -158,7 +158,7 @@ namespace WirelessMBusGUI
                     byte devicetype = buffer[1];
                     switch (devicetype)
                     {
-                        case 1:
+                        case WMBusSDKInterface.WMBUS_DEVTYPE_METER:
                             {
                                 radioButton_Meter.IsChecked = true;
                                 button_monitor_search.IsEnabled = false;
@@ -176,7 +176,7 @@ namespace WirelessMBusGUI
                                 button_Sniffer_Export.IsEnabled = false;
                                 break;
                             }
-                        case 2:
+                        case WMBusSDKInterface.WMBUS_DEVTYPE_CONCENTRATOR:
                             {
                                 radioButton_Concentrator.IsChecked = true;
                                 bAutorefresh.IsEnabled = true;
@@ -196,7 +196,7 @@ namespace WirelessMBusGUI
                                 break;
                             }
                             
-                        case 3:
+                        case WMBusSDKInterface.WMBUS_DEVTYPE_ROUTER:
                             {
                                 radioButton_Router.IsChecked = true;
                                 button_monitor_search.IsEnabled = false;
@@ -214,7 +214,7 @@ namespace WirelessMBusGUI
                                 button_Sniffer_Export.IsEnabled = false;
                                 break;
                             }
-                        case 4:
+                        case WMBusSDKInterface.WMBUS_DEVTYPE_SNIFFER:
                             {
                                 radioButton_sniffer.IsChecked = true;
                                 button_Refresh_Sniffer.IsEnabled = true;
@@ -256,7 +256,7 @@ namespace WirelessMBusGUI
                                 radioButton_DataCommMode.IsChecked = true;
                                 break;
                             }
-                        case 1:
+                        case WMBusSDKInterface.WMBUS_MODE_INSTALL:
                             {
                                 radioButton_InstallMode.IsChecked = true;
                                 break;
@@ -270,37 +270,37 @@ namespace WirelessMBusGUI
                     // none.
                     switch (buffer[3])
                     {
-                        case 0:
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1:
                             {
                                 radioButton_S1.IsChecked = true;
                                 break;
                             }
-                        case 1:
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1_M:
                             {
                                 radioButton_S1_m.IsChecked = true;
                                 break;
                             }
-                        case 2:
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S2:
                             {
                                 radioButton_S2.IsChecked = true;
                                 break;
                             }
-                        case 3:
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T1:
                             {
                                 radioButton_t1.IsChecked = true;
                                 break;
                             }
-                        case 4:
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T2:
                             {
                                 radioButton_t2.IsChecked = true;
                                 break;
                             }
-                        case 5:
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_10:
                             {
                                 radioButton_R2.IsChecked = true;
                                 break;
                             }
-                        case 6:
+                        case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_20:
                             {
                                 break;
                             }

@@ -42,7 +42,7 @@ namespace WirelessMBusGUI
                         // edit, delete and group buttons.
                         if (radioButton_Meter.IsChecked == true)
                         {
-                            parameters[0] = 0x01;
+                            parameters[0] = WMBusSDKInterface.WMBUS_DEVTYPE_METER;
                             button_monitor_search.IsEnabled = false;
                             bAutorefresh.IsEnabled = false;
                             bStopRefresh.IsEnabled = false;
@@ -62,7 +62,7 @@ namespace WirelessMBusGUI
                         }
                         if (radioButton_Concentrator.IsChecked == true)
                         {
-                            parameters[0] = 0x02;
+                            parameters[0] = WMBusSDKInterface.WMBUS_DEVTYPE_CONCENTRATOR;
                             button_Sniffer_Export.IsEnabled = false;
                             button_Refresh_Sniffer.IsEnabled = false;
                             button_Stop.IsEnabled = false;
@@ -81,7 +81,7 @@ namespace WirelessMBusGUI
                         }
                         if (radioButton_Router.IsChecked == true)
                         {
-                            parameters[0] = 0x03;
+                            parameters[0] = WMBusSDKInterface.WMBUS_DEVTYPE_ROUTER;
                             button_monitor_search.IsEnabled = false;
                             button_GetData.IsEnabled = false;
                             button_export.IsEnabled = false;
@@ -103,7 +103,7 @@ namespace WirelessMBusGUI
 
                         if (radioButton_sniffer.IsChecked == true)
                         {
-                            parameters[0] = 0x04;
+                            parameters[0] = WMBusSDKInterface.WMBUS_DEVTYPE_SNIFFER;
                             button_monitor_search.IsEnabled = false;
                             button_GetData.IsEnabled = false;
                             button_export.IsEnabled = false;
@@ -128,7 +128,7 @@ namespace WirelessMBusGUI
                         {
 
 
-                            parameters[1] = 0x01;
+                            parameters[1] = WMBusSDKInterface.WMBUS_MODE_INSTALL;
                         }
                         else
                         {
@@ -139,27 +139,27 @@ namespace WirelessMBusGUI
                         // R2=0x05, N1=0x07, N2=0x08. No button here writes 0x06.
                         if (radioButton_S1.IsChecked == true)
                         {
-                            parameters[2] = 0x00;
+                            parameters[2] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1;
                         }
                         if (radioButton_S1_m.IsChecked == true)
                         {
-                            parameters[2] = 0x01;
+                            parameters[2] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1_M;
                         }
                         if (radioButton_S2.IsChecked == true)
                         {
-                            parameters[2] = 0x02;
+                            parameters[2] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S2;
                         }
                         if (radioButton_t1.IsChecked == true)
                         {
-                            parameters[2] = 0x03;
+                            parameters[2] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T1;
                         }
                         if (radioButton_t2.IsChecked == true)
                         {
-                            parameters[2] = 0x04;
+                            parameters[2] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T2;
                         }
                         if (radioButton_R2.IsChecked == true)
                         {
-                            parameters[2] = 0x05;
+                            parameters[2] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_10;
                             // Byte 3, the channel, is only written for R2, N1 and N2. R2 maps
                             // combo indices 0-9 straight to the byte. For any other index or mode,
                             // byte 3 stays 0.
@@ -208,7 +208,7 @@ namespace WirelessMBusGUI
 
                         if (radioButton_N1.IsChecked == true)
                         {
-                            parameters[2] = 0x07;
+                            parameters[2] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_N1_A;
                             // N1 and N2 accept only channel indices 0-5. A higher index leaves
                             // byte 3 at 0.
                             switch (comboBox_ChannelSelect.SelectedIndex)
@@ -242,7 +242,7 @@ namespace WirelessMBusGUI
 
                         if (radioButton_N2.IsChecked == true)
                         {
-                            parameters[2] = 0x08;
+                            parameters[2] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_N2_A;
                             switch (comboBox_ChannelSelect.SelectedIndex)
                             {
                                 case 0:
@@ -622,16 +622,16 @@ namespace WirelessMBusGUI
                         // key. Byte 54 is never written and stays 0.
                         if (radioButton_no_encryption.IsChecked == true)
                         {
-                            parameters[53] = 0x00;
+                            parameters[53] = WMBusSDKInterface.WMBUS_KEY_TYPE_NONE;
                         }
                         if (radioButton_Default_Key.IsChecked == true)
                         {
-                            parameters[53] = 0x01;
+                            parameters[53] = WMBusSDKInterface.WMBUS_KEY_TYPE_DEFAULT;
                         }
 
                         if (radioButton_Encryption.IsChecked == true)
                         {
-                            parameters[53] = 0x02;
+                            parameters[53] = WMBusSDKInterface.WMBUS_KEY_TYPE_USER;
                         }
 
                         // The baud rate goes in bytes 55-58, little-endian. Example: 115200

@@ -164,17 +164,17 @@ namespace WirelessMBusGUI
                 // entered key. If none of the three is checked, it stays 0.
                 if (radioButton_no_encryption.IsChecked == true)
                 {
-                    board_data[24] = 0;
+                    board_data[24] = WMBusSDKInterface.WMBUS_KEY_TYPE_NONE;
                 }
 
                 if (radioButton_Default_Key.IsChecked == true)
                 {
-                    board_data[24] = 1;
+                    board_data[24] = WMBusSDKInterface.WMBUS_KEY_TYPE_DEFAULT;
                 }
 
                 if (radioButton_Encryption.IsChecked == true)
                 {
-                    board_data[24] = 2;
+                    board_data[24] = WMBusSDKInterface.WMBUS_KEY_TYPE_USER;
                 }
 
 
@@ -216,17 +216,17 @@ namespace WirelessMBusGUI
 
                 
                 // Values other than 0, 1 and 2 leave all three radio buttons as they were.
-                if (board_data[24] == 0)
+                if (board_data[24] == WMBusSDKInterface.WMBUS_KEY_TYPE_NONE)
                 {
                     radioButton_no_encryption.IsChecked = true;
                 }
 
-                if (board_data[24] == 1)
+                if (board_data[24] == WMBusSDKInterface.WMBUS_KEY_TYPE_DEFAULT)
                 {
                     radioButton_Default_Key.IsChecked = true;
                 }
 
-                if (board_data[24] == 2)
+                if (board_data[24] == WMBusSDKInterface.WMBUS_KEY_TYPE_USER)
                 {
                     radioButton_Encryption.IsChecked = true;
                 }
@@ -361,7 +361,7 @@ namespace WirelessMBusGUI
 
             if (radioButton_InstallMode.IsChecked == true)
             {
-                board_data[0] = 1;
+                board_data[0] = WMBusSDKInterface.WMBUS_MODE_INSTALL;
             }
 
             if (radioButton_DataCommMode.IsChecked == true)
@@ -394,28 +394,28 @@ namespace WirelessMBusGUI
 
             if (radioButton_S1.IsChecked == true)
             {
-                board_data[0] = 0;
+                board_data[0] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1;
             }
 
             if (radioButton_S1_m.IsChecked == true)
             {
-                board_data[0] = 1;
+                board_data[0] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1_M;
             }
             if (radioButton_S2.IsChecked == true)
             {
-                board_data[0] = 2;
+                board_data[0] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S2;
             }
             if (radioButton_t1.IsChecked == true)
             {
-                board_data[0] = 3;
+                board_data[0] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T1;
             }
             if (radioButton_t2.IsChecked == true)
             {
-                board_data[0] = 4;
+                board_data[0] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T2;
             }
             if (radioButton_R2.IsChecked == true)
             {
-                board_data[0] = 5;
+                board_data[0] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_10;
                 // The channel code equals the list index. R2 accepts indices 0 to 9; any other
                 // index, including -1 with nothing selected, leaves byte 1 at 0.
                 switch (comboBox_ChannelSelect.SelectedIndex)
@@ -480,7 +480,7 @@ namespace WirelessMBusGUI
             }
             if (radioButton_N1.IsChecked == true)
             {
-                board_data[0] = 7;
+                board_data[0] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_N1_A;
                 // N1 and N2 accept only indices 0 to 5. A higher index leaves byte 1 at 0.
                 switch (comboBox_ChannelSelect.SelectedIndex)
                 {
@@ -524,7 +524,7 @@ namespace WirelessMBusGUI
             }
             if (radioButton_N2.IsChecked == true)
             {
-                board_data[0] = 8;
+                board_data[0] = WMBusSDKInterface.WMBUS_CHMODE_DEVICE_N2_A;
                 switch (comboBox_ChannelSelect.SelectedIndex)
                 {
                     case 0:
@@ -621,7 +621,7 @@ namespace WirelessMBusGUI
             if (ulReturn == 0)
             {
 
-                if (board_data[0] == 0)
+                if (board_data[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1)
                 {
                     // An empty box is not checked here. Non-numeric text throws inside the try and
                     // is counted the same way as an out-of-range value.
@@ -646,7 +646,7 @@ namespace WirelessMBusGUI
 
 
                 }
-                if (board_data[0] == 1)
+                if (board_data[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1_M)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -667,7 +667,7 @@ namespace WirelessMBusGUI
                         }
                     }
                 }
-                if (board_data[0] == 2)
+                if (board_data[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S2)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -689,7 +689,7 @@ namespace WirelessMBusGUI
                         }
                     }
                 }
-                if (board_data[0] == 3)
+                if (board_data[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T1)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -711,7 +711,7 @@ namespace WirelessMBusGUI
                         }
                     }
                 }
-                if (board_data[0] == 4)
+                if (board_data[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T2)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -732,7 +732,7 @@ namespace WirelessMBusGUI
                         }
                     }
                 }
-                if (board_data[0] == 5)
+                if (board_data[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_10)
                 {
                     if (textBox_Preamble.Text != "")
                     {
@@ -754,7 +754,7 @@ namespace WirelessMBusGUI
                     }
                 }
                 // Mode 6, and codes such as 7 and 8 with no branch, get no preamble check.
-                if (board_data[0] == 6)
+                if (board_data[0] == WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_20)
                 {
                     //Nothing TO be Done
                 }
@@ -917,22 +917,22 @@ namespace WirelessMBusGUI
         {
             switch (bData)
             {
-                case 1:
+                case WMBusSDKInterface.WMBUS_DEVTYPE_METER:
                     {
                         radioButton_Meter.IsChecked = true;
                         break;
                     }
-                case 2:
+                case WMBusSDKInterface.WMBUS_DEVTYPE_CONCENTRATOR:
                     {
                         radioButton_Concentrator.IsChecked = true;
                         break;
                     }
-                case 3:
+                case WMBusSDKInterface.WMBUS_DEVTYPE_ROUTER:
                     {
                         radioButton_Router.IsChecked = true;
                         break;
                     }
-                case 4:
+                case WMBusSDKInterface.WMBUS_DEVTYPE_SNIFFER:
                     {
                         radioButton_sniffer.IsChecked = true;
                         break;
@@ -952,37 +952,37 @@ namespace WirelessMBusGUI
         {
             switch (bData)
             {
-                case 0:
+                case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1:
                     {
                         radioButton_S1.IsChecked = true;
                         break;
                     }
-                case 1:
+                case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S1_M:
                     {
                         radioButton_S1_m.IsChecked = true;
                         break;
                     }
-                case 2:
+                case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_S2:
                     {
                         radioButton_S2.IsChecked = true;
                         break;
                     }
-                case 3:
+                case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T1:
                     {
                         radioButton_t1.IsChecked = true;
                         break;
                     }
-                case 4:
+                case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_T2:
                     {
                         radioButton_t2.IsChecked = true;
                         break;
                     }
-                case 5:
+                case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_10:
                     {
                         radioButton_R2.IsChecked = true;
                         break;
                     }
-                case 6:
+                case WMBusSDKInterface.WMBUS_CHMODE_DEVICE_R2_20:
                     { break; }
             }
 
@@ -1002,7 +1002,7 @@ namespace WirelessMBusGUI
                         radioButton_DataCommMode.IsChecked = true;
                         break;
                     }
-                case 1:
+                case WMBusSDKInterface.WMBUS_MODE_INSTALL:
                     {
                         radioButton_InstallMode.IsChecked = true;
                         break;
